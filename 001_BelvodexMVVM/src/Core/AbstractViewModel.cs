@@ -1,0 +1,20 @@
+namespace Belvodex.MVVM.Core
+{
+    using System.ComponentModel;
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// Minimal change notification base; the property name defaults to the calling member's name.
+    /// </summary>
+    public class AbstractViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void RaiseNotifyPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            // Raised synchronously on the caller's thread, with no marshalling unlike
+            // DelegatingCommandBase.
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

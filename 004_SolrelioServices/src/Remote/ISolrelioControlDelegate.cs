@@ -1,0 +1,9 @@
+namespace Solrelio.Services.Remote
+{
+    using System;
+
+    public interface ISolrelioControlDelegate
+    {
+        void HandleSolrelioControlProcessRequestUri(Uri requestUri);
+    }
+}

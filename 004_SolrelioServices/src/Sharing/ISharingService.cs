@@ -1,0 +1,10 @@
+namespace Solrelio.Services.Sharing
+{
+    using System.Windows.Input;
+
+    public interface ISharingService
+    {
+        ICommand ShareCommand { get; }
+        void Share(ShareInfo shareInfo);
+    }
+}

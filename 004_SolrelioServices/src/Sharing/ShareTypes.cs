@@ -1,0 +1,9 @@
+namespace Solrelio.Services.Sharing
+{
+    public enum ShareTypes
+    {
+        Facebook,
+        Twitter,
+        Link
+    }
+}

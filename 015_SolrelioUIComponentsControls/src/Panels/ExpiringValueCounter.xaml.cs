@@ -1,0 +1,133 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Solrelio.UI.Components.Controls.Panels
+{
+    using System.Windows.Data;
+    using UI.Common.Components;
+
+    /// <summary>
+    ///     Interaction logic for ExpiringValueCounter.xaml
+    /// </summary>
+    public partial class ExpiringValueCounter : UserControl
+    {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register(nameof(Value),
+                typeof(int),
+                typeof(ExpiringValueCounter),
+                new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.None, ValueProperty_PropertyChanged));
+
+        public static readonly DependencyProperty CounterTypeProperty =
+            DependencyProperty.Register(nameof(CounterType),
+                typeof(ExpiringCounterTypes),
+                typeof(ExpiringValueCounter),
+                new FrameworkPropertyMetadata(ExpiringCounterTypes.FreeTrial));
+        
+        public int Value
+        {
+            get => (int) (GetValue(ValueProperty) ?? 0);
+            set => SetValue(ValueProperty, value);
+        }
+        
+        public ExpiringCounterTypes CounterType
+        {
+            get => (ExpiringCounterTypes) (GetValue(CounterTypeProperty) ?? ExpiringCounterTypes.FreeTrial);
+            set => SetValue(CounterTypeProperty, value);
+        }
+        
+        private static void ValueProperty_PropertyChanged(DependencyObject depObj,
+            DependencyPropertyChangedEventArgs eventArgs)
+        {
+            if (depObj is ExpiringValueCounter evc)
+            {
+                // Rebuilt from scratch, so the displayed digits always match the latest value.
+                evc.ValueItems.Clear();
+
+                // Always at least two digits: 7 gives "07"; 123 gives three characters and -5
+                // gives "-05".
+                var val = (int) eventArgs.NewValue;
+                
+                var valueSetting = val.ToString("D2");
+                
+                // Reuses val as the loop index, so the counter value is no longer held past this
+                // point.
+                for (val = 0; val < valueSetting.Length; val++)
+                {
+                    var c = valueSetting[val];
+                    
+                    evc.ValueItems.Add(c);
+                }
+            }
+        }
+
+        public ObservableCollection<char> ValueItems { get; } = new ObservableCollection<char>();
+
+
+        public ExpiringValueCounter()
+        {
+            InitializeComponent();
+        }
+    }
+
+    /// <summary>
+    ///     Simple style selecting converter allowing the parent XAML to wire up which styles are used for which
+    ///     counter types.
+    /// </summary>
+    public class CounterTypesToStyleConverter : System.Windows.Data.IValueConverter
+    {
+        /// <summary>
+        ///     Style for rendering a counter for free trial counters
+        /// </summary>
+        public Style FreeTrialStyle { get; set; }
+        
+        /// <summary>
+        ///     Style for rendering a counter for rental counters with web font counting
+        /// </summary>
+        public Style RentalWithWebfontStyle { get; set; }
+        
+        /// <summary>
+        ///     Style for rendering a counter for rental counters without web font counting
+        /// </summary>
+        public Style RentalDesktopOnlyStyle { get; set; }
+        
+        /// <summary>
+        ///     Style for rendering a counter for shared counters
+        /// </summary>
+        public Style SharedStyle { get; set; }
+        
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value is ExpiringCounterTypes expiringCounterType)
+            {
+                switch (expiringCounterType)
+                {
+                    case ExpiringCounterTypes.FreeTrial:
+                        return FreeTrialStyle;
+                    
+                    case ExpiringCounterTypes.RentalWithWebfont:
+                        return RentalWithWebfontStyle;
+                    
+                    case ExpiringCounterTypes.RentalDesktopOnly:
+                        return RentalDesktopOnlyStyle;
+                    
+                    case ExpiringCounterTypes.Shared:
+                        return SharedStyle;
+
+                    default:
+                        // Any other enum value throws rather than falling back to a style; a
+                        // non-enum value returns null.
+                        throw new ArgumentOutOfRangeException();
+                }
+            }
+
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using Belvodex.MVVM.Core;
+using Solrelio.UI.Common;
+using SimpleInjector;
+using System;
+using Solrelio.UI.Pages.Collections;
+using Solrelio.UI.Pages.Common;
+using Solrelio.UI.Pages.Discover;
+using Solrelio.UI.Pages.MyLibrary;
+using Solrelio.UI.Pages.Store;
+
+namespace Solrelio.UI.Pages
+{
+	/// <summary>
+	/// Maps each navigation target to a container-registered view model type, so the container's
+	/// lifestyle decides whether a page is new or reused.
+	/// </summary>
+	public class ContentPageViewModelFactory : IContentPageViewModelFactory
+	{
+		private readonly Container _container;
+
+		public ContentPageViewModelFactory(Container container)
+		{
+			_container = container;
+		}
+
+		public IMvvmViewModel CreateContentPageViewModel(ContentPages contentPage)
+		{
+			switch (contentPage)
+			{
+				case ContentPages.RentalsBrowser:
+					return _container.GetInstance<RentalsBrowserViewModel>();
+
+				case ContentPages.FreeTrialsBrowser:
+					return _container.GetInstance<FreeTrialsBrowserViewModel>();
+
+				case ContentPages.SharedFontsBrowser:
+					return _container.GetInstance<SharedFontsBrowserViewModel>();
+
+				case ContentPages.WebFontsManager:
+					return _container.GetInstance<WebFontsManagerViewModel>();
+
+				case ContentPages.Storefront:
+					return _container.GetInstance<StorefrontViewModel>();
+
+				case ContentPages.FontsBrowser:
+					return _container.GetInstance<FontsBrowserViewModel>();
+
+				case ContentPages.FontDetail:
+					return _container.GetInstance<FontDetailViewModel>();
+
+				case ContentPages.FoundriesBrowser:
+					return _container.GetInstance<FoundriesBrowserViewModel>();
+
+				case ContentPages.FoundryDetail:
+					return _container.GetInstance<FoundryDetailViewModel>();
+
+				case ContentPages.CuratedCollectionsBrowser:
+					return _container.GetInstance<CuratedCollectionsBrowserViewModel>();
+
+				case ContentPages.CuratedCollectionDetail:
+					return _container.GetInstance<CuratedCollectionDetailViewModel>();
+
+				// CollectionDetail is served by CollectionBrowserViewModel, not by a detail type.
+				case ContentPages.CollectionDetail:
+					return _container.GetInstance<CollectionBrowserViewModel>();
+
+				// All web pages share one WebViewViewModel type; which page loads has to come from
+				// the configuration passed afterwards.
+				case ContentPages.MyAccountWebPage:
+				case ContentPages.WebSupportPage:
+				case ContentPages.LearnArticleWebPage:
+				case ContentPages.DownloadDesktopAppPage:
+				case ContentPages.StoreFontDetailWebPage:
+					return _container.GetInstance<WebViewViewModel>();
+
+				case ContentPages.SignInPage:
+					return _container.GetInstance<WebViewViewModel>();
+
+				// A target added without a case here fails at navigation time.
+				default:
+					throw new ArgumentOutOfRangeException(nameof(contentPage));
+			}
+		}
+	}
+}
