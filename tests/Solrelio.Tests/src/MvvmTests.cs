@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Threading;
+using Belvodex.MVVM.Core;
+using Belvodex.MVVM.Messages;
+using Xunit;
+
+namespace Solrelio.Tests
+{
+    public class MvvmTests
+    {
+        private class PageViewModel : IMvvmViewModel, IActiveAware
+        {
+            public string Name { get; }
+            public object View { get; set; }
+            public Dispatcher ViewDispatcher => null;
+            public bool IsActive { get; set; }
+            public event EventHandler IsActiveChanged;
+
+            public PageViewModel(string name)
+            {
+                Name = name;
+            }
+        }
+
+        private class SelfLocator : IMvvmViewLocator
+        {
+            public object Locate(IMvvmViewModel viewModel) => viewModel;
+            public T Locate<T>(IMvvmViewModel viewModel) where T : class => viewModel as T;
+        }
+
+        private static MvvmHistoryAwareViewRegion CreateRegion(int capacity = 10)
+        {
+            return new MvvmHistoryAwareViewRegion(new PageViewModel("owner"), new SelfLocator(), capacity);
+        }
+
+        [Fact]
+        public void MessageBusDeliversToRegisteredHandlersOnly()
+        {
+            var received = new List<string>();
+            var delivered = new ManualResetEventSlim();
+            EventHandler<ReceiveMessageEventArgs> registered = (s, e) =>
+            {
+                lock (received) received.Add("registered:" + ((NamedViewModelMessage)e.Message).Name);
+                delivered.Set();
+            };
+            EventHandler<ReceiveMessageEventArgs> unregistered = (s, e) =>
+            {
+                lock (received) received.Add("unregistered");
+            };
+
+            var bus = ViewModelMessageBus.SharedMessageBus;
+            bus.RegisterEventHandler(registered);
+            bus.RegisterEventHandler(unregistered);
+            bus.UnregisterEventHandler(unregistered);
+            try
+            {
+                bus.PostViewModelMessage(new NamedViewModelMessage("login"));
+                Assert.True(delivered.Wait(TimeSpan.FromSeconds(5)));
+            }
+            finally
+            {
+                bus.UnregisterEventHandler(registered);
+            }
+
+            lock (received) Assert.Equal(new[] { "registered:login" }, received);
+        }
+
+        [Fact]
+        public void HistoryRegionGoesBackAndForward()
+        {
+            var region = CreateRegion();
+            PageViewModel a = new PageViewModel("a"), b = new PageViewModel("b"), c = new PageViewModel("c");
+            region.ViewModel = a;
+            region.ViewModel = b;
+            region.ViewModel = c;
+
+            region.HistoryBack();
+            region.HistoryBack();
+            Assert.Same(a, region.ViewModel);
+            Assert.Same(a, region.Content);
+            Assert.True(a.IsActive);
+            Assert.False(c.IsActive);
+            Assert.False(region.IsBackAvailable);
+            Assert.True(region.IsForwardAvailable);
+
+            region.HistoryForward();
+            Assert.Same(b, region.ViewModel);
+            Assert.True(region.IsBackAvailable);
+        }
+
+        [Fact]
+        public void NavigatingAfterGoingBackDropsTheForwardHistory()
+        {
+            var region = CreateRegion();
+            PageViewModel a = new PageViewModel("a"), b = new PageViewModel("b"), c = new PageViewModel("c"), d = new PageViewModel("d");
+            region.ViewModel = a;
+            region.ViewModel = b;
+            region.ViewModel = c;
+            region.HistoryBack();
+            region.HistoryBack();
+
+            region.ViewModel = d;
+            Assert.False(region.IsForwardAvailable);
+            region.HistoryForward();
+            Assert.Same(d, region.ViewModel);
+            region.HistoryBack();
+            Assert.Same(a, region.ViewModel);
+            Assert.False(region.IsBackAvailable);
+        }
+
+        [Fact]
+        public void HistoryIsCappedAtItsMaximumCapacity()
+        {
+            var region = CreateRegion(2);
+            PageViewModel a = new PageViewModel("a"), b = new PageViewModel("b"), c = new PageViewModel("c");
+            region.ViewModel = a;
+            region.ViewModel = b;
+            region.ViewModel = c;
+
+            region.HistoryBack();
+            region.HistoryBack();
+            Assert.Same(b, region.ViewModel);
+        }
+    }
+}
