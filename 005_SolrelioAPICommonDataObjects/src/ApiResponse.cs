@@ -6,7 +6,7 @@ using Refit;
 namespace Solrelio.API.Common.DataObjects
 {
 	/// <summary>
-	/// Refit calls PostProcessHttpResponseMessage after deserialising, so header values are filled
+	/// The API client calls PostProcessHttpResponseMessage after deserialising, so header values are filled
 	/// in next to the JSON fields.
 	/// </summary>
 	public abstract class ApiResponse : IHttpResponseMessagePostProcessor, ITimestampedResponse, IErrorAwareResponse
@@ -22,9 +22,7 @@ namespace Solrelio.API.Common.DataObjects
 		{
 			if (message.Headers.Contains(X_SERVER_TIMESTAMP_HEADER))
 			{
-				// Parsed as int, then widened to long, so a timestamp above int.MaxValue throws an
-				// OverflowException.
-				ServerTimestamp = int.Parse(message.Headers.GetValues(X_SERVER_TIMESTAMP_HEADER).First());
+				ServerTimestamp = long.Parse(message.Headers.GetValues(X_SERVER_TIMESTAMP_HEADER).First());
 			}
 		}
 	}

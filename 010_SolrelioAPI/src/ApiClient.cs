@@ -47,10 +47,13 @@ namespace Solrelio.API
         private static readonly ILog Log = LogManager.GetLogger(typeof(ApiClient));
         private static readonly RefitSettings SharedRefitSettings = new RefitSettings
         {
-            JsonSerializerSettings = new JsonSerializerSettings
+            ContentSerializer = new PostProcessingContentSerializer(new JsonSerializerSettings
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver()
-            }
+            }),
+            // The handler's own exceptions (ApiAccessTokenException, ApiConnectionException,
+            // ApiClientException) reach the callers as thrown, not wrapped by Refit.
+            TransportExceptionFactory = (request, exception, cancellationToken) => exception
         };
 
         /// <summary>
@@ -223,6 +226,7 @@ namespace Solrelio.API
                     Log.Info($"Response message contained \'{X_ERROR_CODE_HEADER}\', rewritten StatusCode to 400 Bad Request");
                 }
 
+                PostProcessingContentSerializer.RememberResponse(response);
                 return response;
             }
 

@@ -36,10 +36,15 @@ namespace Solrelio.API
         public SolrelioApiException(string message, Exception innerException) : base(message, innerException) {}
 
         /// <summary>
-        /// errorDataObject must not be null, since its Message is read before the body runs.
+        /// A null errorDataObject (an error body that did not deserialize) leaves every field at
+        /// its default.
         /// </summary>
-        public SolrelioApiException(ErrorDataObject errorDataObject) : base(errorDataObject.Message)
+        public SolrelioApiException(ErrorDataObject errorDataObject) : base(errorDataObject?.Message)
         {
+            if (errorDataObject == null)
+            {
+                return;
+            }
             Code                                = errorDataObject.Code;
             Title                               = errorDataObject.Title;
             // Missing nullable flags default to 0.

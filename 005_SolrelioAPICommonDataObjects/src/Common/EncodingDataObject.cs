@@ -12,6 +12,6 @@ namespace Solrelio.API.Common.DataObjects.Common
         public IList<LanguageDataObject> Languages { get; set; }
 
         public override string ToString()
-        { return string.Format( "{0}, {1}: {2}, #Languages: {3}", base.ToString(), "Name", Name, Languages.Count ); }
+        { return string.Format( "{0}, {1}: {2}, #Languages: {3}", base.ToString(), "Name", Name, Languages?.Count ?? 0 ); }
     }
 }

@@ -52,9 +52,9 @@ namespace Solrelio.API.Common.DataObjects.Common
 
         public override string ToString()
         {
-            // Throws if FilterNodes is null, which happens on a leaf with no child list.
+            // A leaf with no child list counts 0 children.
             return string.Format( "{0}, {1}: {2}, {3}: {4}, {5}: {6}, #Child: {7}", base.ToString(), "ApiId", ApiId,
-                "Slug", Slug, "Name", Name, FilterNodes.Count );
+                "Slug", Slug, "Name", Name, FilterNodes?.Count ?? 0 );
         }
     }
 }

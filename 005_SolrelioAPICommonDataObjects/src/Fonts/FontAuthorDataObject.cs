@@ -20,7 +20,7 @@ namespace Solrelio.API.Common.DataObjects.Fonts
 
 		public override string ToString()
 		{
-			return base.ToString() + ", Name: " + Name + ", Name: " + Name;
+			return base.ToString() + ", Name: " + Name + ", FirstName: " + FirstName + ", LastName: " + LastName;
 		}
 	}
 }

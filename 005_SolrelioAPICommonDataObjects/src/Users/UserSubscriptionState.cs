@@ -1,7 +1,7 @@
 namespace Solrelio.API.Common.DataObjects.Users
 {
     /// <summary>
-    /// Value 3 is left unused here, unlike the sharing states.
+    /// Value 3 is an active subscription that has been cancelled, as in the sharing states.
     /// </summary>
     public enum UserSubscriptionState
     {
@@ -12,6 +12,7 @@ namespace Solrelio.API.Common.DataObjects.Users
         Active = 0,
         Expired = 1,
         Paused = 2,
+        Cancelled = 3,
         PaidInFull = 4,
         Pending = 5
     }

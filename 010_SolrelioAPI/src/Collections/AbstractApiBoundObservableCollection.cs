@@ -155,7 +155,7 @@ namespace Solrelio.API.Collections
     /// <seealso cref="UpdatableObservableCollection{TItem}" />
     /// <seealso cref="System.ComponentModel.INotifyPropertyChanged" />
     /// <seealso cref="IApiBoundDataSource" />
-    public abstract class AbstractApiBoundObservableCollection<TDataObject, TCollectionItem> : UpdatableObservableCollection<TCollectionItem>, INotifyPropertyChanged, IApiBoundDataSource<TCollectionItem>, IApiBoundDataSource, ICollection<TCollectionItem>
+    public abstract class AbstractApiBoundObservableCollection<TDataObject, TCollectionItem> : UpdatableObservableCollection<TCollectionItem>, INotifyPropertyChanged, IApiBoundDataSource, ICollection<TCollectionItem>
         where TDataObject : IDataObject
         where TCollectionItem : class, IIdentifiedCollectionItem
     {

@@ -1,7 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using static Solrelio.API.Services.CommonService;
+using Solrelio.API.Services.CommonService;
 
 namespace Solrelio.API.Services
 {

@@ -2,7 +2,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using static Solrelio.API.Services.FontService;
+using Solrelio.API.Services.FontService;
 
 namespace Solrelio.API.Services
 {

@@ -1,7 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using static Solrelio.API.Services.UserService;
+using Solrelio.API.Services.UserService;
 
 namespace Solrelio.API.Services
 {

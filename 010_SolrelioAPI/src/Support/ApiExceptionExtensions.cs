@@ -1,4 +1,5 @@
 using Solrelio.API.Common.DataObjects;
+using Newtonsoft.Json;
 using Refit;
 
 namespace Solrelio.API.Support
@@ -8,6 +9,16 @@ namespace Solrelio.API.Support
         /// <summary>
         /// Null when the body does not deserialize or has no error object.
         /// </summary>
-        public static ErrorDataObject GetContentAsError(this ApiException apiException) => apiException.GetContentAs<ErrorResponse>()?.Error;
+        public static ErrorDataObject GetContentAsError(this ApiException apiException)
+        {
+            try
+            {
+                return apiException.GetContentAs<ErrorResponse>()?.Error;
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
     }
 }

@@ -31,9 +31,9 @@ namespace Solrelio.API.Services.FontService
         /// </summary>
         public static ListMetaInfoRequest CreateWithFontFamilyDataObject(FontFamilyDataObject dataObject, MetaInfoIntent[] intents = null, bool includeFonts = true)
         {
-            // A null intents array falls back to activate and deactivate; an empty array yields a
-            // request with no items.
-            intents = intents ?? new[] { MetaInfoIntent.ActivateTypeKit, MetaInfoIntent.DeactivateTypeKit };
+            // A null intents array falls back to the rental and trial overviews; an empty array
+            // yields a request with no items.
+            intents = intents ?? new[] { MetaInfoIntent.OverviewRental, MetaInfoIntent.OverviewTrial };
 
             var request = new ListMetaInfoRequest();
             foreach (var intent in intents)

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Refit;
+using Solrelio.API;
+using Solrelio.API.Collections;
+using Solrelio.API.Common.DataObjects;
+using Solrelio.API.Common.DataObjects.Users;
+using Solrelio.API.Common.Support;
+using Solrelio.API.Exceptions;
+using Solrelio.API.Services.AuthService;
+using Solrelio.API.Services.UserService;
+using Solrelio.API.Support;
+using Xunit;
+
+namespace Solrelio.Tests
+{
+    public class ApiClientTests : IDisposable
+    {
+        private sealed class TokenProvider : IApiTokenProvider
+        {
+            public string Token;
+            public Task<string> GetAccessTokenAsync(bool isOptional, CancellationToken cancellationToken = default(CancellationToken)) => Task.FromResult(Token);
+        }
+
+        private sealed class PagedUserCollections : AbstractApiBoundObservableCollection<UserCollectionDataObject, UserCollectionDataObject>
+        {
+            public PagedUserCollections() : base(maxQueryItems: 1, autoRefresh: false)
+            {
+            }
+
+            protected override async Task<IListResponse<UserCollectionDataObject>> LoadItemsFromApiAsync(CancellationToken cancellationToken, CollectionRefreshModes refreshMode, int offset, int limit, string sortingKey, string searchText)
+                => await ApiClient.ApiCall(() => ApiClient.Current.UserService.ListUserCollections(count: limit, offset: offset, type: "0"));
+
+            protected override UserCollectionDataObject ConvertDataObjectToCollectionItem(UserCollectionDataObject dataObject) => dataObject;
+        }
+
+        private readonly ApiServerFixture _server = new ApiServerFixture();
+        private readonly TokenProvider _tokens = new TokenProvider();
+        private readonly ApiClient _client;
+
+        public ApiClientTests()
+        {
+            _client = new ApiClient(_server.Url) { TokenProvider = _tokens };
+        }
+
+        public void Dispose() => _server.Dispose();
+
+        private async Task SignInAsync()
+        {
+            var response = await _client.AuthService.Login(new LoginRequest(ApiServerFixture.Email, ApiServerFixture.Password));
+            _tokens.Token = response.OAuthToken.AccessToken;
+        }
+
+        [Fact]
+        public async Task PasswordSignInGivesATokenThatXTokenCallsCarry()
+        {
+            var response = await _client.AuthService.Login(new LoginRequest(ApiServerFixture.Email, ApiServerFixture.Password));
+            Assert.Equal(ApiServerFixture.Email, response.OAuthToken.User.Email);
+            Assert.NotNull(response.OAuthToken.RefreshToken);
+
+            _tokens.Token = response.OAuthToken.AccessToken;
+            var collections = await ApiClient.ApiCall(() => _client.UserService.ListUserCollections(type: "0"));
+
+            Assert.Equal(new[] { "Favourites", "Book projects" }, collections.Items.Select(c => c.Title));
+        }
+
+        [Fact]
+        public async Task WrongPasswordComesBackAsTheApiError()
+        {
+            var error = await Assert.ThrowsAsync<ApiException>(() => ApiClient.ApiCall(() => _client.AuthService.Login(new LoginRequest(ApiServerFixture.Email, "wrong"))));
+
+            Assert.Equal(ApiCallErrors.UserIncorrectPassword, error.GetContentAsError().Error);
+        }
+
+        [Fact]
+        public async Task XTokenCallWithoutATokenFailsBeforeAnyRequest()
+        {
+            await Assert.ThrowsAsync<ApiAccessTokenException>(() => _client.UserService.ListUserCollections());
+
+            Assert.DoesNotContain(_server.Server.ReceivedRequests, r => r.Contains("/userCollections"));
+        }
+
+        [Fact]
+        public async Task ErrorCodeOnASuccessReplyBecomesAnApiError()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var prefix = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(prefix);
+                listener.Start();
+                var answer = listener.GetContextAsync().ContinueWith(t =>
+                {
+                    var body = System.Text.Encoding.UTF8.GetBytes("{\"error\":{\"code\":1007,\"message\":\"Bad token\"}}");
+                    t.Result.Response.AddHeader("X-Error-Code", "1007");
+                    t.Result.Response.OutputStream.Write(body, 0, body.Length);
+                    t.Result.Response.Close();
+                });
+
+                var client = new ApiClient(prefix.TrimEnd('/'));
+                var error = await Assert.ThrowsAsync<ApiException>(() => client.CommonService.ListEncodings());
+                await answer;
+
+                Assert.Equal(HttpStatusCode.BadRequest, error.StatusCode);
+                Assert.Equal(ApiCallErrors.BadToken, error.GetContentAsError().Error);
+            }
+        }
+
+        [Fact]
+        public async Task TotalCountHeaderDrivesPaging()
+        {
+            await SignInAsync();
+            var collections = new PagedUserCollections();
+
+            await collections.RefreshCollectionAsync(CollectionRefreshModes.PopulateOnce);
+            Assert.Equal(2, collections.TotalCount);
+            Assert.True(collections.IsMoreAvailable);
+
+            await collections.RefreshCollectionAsync(CollectionRefreshModes.Append);
+            Assert.Equal(new[] { "uc1", "uc2" }, collections.Select(c => c.Id));
+            Assert.False(collections.IsMoreAvailable);
+        }
+
+        [Fact]
+        public async Task UserCollectionIsWrittenAndReadBack()
+        {
+            await SignInAsync();
+
+            var created = await ApiClient.ApiCall(() => _client.UserService.CreateUserCollection(new UserCollectionRequest("Posters")));
+            var read = await ApiClient.ApiCall(() => _client.UserService.GetUserCollection(created.UserCollection.Id));
+
+            Assert.Equal("Posters", read.UserCollection.Title);
+            Assert.True(read.ServerTimestamp > 0);
+        }
+    }
+}
