@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Solrelio.API;
 using Solrelio.API.Common.DataObjects.Common;
+using Solrelio.Data.Common.Models;
 using Solrelio.Data.Common.Models.Common;
 using Solrelio.Data.Extensions;
 using Solrelio.Data.Services;
@@ -38,7 +39,7 @@ namespace Solrelio.Data.Collections
             {
                 var response = await ApiClient.ApiCall(() =>
                     apiClient.CommonService.ListEncodings(
-                        lastTimestamp: LastTimestamp, cancellationToken: cancellationToken)).ConfigureAwait(false);
+                        timestamp: LastTimestamp, cancellationToken: cancellationToken)).ConfigureAwait(false);
 
                 foreach (var remoteEncodingDataObject in response.Encodings)
                 {
@@ -59,10 +60,10 @@ namespace Solrelio.Data.Collections
         {
             InvalidateInternalCollections();
 
-            var encodingsDbData = await db.SelectAsync<Encoding>(m => m.RecordState == RecordState.Normal, cancellationToken).ConfigureAwait(false);
+            var encodingsDbData = await db.SelectAsync<Encoding>(m => m.RecordState == (int)ModelBase.RecordStates.Available, cancellationToken).ConfigureAwait(false);
             encodingsDbData.ForEach(e => Encodings[e.Id] = e);
 
-            var languagesDbData = await db.SelectAsync<Language>(m => m.RecordState == RecordState.Normal, cancellationToken).ConfigureAwait(false);
+            var languagesDbData = await db.SelectAsync<Language>(m => m.RecordState == (int)ModelBase.RecordStates.Available, cancellationToken).ConfigureAwait(false);
             foreach (var l in languagesDbData)
             {
                 if (Encodings.ContainsKey(l.EncodingId))

@@ -41,6 +41,8 @@ namespace Solrelio.Data.Services
                     File.Delete(dbFilePath);
                     throw new FatalErrorException(Translator.Translate("Database Error"), Translator.Translate("Unable to open application database. Please restart the application."));
                 }
+                // Without a file there is nothing to delete; the error goes to the caller.
+                throw;
             }
         }
 

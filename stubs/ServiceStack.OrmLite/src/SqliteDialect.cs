@@ -5,7 +5,8 @@
 // for the running process (operating system and architecture) is loaded from there, so one AnyCPU build runs
 // under Mono on x86-64 and arm64 and on the .NET Framework on Windows, without a RuntimeIdentifier.
 // The connection string keywords "Version" and "Password" (System.Data.SQLite's) are dropped: Microsoft.Data.Sqlite
-// does not know "Version", and e_sqlite3 has no encryption, so the database file is not encrypted.
+// does not know "Version", and e_sqlite3 has no encryption, so the database file is not encrypted. Connection
+// pooling is turned off, as in System.Data.SQLite, so a closed connection leaves the file free.
 using System;
 using System.Data.Common;
 using System.Globalization;
@@ -35,6 +36,8 @@ namespace ServiceStack.OrmLite
             var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
             builder.Remove("Version");
             builder.Remove("Password");
+            // Closing a connection closes the file, so the caller can delete it afterwards.
+            builder["Pooling"] = false;
             return new SqliteConnection(builder.ConnectionString);
         }
 
