@@ -1,6 +1,8 @@
 namespace Belvodex.MVVM.Core
 {
+    using System;
     using System.ComponentModel;
+    using System.Linq.Expressions;
     using System.Runtime.CompilerServices;
 
     /// <summary>
@@ -15,6 +17,15 @@ namespace Belvodex.MVVM.Core
             // Raised synchronously on the caller's thread, with no marshalling unlike
             // DelegatingCommandBase.
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Raises the notification for the property named by <paramref name="property" />, as in
+        /// <c>RaiseNotifyPropertyChanged(() => Name)</c>.
+        /// </summary>
+        protected void RaiseNotifyPropertyChanged<T>(Expression<Func<T>> property)
+        {
+            RaiseNotifyPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
     }
 }

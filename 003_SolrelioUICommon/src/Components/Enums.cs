@@ -17,7 +17,11 @@ namespace Solrelio.UI.Common.Components
         FreeTrial,
         RentalWithWebfont,
         RentalDesktopOnly,
-        Download
+        Download,
+        /// <summary>
+        /// A rental not yet confirmed; shown with the desktop-only rental style.
+        /// </summary>
+        RentalPending
     }
 
     public enum ExpiringCounterTypes
@@ -25,7 +29,11 @@ namespace Solrelio.UI.Common.Components
         FreeTrial = 0,
         RentalWithWebfont,
         RentalDesktopOnly,
-        Shared
+        Shared,
+        /// <summary>
+        /// No counter: the state of a panel before a subscription sets a type.
+        /// </summary>
+        NoExpiring
     }
 
     public enum FontAccessoryPanelMode

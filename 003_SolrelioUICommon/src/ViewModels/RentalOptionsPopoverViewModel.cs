@@ -3,6 +3,7 @@ using Belvodex.MVVM.Core;
 using Solrelio.API;
 using Solrelio.API.Common.DataObjects.Fonts;
 using Solrelio.API.Services;
+using FontService = Solrelio.API.Services.FontService;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -186,7 +187,7 @@ namespace Solrelio.UI.Common.ViewModels
                 var metaInfoRequest = new FontService.ListMetaInfoRequest();
 
                 // Add font family request
-                metaInfoRequest.AddRequestItem(MetaInfoIntent.Rent, Subscription.FontFamilyId);
+                metaInfoRequest.AddRequestItem(MetaInfoIntent.OverviewRental, Subscription.FontFamilyId);
 
                 // If we have a font id add a font specific request
                 if (Subscription.FontId != null)
@@ -196,7 +197,7 @@ namespace Solrelio.UI.Common.ViewModels
                     isFontOnly = true;
                     // The family request is kept in font mode too, so both entries come back in
                     // one response.
-                    metaInfoRequest.AddRequestItem(MetaInfoIntent.Rent, Subscription.FontFamilyId, Subscription.FontId);
+                    metaInfoRequest.AddRequestItem(MetaInfoIntent.OverviewRental, Subscription.FontFamilyId, Subscription.FontId);
                 }
 
                 // Query meta information list

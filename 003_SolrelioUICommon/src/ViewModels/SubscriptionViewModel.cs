@@ -2,7 +2,7 @@ using Belvodex.Gettext.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Belvodex.Commons.Annotations;
+using JetBrains.Annotations;
 using Belvodex.Commons.Data;
 using Belvodex.MVVM.Core;
 using Solrelio.API.Common.Collections;
@@ -12,6 +12,7 @@ using Solrelio.Data.Common.Models;
 using Solrelio.Data.Common.Models.Fonts;
 using Solrelio.Data.Common.Models.User;
 using Solrelio.UI.Common.Components;
+using Solrelio.Support.UserInterface;
 using log4net;
 
 namespace Solrelio.UI.Common.ViewModels
@@ -292,12 +293,10 @@ namespace Solrelio.UI.Common.ViewModels
 		}
 
 		/// <summary>
-		/// UpgradedWithinFreeTrial counts as active here, but Refresh does not treat it as active.
-		/// Such a subscription gets the inactive panel while this property reports true.
+		/// An active free trial, and one upgraded within the trial, have the Active state too; the
+		/// subscription type tells them apart.
 		/// </summary>
-		public bool IsActiveSubscription => SubscriptionState == UserSubscriptionState.Active ||
-				SubscriptionState == UserSubscriptionState.ActiveFreeTrial ||
-				SubscriptionState == UserSubscriptionState.UpgradedWithinFreeTrial;
+		public bool IsActiveSubscription => SubscriptionState == UserSubscriptionState.Active;
 
 		#endregion
 
@@ -352,7 +351,7 @@ namespace Solrelio.UI.Common.ViewModels
 				{
 					// A removed sharing is shown as cancelled. Only an active sharing can still be
 					// cancelled. The sharing's User must not be null.
-					model.Sharings.Add(new SubscriptionSharingViewModel(model, userSubscriptionSharing.User.Email, userSubscriptionSharing.State == UserSubscriptionSharingStates.Removed, userSubscriptionSharing.State != UserSubscriptionSharingStates.Active));
+					model.Sharings.Add(new SubscriptionSharingViewModel(model, userSubscriptionSharing.User.Email, userSubscriptionSharing.State == UserSubscriptionSharingStates.ActiveCancelled, userSubscriptionSharing.State == UserSubscriptionSharingStates.Active));
 				}
 			}
 
@@ -362,7 +361,7 @@ namespace Solrelio.UI.Common.ViewModels
 		}
 
 		/// <summary>
-		/// This builds a model for a font that has no subscription yet. The state is NoneFound, so
+		/// This builds a model for a font that has no subscription yet. The state is None, so
 		/// Refresh always takes the inactive branch.
 		/// </summary>
 		public static SubscriptionViewModel CreateFromDataObject(FontFamilyDataObject familyDataObject, FontDataObject fontDataObject = null)
@@ -380,7 +379,7 @@ namespace Solrelio.UI.Common.ViewModels
 				FontFamilyName = familyDataObject.Name,
 				StylesCount = fontDataObject == null ? familyDataObject.StyleCount : 1,
 				// Not known:
-				SubscriptionState = UserSubscriptionState.NoneFound,
+				SubscriptionState = UserSubscriptionState.None,
 				// Not known:
 				Type = default(SubscriptionTypes),
 				IsWebfontAvailable = familyDataObject.IsUserWebfontsAvailable,
@@ -414,7 +413,6 @@ namespace Solrelio.UI.Common.ViewModels
 			switch (SubscriptionState)
 			{
 				case UserSubscriptionState.Active:
-				case UserSubscriptionState.ActiveFreeTrial:
 				{
 					isActiveSubscription = true;
 
@@ -428,7 +426,7 @@ namespace Solrelio.UI.Common.ViewModels
 						case SubscriptionTypes.FreeTrial:
 							AccessoryPanelMode = FontAccessoryPanelMode.ExpiringSideAndDefaultMain;
 							break;
-						case SubscriptionTypes.OneOff:
+						case SubscriptionTypes.Shared:
 							AccessoryPanelMode = FontAccessoryPanelMode.ExpiringMain;
 							break;
 						default:
@@ -452,7 +450,7 @@ namespace Solrelio.UI.Common.ViewModels
 					{
 						// No font id means the model stands for a whole family, so the overview
 						// panel is shown instead of the single-font panel.
-						AccessoryPanelMode = FontId != null ? FontAccessoryPanelMode.DefaultMain : FontAccessoryPanelMode.OverviewMain;
+						AccessoryPanelMode = FontId != null ? FontAccessoryPanelMode.DefaultSideAndDefaultMain : FontAccessoryPanelMode.ExpandedMain;
 					}
 
 					break;
@@ -473,8 +471,8 @@ namespace Solrelio.UI.Common.ViewModels
 			switch (Type)
 			{
 				case SubscriptionTypes.Rental:
-					AccessoryMainAction.ActionType = IsWebfontAvailable ? ActionTypes.Optimized : ActionTypes.NotOptimized;
-					AccessoryMainAction.ExpiringCounterType = IsWebfontAvailable ? ExpiringCounterTypes.Bounded : ExpiringCounterTypes.Rental;
+					AccessoryMainAction.ActionType = IsWebfontAvailable ? ActionTypes.RentalWithWebfont : ActionTypes.RentalDesktopOnly;
+					AccessoryMainAction.ExpiringCounterType = IsWebfontAvailable ? ExpiringCounterTypes.RentalWithWebfont : ExpiringCounterTypes.RentalDesktopOnly;
 					AccessoryMainAction.ExpiringValue = expiresInValueAndUnit.Item1;
 					AccessoryMainAction.ExpiringUnitInfo = expiresInValueAndUnit.Item2;
 					AccessoryMainAction.ExpiringTypeInfo = IsAutoRenew ? Translator.Translate("to Auto-Renew") : Translator.Translate("to Expiration");
@@ -506,7 +504,7 @@ namespace Solrelio.UI.Common.ViewModels
 						AccessorySideAction.ExpiringTypeInfo = Translator.Translate("to Expiration");
 						break;
 					}
-				case SubscriptionTypes.OneOff:
+				case SubscriptionTypes.Shared:
 					// One-off subscriptions never show the options button, even if OptionsCommand
 					// set it earlier. Running Refresh after setting the command turns it off
 					// again.
@@ -526,15 +524,15 @@ namespace Solrelio.UI.Common.ViewModels
 
 		/// <summary>
 		/// Fills in the server-provided action texts, then calls Refresh. Refresh may overwrite
-		/// subtitles and uptitles set here for active subscriptions. Any intent other than Rental
-		/// or FreeTrial throws.
+		/// subtitles and uptitles set here for active subscriptions. Any intent other than
+		/// OverviewRental or OverviewTrial throws.
 		/// </summary>
 		public void LoadMetaInformation(MetaInfoItemDataObject metaInfo, ICommand command = null, object commandParameter = null)
 		{
 			switch (metaInfo.Intent)
 			{
-				case MetaInfoIntent.Rental:
-					AccessoryMainAction.ActionType = IsWebfontAvailable ? ActionTypes.Optimized : ActionTypes.NotOptimized;
+				case MetaInfoIntent.OverviewRental:
+					AccessoryMainAction.ActionType = IsWebfontAvailable ? ActionTypes.RentalWithWebfont : ActionTypes.RentalDesktopOnly;
 					AccessoryMainAction.ActionTitle = metaInfo.ActionTitle;
 					AccessoryMainAction.ActionSubtitle = metaInfo.ActionSubtitle;
 					AccessoryMainAction.IsActionEnabled = metaInfo.IsActionEnabled;
@@ -542,7 +540,7 @@ namespace Solrelio.UI.Common.ViewModels
 					AccessoryMainAction.ActionCommandParameter = commandParameter;
 					// The meta subtitle is only used for fonts without a subscription. An existing
 					// subscription shows its own counters instead.
-					if (SubscriptionState == UserSubscriptionState.NoneFound)
+					if (SubscriptionState == UserSubscriptionState.None)
 					{
 						AccessoryMainAction.Subtitle = metaInfo.Subtitle;
 					}
@@ -557,7 +555,7 @@ namespace Solrelio.UI.Common.ViewModels
 						AccessoryMainAction.ActionType = ActionTypes.Download;
 					}
 					break;
-				case MetaInfoIntent.FreeTrial:
+				case MetaInfoIntent.OverviewTrial:
 					AccessorySideAction.ActionType = ActionTypes.FreeTrial;
 					AccessorySideAction.ActionTitle = metaInfo.ActionTitle;
 					AccessorySideAction.ActionSubtitle = metaInfo.ActionSubtitle;
@@ -589,8 +587,7 @@ namespace Solrelio.UI.Common.ViewModels
 			// Make sure the panel is freshly refreshed from the subscription values (might not be done lately if the subscription exists, is expired, but has not been modified).
 			Refresh();
 
-			// Only the Active state expires here. ActiveFreeTrial is not moved to Expired by this
-			// method even when its time has run out.
+			// Only the Active state expires here; an active free trial has that state as well.
 			if (SubscriptionState == UserSubscriptionState.Active)
 			{
 				// Zero remaining seconds marks the moment of expiry. The panel was refreshed with
@@ -778,7 +775,7 @@ namespace Solrelio.UI.Common.ViewModels
 				IsAvailable = dataObject.IsAvailable,
 				FoundryName = dataObject.Name,
 				DetailText = detailText,
-				ThumbnailAssetUri = Support.UserInterface.DpiUtilities.GetOptimalImageUri(dataObject.Logo, dataObject.LogoRetina),
+				ThumbnailAssetUri = DpiUtilities.GetOptimalImageUri(dataObject.Logo, dataObject.LogoRetina),
 				BackgroundColor = dataObject.Color
 			};
 		}

@@ -4,6 +4,7 @@ namespace Solrelio.Services.Sharing
     {
         Facebook,
         Twitter,
-        Link
+        Link,
+        Email
     }
 }

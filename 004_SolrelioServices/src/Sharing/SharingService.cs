@@ -11,6 +11,7 @@ namespace Solrelio.Services.Sharing
     {
         private const string FACEBOOK_SHARE_MASK = "https://www.facebook.com/sharer/sharer.php?u={0}";
         private const string TWITTER_SHARE_MASK = "https://twitter.com/intent/tweet?text={0}+-+{1}";
+        private const string EMAIL_SHARE_MASK = "mailto:?subject={0}&body={1}";
 
         public ICommand ShareCommand { get; }
 
@@ -32,6 +33,9 @@ namespace Solrelio.Services.Sharing
                 case ShareTypes.Link:
                     ShareViaCopyLink(shareInfo);
                     break;
+                case ShareTypes.Email:
+                    ShareViaEmail(shareInfo);
+                    break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
@@ -39,17 +43,31 @@ namespace Solrelio.Services.Sharing
 
         private static void ShareViaFacebook(ShareInfo shareInfo)
         {
-            Process.Start(string.Format(FACEBOOK_SHARE_MASK, shareInfo.ShareUrl));
+            Process.Start(string.Format(FACEBOOK_SHARE_MASK, EscapeDataString(shareInfo.ShareUrl)));
         }
 
         private static void ShareViaTwitter(ShareInfo shareInfo)
         {
-            Process.Start(string.Format(TWITTER_SHARE_MASK, shareInfo.ShareText, shareInfo.ShareUrl));
+            Process.Start(string.Format(TWITTER_SHARE_MASK, EscapeDataString(shareInfo.ShareText), EscapeDataString(shareInfo.ShareUrl)));
         }
 
         private static void ShareViaCopyLink(ShareInfo shareInfo)
         {
             Clipboard.SetText(shareInfo.ShareUrl);
+        }
+
+        private static void ShareViaEmail(ShareInfo shareInfo)
+        {
+            Process.Start(string.Format(EMAIL_SHARE_MASK, EscapeDataString(shareInfo.ShareText), EscapeDataString(shareInfo.ShareUrl)));
+        }
+
+        /// <summary>
+        /// Escapes a value for a query string, so a space, '&amp;', '#' or the share URL's own query
+        /// stays inside its parameter; null gives an empty value.
+        /// </summary>
+        private static string EscapeDataString(string value)
+        {
+            return Uri.EscapeDataString(value ?? string.Empty);
         }
     }
 }

@@ -51,16 +51,16 @@ namespace Solrelio.UI.Components.Controls.Buttons
         #region AccessoryViewStyle
 
         /// <summary>
-        /// Defaults to AccessoryViewHidingIcon; the getter falls back to the same value.
+        /// Defaults to HidingAccessoryView; the getter falls back to the same value.
         /// </summary>
         public static readonly DependencyProperty AccessoryViewStyleProperty
             = DependencyProperty.Register(nameof(AccessoryViewStyle), typeof(AccessoryViewButtonStyle),
                 typeof(AccessoryViewButton),
-                new PropertyMetadata(AccessoryViewButtonStyle.AccessoryViewHidingIcon));
+                new PropertyMetadata(AccessoryViewButtonStyle.HidingAccessoryView));
 
         public AccessoryViewButtonStyle AccessoryViewStyle
         {
-            get => (AccessoryViewButtonStyle?)GetValue(AccessoryViewStyleProperty) ?? AccessoryViewButtonStyle.AccessoryViewHidingIcon;
+            get => (AccessoryViewButtonStyle?)GetValue(AccessoryViewStyleProperty) ?? AccessoryViewButtonStyle.HidingAccessoryView;
             set => SetValue(AccessoryViewStyleProperty, value);
         }
         #endregion
@@ -134,11 +134,11 @@ namespace Solrelio.UI.Components.Controls.Buttons
                 // unboxing cast throw.
                 switch ((AccessoryViewButtonStyle)value)
                 {
-                    case AccessoryViewButtonStyle.AccessoryViewHidingIcon:
+                    case AccessoryViewButtonStyle.HidingAccessoryView:
                         return HidingStyle;
-                    case AccessoryViewButtonStyle.Hidden:
+                    case AccessoryViewButtonStyle.HiddenAccessoryView:
                         return HiddenStyle;
-                    case AccessoryViewButtonStyle.Visible:
+                    case AccessoryViewButtonStyle.VisibleAccessoryView:
                         return VisibleStyle;
                 }
             }

@@ -275,15 +275,15 @@ namespace Solrelio.UI.Components.Controls.Buttons
         #region Handle Share Command
 
         /// <summary>
-        /// Copy and Twitter send only the URL; Email also sends ShareText. Any other ShareTypes
+        /// Link (copy) and Twitter send only the URL; Email also sends ShareText. Any other ShareTypes
         /// value throws.
         /// </summary>
         private void ShareCommand_ExecuteAction(ShareTypes shareType)
         {
             switch (shareType)
             {
-                case ShareTypes.Copy:
-                    _sharingService.ShareCommand.Execute(new ShareInfo(ShareTypes.Copy, ShareUrl));
+                case ShareTypes.Link:
+                    _sharingService.ShareCommand.Execute(new ShareInfo(ShareTypes.Link, ShareUrl));
                     break;
                 case ShareTypes.Email:
                     _sharingService.ShareCommand.Execute(new ShareInfo(ShareTypes.Email, ShareUrl, ShareText));

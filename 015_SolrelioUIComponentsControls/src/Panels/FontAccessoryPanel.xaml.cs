@@ -7,10 +7,10 @@ namespace Solrelio.UI.Components.Controls.Panels
     public partial class FontAccessoryPanel
     {
         /// <summary>
-        /// Mode defaults to FontAccessoryPanelMode.Default, which FontAccessoryPanelStyleConverter
+        /// Mode defaults to FontAccessoryPanelMode.None, which FontAccessoryPanelStyleConverter
         /// maps to no style at all.
         /// </summary>
-        public static readonly DependencyProperty ModeProperty = DependencyProperty.Register(nameof(Mode), typeof(FontAccessoryPanelMode), typeof(FontAccessoryPanel), new FrameworkPropertyMetadata(FontAccessoryPanelMode.Default));
+        public static readonly DependencyProperty ModeProperty = DependencyProperty.Register(nameof(Mode), typeof(FontAccessoryPanelMode), typeof(FontAccessoryPanel), new FrameworkPropertyMetadata(FontAccessoryPanelMode.None));
         /// <summary>
         /// MainAction and SideAction both default to null, so a panel may carry either action, both
         /// or neither.
@@ -20,7 +20,7 @@ namespace Solrelio.UI.Components.Controls.Panels
 
         public FontAccessoryPanelMode Mode
         {
-            get { return (FontAccessoryPanelMode)(GetValue(ModeProperty) ?? FontAccessoryPanelMode.Default); }
+            get { return (FontAccessoryPanelMode)(GetValue(ModeProperty) ?? FontAccessoryPanelMode.None); }
             set { SetValue(ModeProperty, value); }
         }
 

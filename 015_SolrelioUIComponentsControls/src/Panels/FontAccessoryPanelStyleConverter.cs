@@ -24,12 +24,12 @@ namespace Solrelio.UI.Components.Controls.Panels
 
             switch ((FontAccessoryPanelMode)value)
             {
-                case FontAccessoryPanelMode.Default:
-                    // Default gives no style, the same result as input that is not a mode.
+                case FontAccessoryPanelMode.None:
+                    // None gives no style, the same result as input that is not a mode.
                     return null;
-                case FontAccessoryPanelMode.Expanded:
+                case FontAccessoryPanelMode.ExpandedMain:
                     return ExpandedMainStyle;
-                case FontAccessoryPanelMode.Expiring:
+                case FontAccessoryPanelMode.ExpiringMain:
                     return ExpiringMainStyle;
                 case FontAccessoryPanelMode.DefaultSideAndDefaultMain:
                     return DefaultSideAndDefaultMainStyle;
