@@ -3,8 +3,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Solrelio.API;
 using Solrelio.API.Common.DataObjects;
+using Solrelio.API.Common.Support;
 using Solrelio.API.Exceptions;
 using Solrelio.API.Services;
+using AuthService = Solrelio.API.Services.AuthService;
 using Solrelio.API.Support;
 using Solrelio.Auth.Models;
 using Solrelio.Data.Collections;
@@ -170,7 +172,7 @@ namespace Solrelio.Auth
 
                 // Only an invalid-refresh-token error clears the in-memory token; the stored
                 // option and User stay as they are.
-                if (errorDataObject?.Error == ErrorType.INVALID_REFRESH_TOKEN)
+                if (errorDataObject?.Error == ApiCallErrors.InvalidRefreshToken)
                 {
                     RefreshToken = null;
                     RaiseLoginStateChanged(LoginStateChangeReason.InvalidRefreshToken);

@@ -97,7 +97,7 @@ namespace Solrelio.Auth
             // invalidates the collection.
             if (e.StateChangeReason == LoginStateChangeReason.AppStart || e.StateChangeReason == LoginStateChangeReason.RefreshToken)
             {
-                await UserCollections.RefreshCollectionAsync(CollectionRefreshModes.Forced).ConfigureAwait(false);
+                await UserCollections.RefreshCollectionAsync(CollectionRefreshModes.ReplaceExisting).ConfigureAwait(false);
             }
             else
             {

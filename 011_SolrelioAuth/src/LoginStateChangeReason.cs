@@ -9,6 +9,8 @@ namespace Solrelio.Auth
         RefreshToken,
         InvalidRefreshToken,
         Logout,
-        Uninstall
+        Uninstall,
+        AppStart,
+        InvalidAccessToken
     }
 }

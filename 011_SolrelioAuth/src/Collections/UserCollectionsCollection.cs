@@ -168,8 +168,8 @@ namespace Solrelio.Auth.Collections
         {
             UserCollectionResponse result = await ApiClient.ApiCall(() => _userService.DeleteUserCollection(collectionId, "full", token)).ConfigureAwait(false);
 
-            // The service returns the deleted collection record, and it is written back into the
-            // list rather than removed, so its entry stays in this list.
+            // The service returns the deleted collection record; AddOrUpdate removes an entry whose
+            // record is no longer available, so it leaves this list.
             UserCollectionViewModel userCollectionViewModel = ConvertDataObjectToCollectionItem(result.UserCollection);
             AddOrUpdate(userCollectionViewModel);
             OnCollectionRecordChanged(collectionId, CollectionRecordChangedEventArgs.ChangeTypes.Deleted);
@@ -269,7 +269,7 @@ namespace Solrelio.Auth.Collections
 
             // Full reloads and loads after the first chunk filter on record state 0; other modes
             // send no record state filter.
-            if ((refreshMode == CollectionRefreshModes.ExcludeFirstChunk) || (refreshMode == CollectionRefreshModes.Reload))
+            if ((refreshMode == CollectionRefreshModes.Append) || (refreshMode == CollectionRefreshModes.ReplaceExisting))
             {
                 filterRecordState = 0;
             }

@@ -285,7 +285,7 @@ namespace SolrelioApiServer
 
         private JObject AddItem(JObject collection, string familyId)
         {
-            var item = new JObject { ["id"] = _state.NewId("uci"), ["sortOrder"] = ServerState.Items(collection).Count() + 1, ["fontFamilyID"] = familyId };
+            var item = new JObject { ["id"] = _state.NewId("uci"), ["recordState"] = 0, ["sortOrder"] = ServerState.Items(collection).Count() + 1, ["fontFamilyID"] = familyId };
             ((JArray)collection["_items"]).Add(item);
             ServerState.Touch(collection);
             return item;
