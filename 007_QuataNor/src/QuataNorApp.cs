@@ -92,8 +92,12 @@ namespace QuataNor
             _isTerminating = true;
 
             // Blocks the UI thread until the watchdog has killed the utility processes and slept
-            // for one timeout interval.
-            _utilWatchdogThread.Join();
+            // for one timeout interval. After a failed start-up the thread never started, and
+            // Join on it would throw.
+            if (_utilWatchdogThread.IsAlive)
+            {
+                _utilWatchdogThread.Join();
+            }
             _notifyIcon.Hide();
 
             // Async void on exit: the process may end before StopAsync completes.
