@@ -1,5 +1,6 @@
 using Belvodex.Commons.Async;
 using Solrelio.API.Services;
+using FontService = Solrelio.API.Services.FontService;
 using Solrelio.Data.Common.Models;
 using Solrelio.Data.Common.Models.User;
 using Solrelio.Rentals.Collections;

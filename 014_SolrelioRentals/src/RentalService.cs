@@ -5,6 +5,8 @@ using Belvodex.MVVM.Core;
 using Solrelio.API;
 using Solrelio.API.Common.DataObjects.Users;
 using Solrelio.API.Services;
+using FontService = Solrelio.API.Services.FontService;
+using UserService = Solrelio.API.Services.UserService;
 using Solrelio.Auth;
 using Solrelio.Data.Common.Models.User;
 using Solrelio.Rentals.Collections;
@@ -85,13 +87,13 @@ namespace Solrelio.Rentals
 		{
 			switch (e.StateChangeReason)
 			{
-				case LoginStateChangeReason.AccessTokenRefreshed:
-				case LoginStateChangeReason.UserLoggedIn:
+				case LoginStateChangeReason.RefreshToken:
+				case LoginStateChangeReason.Login:
 					await RefreshUmbrellaItemsAsync(quiet: false).ConfigureAwait(false);
 					InstallTimers();
 					break;
 
-				case LoginStateChangeReason.UserLoggedOut:
+				case LoginStateChangeReason.Logout:
 					// Timers are stopped before the collection is cleared so no heartbeat refresh
 					// repopulates it for the logged-out user.
 					UninstallTimers();
@@ -105,7 +107,11 @@ namespace Solrelio.Rentals
 
 		private void InvalidateUmbrellaItemsCollection()
 		{
+			// Cleared inside an update batch: the per-kind views, active counts and lookup table are
+			// rebuilt only when a batch ends, so a bare Clear left the previous user's items there.
+			UmbrellaItemsCollection.BeginUpdate();
 			UmbrellaItemsCollection.Clear();
+			UmbrellaItemsCollection.EndUpdate();
 			// Clearing the timestamp makes the next refresh fetch the full list instead of a
 			// delta.
 			_lastUmbrellaItemsRefreshTimestamp = null;
@@ -119,7 +125,7 @@ namespace Solrelio.Rentals
 				Logger.Debug($"Refreshing UmbrellaItems; timestamp = {_lastUmbrellaItemsRefreshTimestamp}...");
 				// Passing the last server timestamp asks only for items changed since then; null
 				// requests everything.
-				var response = await ApiClient.ApiCall(() => _userService.ListUserUmbrellaItems(linkLevel: "full", afterServerTimestamp: _lastUmbrellaItemsRefreshTimestamp, cancellationToken: cancellationToken)).ConfigureAwait(false);
+				var response = await ApiClient.ApiCall(() => _userService.ListUserUmbrellaItems(output: "full", timestamp: _lastUmbrellaItemsRefreshTimestamp, cancellationToken: cancellationToken)).ConfigureAwait(false);
 				Logger.Debug($"Returned {response.UserUmbrellaItems.Count} UmbrellaItems after refresh.");
 
 				UpdateUmbrellaItemsCollectionWithDataObjects(response.UserUmbrellaItems, response.ServerTimestamp);
@@ -193,7 +199,7 @@ namespace Solrelio.Rentals
 		{
 			// ConfigureAwait(true) keeps the continuation on the UI thread, which the file dialog
 			// and message boxes need.
-			if (await _authSession.EnsureLoggedInAsync(quiet: true).ConfigureAwait(true))
+			if (await _authSession.EnsureLoggedInAsync(showLoginDialog: true).ConfigureAwait(true))
 			{
 				var dialogSettings = new FileDialogSettings
 				{
@@ -224,7 +230,7 @@ namespace Solrelio.Rentals
 													  Translator.Format("{0} was saved to {1}.", request.FontName, dialogResult.FileName),
 													  Translator._("Download completed"),
 													  MvvmButtons.Ok,
-													  MvvmDialogTypes.Info,
+													  MvvmDialogTypes.Information,
 													  MvvmDialogResult.None);
 				}
 				else
@@ -245,7 +251,7 @@ namespace Solrelio.Rentals
 
 		private async Task<bool> PerformRentalActionWithUIAsync(RentalActionRequest request)
 		{
-			if (await _authSession.EnsureLoggedInAsync(quiet: true).ConfigureAwait(true))
+			if (await _authSession.EnsureLoggedInAsync(showLoginDialog: true).ConfigureAwait(true))
 			{
 				var rentalDialog = _container.GetInstance<FontRentalDialogViewModel>();
 				rentalDialog.PopulateWithRentalRequest(request);
@@ -283,7 +289,7 @@ namespace Solrelio.Rentals
 				}
 				else
 				{
-					response = await ApiClient.ApiCall(() => _fontService.DownloadFontFamily(fontFamilyId, format: 0, cancellationToken)).ConfigureAwait(false);
+					response = await ApiClient.ApiCall(() => _fontService.DownloadFontFamily(fontFamilyId, trial: 0, cancellationToken)).ConfigureAwait(false);
 				}
 
 				await response.WriteToFileAsync(targetFileName, overwriteTarget).ConfigureAwait(false);

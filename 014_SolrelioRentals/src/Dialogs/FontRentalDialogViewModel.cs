@@ -21,6 +21,7 @@ using Solrelio.API.Common;
 using Solrelio.API.Common.DataObjects.Fonts;
 using Solrelio.API.Exceptions;
 using Solrelio.API.Services;
+using FontService = Solrelio.API.Services.FontService;
 using Solrelio.SharedResources;
 using Solrelio.UI.Common.Services;
 using Refit;
@@ -383,7 +384,7 @@ namespace Solrelio.Rentals.Dialogs
 
             IsAutoRenew = rentalActionRequest.IsAutoRenew;
 
-            Intent = rentalActionRequest.MetaIntent;
+            Intent = rentalActionRequest.MetaIntent ?? MetaInfoIntent.None;
 
             FontFamilyId = rentalActionRequest.FontFamilyId;
 
@@ -405,7 +406,7 @@ namespace Solrelio.Rentals.Dialogs
             // unknown intent throws.
             switch (Intent)
             {
-                case MetaInfoIntent.InviteToFamily:
+                case MetaInfoIntent.ModalRental:
                 {
                     AvailableSections = RentalDialogSections.ContentSection
                                         | RentalDialogSections.ShareThisRental
@@ -413,14 +414,14 @@ namespace Solrelio.Rentals.Dialogs
                                         | RentalDialogSections.ShareWithBox;
                     break;
                 }
-                case MetaInfoIntent.ShareMyFamilyRentals:
+                case MetaInfoIntent.ModalAddSharing:
                 {
                     IsSharedRental = true;
                     AvailableSections = RentalDialogSections.ContentSection
                                         | RentalDialogSections.ShareWithBox;
                     break;
                 }
-                case MetaInfoIntent.RemoveMyFamilyMember:
+                case MetaInfoIntent.ModalRemoveSharing:
                 {
                     IsSharedRental = true;
                     // The address to remove is placed straight into ShareEmails, bypassing the
@@ -431,20 +432,21 @@ namespace Solrelio.Rentals.Dialogs
                                         | RentalDialogSections.ShareEmailsList;
                     break;
                 }
-                case MetaInfoIntent.TryForFree:
+                case MetaInfoIntent.ModalTrial:
                 {
                     AvailableSections = RentalDialogSections.None;
                     break;
                 }
-                case MetaInfoIntent.AutoUpgradeSetting:
+                case MetaInfoIntent.ModalWebfontStartAutoUpgrade:
+                case MetaInfoIntent.ModalWebfontStopAutoUpgrade:
                 {
                     AvailableSections = RentalDialogSections.ContentSection
                                         | RentalDialogSections.ModalContentText
                                         | RentalDialogSections.AutoUpgradeSwitch;
                     break;
                 }
-                case MetaInfoIntent.PrintDesktopLicense:
-                case MetaInfoIntent.WebfontLicenseExpansion:
+                case MetaInfoIntent.ModalWebfont:
+                case MetaInfoIntent.ModalWebfontUpgrade:
                 {
                     AvailableSections = RentalDialogSections.ContentSection
                                         | RentalDialogSections.ModalContentText;
@@ -503,28 +505,29 @@ namespace Solrelio.Rentals.Dialogs
 
                 switch (Intent)
                 {
-                    case MetaInfoIntent.InviteToFamily:
+                    case MetaInfoIntent.ModalRental:
                         foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, false, IsAutoRenew, null,
                             GetMergedApiShareEmailsForIntent(), ActionDelegateParameter);
                         break;
-                    case MetaInfoIntent.ShareMyFamilyRentals:
+                    case MetaInfoIntent.ModalAddSharing:
                         foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null,
                             GetMergedApiShareEmailsForIntent(), ActionDelegateParameter);
                         break;
-                    case MetaInfoIntent.RemoveMyFamilyMember:
+                    case MetaInfoIntent.ModalRemoveSharing:
                         foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null,
                             GetMergedApiShareEmailsForIntent(), ActionDelegateParameter);
                         break;
-                    case MetaInfoIntent.TryForFree:
+                    case MetaInfoIntent.ModalTrial:
                         foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, true, null, null, null,
                             ActionDelegateParameter);
                         break;
-                    case MetaInfoIntent.AutoUpgradeSetting:
+                    case MetaInfoIntent.ModalWebfontStartAutoUpgrade:
+                    case MetaInfoIntent.ModalWebfontStopAutoUpgrade:
                         foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, IsAutoUpgrade, null,
                             ActionDelegateParameter);
                         break;
-                    case MetaInfoIntent.PrintDesktopLicense:
-                    case MetaInfoIntent.WebfontLicenseExpansion:
+                    case MetaInfoIntent.ModalWebfont:
+                    case MetaInfoIntent.ModalWebfontUpgrade:
                         foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null, null,
                             ActionDelegateParameter);
                         break;
@@ -536,7 +539,7 @@ namespace Solrelio.Rentals.Dialogs
                 // the dialog open for another attempt.
                 if (await foundTask.ConfigureAwait(true))
                 {
-                    DialogResult = MvvmDialogResult.Confirmed;
+                    DialogResult = MvvmDialogResult.Ok;
 
                     _windowService.CloseWindow(this);
                 }
@@ -552,7 +555,7 @@ namespace Solrelio.Rentals.Dialogs
             }
             catch (OperationCanceledException)
             {
-                DialogResult = MvvmDialogResult.Cancelled;
+                DialogResult = MvvmDialogResult.Cancel;
 
                 _windowService.CloseWindow(this);
             }
@@ -578,7 +581,7 @@ namespace Solrelio.Rentals.Dialogs
 
         private void CancelDialogCommand_ExecuteAction()
         {
-            DialogResult = MvvmDialogResult.Cancelled;
+            DialogResult = MvvmDialogResult.Cancel;
 
             _windowService.CloseWindow(this);
         }
@@ -592,7 +595,7 @@ namespace Solrelio.Rentals.Dialogs
         private string[] GetMergedApiShareEmailsForIntent()
         {
             if (CurrentShareEmails == null
-                || Intent != MetaInfoIntent.ShareMyFamilyRentals && Intent != MetaInfoIntent.RemoveMyFamilyMember)
+                || Intent != MetaInfoIntent.ModalAddSharing && Intent != MetaInfoIntent.ModalRemoveSharing)
             {
                 return ShareEmails;
             }
@@ -601,7 +604,7 @@ namespace Solrelio.Rentals.Dialogs
 
             switch (Intent)
             {
-                case MetaInfoIntent.RemoveMyFamilyMember:
+                case MetaInfoIntent.ModalRemoveSharing:
                     // For the two merge intents, ShareEmails is normally non-null because
                     // IsSharedRental is set to true; it is null only when no valid address was
                     // entered.
@@ -614,7 +617,7 @@ namespace Solrelio.Rentals.Dialogs
                     }
 
                     break;
-                case MetaInfoIntent.ShareMyFamilyRentals:
+                case MetaInfoIntent.ModalAddSharing:
                     foreach (var email in ShareEmails)
                     {
                         if (!mergedEmails.Contains(email))
@@ -698,7 +701,7 @@ namespace Solrelio.Rentals.Dialogs
                         _uiService.ShowErrorDialog(SolrelioMessages.ErrorNotConnectedMessage,
                             SolrelioMessages.ErrorNotConnectedTitle, this);
 
-                        DialogResult = MvvmDialogResult.Cancelled;
+                        DialogResult = MvvmDialogResult.Cancel;
 
                         _windowService.CloseWindow(this);
                     });

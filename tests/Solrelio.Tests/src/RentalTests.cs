@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Refit;
+using SimpleInjector;
+using Solrelio.API;
+using Solrelio.API.Common.DataObjects.Fonts;
+using Solrelio.API.Common.DataObjects.Users;
+using Solrelio.API.Common.Support;
+using Solrelio.API.Services.FontService;
+using Solrelio.API.Services.UserService;
+using Solrelio.API.Support;
+using Solrelio.Auth;
+using Solrelio.Data.Common.Models.User;
+using Solrelio.Data.Services;
+using Solrelio.Rentals;
+using Solrelio.Rentals.Collections;
+using Xunit;
+
+namespace Solrelio.Tests
+{
+    /// <summary>
+    /// RentalService signed in through AgentAuthSession against the stand-in server. Every path that
+    /// ends in RentalService's Dispatcher.Invoke(Action) (missing from Mono's WindowsBase) is tested
+    /// beneath it: the API call RentalService makes, its result applied to the service's own
+    /// UserUmbrellaItemsCollection as UpdateUmbrellaItemsCollectionWithDataObjects does.
+    /// </summary>
+    public class RentalTests : IAsyncLifetime
+    {
+        private readonly ApiServerFixture _server = new ApiServerFixture();
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "RentalTests-" + Guid.NewGuid().ToString("N"));
+        private ApiClient _client;
+        private AgentAuthSession _authSession;
+        private RentalService _rentalService;
+
+        private UserUmbrellaItemsCollection Items => _rentalService.UmbrellaItemsCollection;
+
+        public async Task InitializeAsync()
+        {
+            Directory.CreateDirectory(_folder);
+            _client = new ApiClient(_server.Url);
+            _authSession = new AgentAuthSession(_client, ApplicationDataService.CreateDataService(_client, Path.Combine(_folder, "agent.db")));
+            Assert.True((await _authSession.LoginAsync(ApiServerFixture.Email, ApiServerFixture.Password)).Success);
+            // Made after the sign-in: its Login handler would sync through the Dispatcher.
+            _rentalService = new RentalService(new Container(), _authSession, _client.FontService, _client.UserService, null, null, null);
+        }
+
+        public Task DisposeAsync()
+        {
+            _server.Dispose();
+            Directory.Delete(_folder, true);
+            return Task.CompletedTask;
+        }
+
+        private Task<ListUserUmbrellaItemsResponse> ListAsync(long? timestamp = null) =>
+            ApiClient.ApiCall(() => _client.UserService.ListUserUmbrellaItems(output: "full", timestamp: timestamp));
+
+        private void Apply(IEnumerable<UserUmbrellaItemDataObject> dataObjects)
+        {
+            Items.BeginUpdate();
+            foreach (var dataObject in dataObjects)
+            {
+                Items.AddOrUpdate(UserUmbrellaItem.CreateFromDataObject(dataObject));
+            }
+            Items.EndUpdate();
+        }
+
+        private static string[] Ids(IEnumerable<UserUmbrellaItem> items) => items.Select(i => i.Id).ToArray();
+
+        [Fact]
+        public async Task SyncSortsTheUsersItemsIntoRentalsTrialsAndShared()
+        {
+            Apply((await ListAsync()).UserUmbrellaItems);
+
+            Assert.Equal(new[] { "ui1" }, Ids(Items.RentalUmbrellaItems));
+            Assert.Equal(new[] { "ui2" }, Ids(Items.FreeTrialUmbrellaItems));
+            Assert.Equal(new[] { "ui3" }, Ids(Items.SharedUmbrellaItems));
+            Assert.Equal(new[] { "ui4" }, Ids(Items.WebFontUmbrellaItems));
+            Assert.Equal(1, Items.ActiveFreeTrialUmbrellaItemsCount);
+            Assert.Equal("ui2", (await _rentalService.GetUmbrellaItemAsync("ff2", "f22")).Id);
+            Assert.Equal("ui1", (await _rentalService.GetUmbrellaItemAsync("ff1")).Id);
+        }
+
+        [Fact]
+        public async Task SignOutDropsThePreviousUsersItems()
+        {
+            Apply((await ListAsync()).UserUmbrellaItems);
+
+            _authSession.Logout();
+
+            Assert.Empty(Items.RentalUmbrellaItems);
+            Assert.Empty(Items.FreeTrialUmbrellaItems);
+            Assert.Equal(0, Items.ActiveRentalUmbrellaItemsCount);
+            Assert.Null(await _rentalService.GetUmbrellaItemAsync("ff1"));
+        }
+
+        [Fact]
+        public async Task DeletingATrialReachesTheServerAndLeavesTheFreeTrials()
+        {
+            Apply((await ListAsync()).UserUmbrellaItems);
+
+            var request = SubscriptionRequest.CreateDeleteTrialSubscriptionRequest("ff2", "f22");
+            Apply(new[] { (await ApiClient.ApiCall(() => _client.UserService.UpdateTrialSubscription("ui2", request))).UserUmbrellaItem });
+
+            Assert.Empty(Items.FreeTrialUmbrellaItems);
+            Assert.Equal(new[] { "ui1", "ui3", "ui4" }, Ids(Items));
+            Assert.DoesNotContain("ui2", (await ListAsync()).UserUmbrellaItems.Select(i => i.Id));
+        }
+
+        [Fact]
+        public async Task RentingUnpaidEndsInThePaymentErrorAndSucceedsOncePaid()
+        {
+            // The dialog's default action for a rental; it shows an ApiException as the server's error.
+            var error = await Assert.ThrowsAsync<ApiException>(() => _rentalService.PerformRentalActionAsync("ff3", null, false, true, null));
+            Assert.Equal(ApiCallErrors.PaymentCardInfoMissing, error.GetContentAsError().Error);
+
+            _server.Server.MarkAccountPaid();
+            var request = SubscriptionRequest.CreateRentalRequest("ff3", null, false, true, null);
+            Apply((await ApiClient.ApiCall(() => _client.UserService.PerformSubscription(request))).UserUmbrellaItems);
+
+            Assert.True(Items.RentalUmbrellaItems.Single(i => i.FontFamily.Id == "ff3").RentalSubscription.IsActive);
+        }
+
+        [Fact]
+        public async Task MetaInfoComesBackForTheIntentsAsked()
+        {
+            var request = new ListMetaInfoRequest();
+            request.AddRequestItem(MetaInfoIntent.ModalRental, "ff2", "f21");
+            request.AddRequestItem(MetaInfoIntent.ModalTrial, "ff2", "f21");
+            request.AddRequestItem(MetaInfoIntent.OverviewRental, "ff1");
+
+            var metaInfo = await _rentalService.ListMetaInfoForRequestAsync(request);
+
+            Assert.Equal(new[] { MetaInfoIntent.ModalRental, MetaInfoIntent.ModalTrial }, metaInfo.GetMetaInfo("ff2", "f21").Keys.OrderBy(i => i).ToArray());
+            Assert.True(metaInfo.GetMetaInfo("ff2", "f21")[MetaInfoIntent.ModalTrial].IsActionEnabled);
+            Assert.False(metaInfo.GetMetaInfo("ff1")[MetaInfoIntent.OverviewRental].IsActionEnabled);
+        }
+
+        [Fact]
+        public async Task ResyncAsksOnlyForWhatChangedSinceTheServerTimestamp()
+        {
+            var full = await ListAsync();
+            Apply(full.UserUmbrellaItems);
+            var trial = SubscriptionRequest.CreateTrialSubscriptionRequest("ff2", "f21");
+            await ApiClient.ApiCall(() => _client.UserService.PerformSubscription(trial));
+
+            var delta = await ListAsync(full.ServerTimestamp);
+            Apply(delta.UserUmbrellaItems);
+
+            Assert.Contains($"GET /api/v2/userUmbrellaItems?output=full&timestamp={full.ServerTimestamp}", _server.Server.ReceivedRequests);
+            Assert.Equal("f21", delta.UserUmbrellaItems.Single().Font.Id);
+            Assert.Equal(new[] { "ff2", "ff2" }, Items.FreeTrialUmbrellaItems.Select(i => i.FontFamily.Id));
+            Assert.Equal(new[] { "ui1" }, Ids(Items.RentalUmbrellaItems));
+        }
+
+        [Fact]
+        public async Task DownloadWritesTheFontZip()
+        {
+            var file = Path.Combine(_folder, "f11.zip");
+
+            Assert.True(await _rentalService.PerformDownloadActionAsync("ff1", "f11", file));
+            Assert.Equal(new byte[] { 0x50, 0x4B }, File.ReadAllBytes(file).Take(2));
+        }
+    }
+}
