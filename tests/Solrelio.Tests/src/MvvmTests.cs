@@ -30,9 +30,14 @@ namespace Solrelio.Tests
             public T Locate<T>(IMvvmViewModel viewModel) where T : class => viewModel as T;
         }
 
-        private static MvvmHistoryAwareViewRegion CreateRegion(int capacity = 10)
+        private static MvvmHistoryAwareViewRegion CreateRegion(int capacity, params PageViewModel[] pages)
         {
-            return new MvvmHistoryAwareViewRegion(new PageViewModel("owner"), new SelfLocator(), capacity);
+            var region = new MvvmHistoryAwareViewRegion(new PageViewModel("owner"), new SelfLocator(), capacity);
+            foreach (var page in pages)
+            {
+                region.ViewModel = page;
+            }
+            return region;
         }
 
         [Fact]
@@ -70,11 +75,8 @@ namespace Solrelio.Tests
         [Fact]
         public void HistoryRegionGoesBackAndForward()
         {
-            var region = CreateRegion();
             PageViewModel a = new PageViewModel("a"), b = new PageViewModel("b"), c = new PageViewModel("c");
-            region.ViewModel = a;
-            region.ViewModel = b;
-            region.ViewModel = c;
+            var region = CreateRegion(10, a, b, c);
 
             region.HistoryBack();
             region.HistoryBack();
@@ -93,11 +95,8 @@ namespace Solrelio.Tests
         [Fact]
         public void NavigatingAfterGoingBackDropsTheForwardHistory()
         {
-            var region = CreateRegion();
-            PageViewModel a = new PageViewModel("a"), b = new PageViewModel("b"), c = new PageViewModel("c"), d = new PageViewModel("d");
-            region.ViewModel = a;
-            region.ViewModel = b;
-            region.ViewModel = c;
+            PageViewModel a = new PageViewModel("a"), d = new PageViewModel("d");
+            var region = CreateRegion(10, a, new PageViewModel("b"), new PageViewModel("c"));
             region.HistoryBack();
             region.HistoryBack();
 
@@ -113,11 +112,8 @@ namespace Solrelio.Tests
         [Fact]
         public void HistoryIsCappedAtItsMaximumCapacity()
         {
-            var region = CreateRegion(2);
-            PageViewModel a = new PageViewModel("a"), b = new PageViewModel("b"), c = new PageViewModel("c");
-            region.ViewModel = a;
-            region.ViewModel = b;
-            region.ViewModel = c;
+            var b = new PageViewModel("b");
+            var region = CreateRegion(2, new PageViewModel("a"), b, new PageViewModel("c"));
 
             region.HistoryBack();
             region.HistoryBack();
