@@ -349,8 +349,8 @@ namespace Solrelio.UI.Common.ViewModels
 				
 				foreach (UserSubscriptionSharing userSubscriptionSharing in subscription.Sharings)
 				{
-					// A removed sharing is shown as cancelled. Only an active sharing can still be
-					// cancelled. The sharing's User must not be null.
+					// An active but cancelled sharing is shown as cancelled. Only an active sharing can
+					// still be cancelled. The sharing's User must not be null.
 					model.Sharings.Add(new SubscriptionSharingViewModel(model, userSubscriptionSharing.User.Email, userSubscriptionSharing.State == UserSubscriptionSharingStates.ActiveCancelled, userSubscriptionSharing.State == UserSubscriptionSharingStates.Active));
 				}
 			}

@@ -128,7 +128,6 @@ namespace SolrelioApiServer
             Map("GET", "fontFamilies/{id}/fontPreviews", Auth.Optional, FontPreviews);
             Map("GET", "fontFamilies/{id}/download", Auth.Required, DownloadFontFamily);
             Map("GET", "fonts/{id}/download", Auth.Required, DownloadFont);
-            Map("GET", "user", Auth.Required, CurrentUser);
             Map("GET", "synchronizationItems", Auth.Required, SynchronizationItems);
             Map("GET", "userUmbrellaItems", Auth.Required, UmbrellaItems);
             Map("POST", "userUmbrellaItems/userSubscription", Auth.Required, PerformSubscription);
@@ -142,7 +141,6 @@ namespace SolrelioApiServer
             Map("POST", "userCollections", Auth.Required, CreateCollection);
             Map("GET", "userCollections/curated", Auth.None, CuratedCollections);
             Map("GET", "userCollections/storefront", Auth.None, StorefrontCollections);
-            Map("PUT", "userCollections/reorder", Auth.Required, ReorderCollection);
             Map("GET", "userCollections/{id}", Auth.Optional, UserCollection);
             Map("PUT", "userCollections/{id}", Auth.Required, RenameCollection);
             Map("DELETE", "userCollections/{id}", Auth.Required, DeleteCollection);

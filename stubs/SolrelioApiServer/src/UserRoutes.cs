@@ -38,8 +38,6 @@ namespace SolrelioApiServer
             return Reply.Of("oAuthToken", _state.IssueToken(user));
         }
 
-        private Reply CurrentUser(Call c) => Reply.Of("user", _state.Project(c.User, c.Level));
-
         private void RequirePayment()
         {
             if (!_state.IsAccountPaid)
@@ -325,14 +323,6 @@ namespace SolrelioApiServer
             followers.Where(t => (string)t == c.UserId).ToList().ForEach(t => t.Remove());
             if (follow) followers.Add(c.UserId);
         });
-
-        private Reply ReorderCollection(Call c)
-        {
-            var collection = OwnCollection(c, (string)c.Body?["id"]);
-            collection["sortOrder"] = (int?)c.Body["sortOrder"] ?? throw ApiError.Missing("sortOrder");
-            ServerState.Touch(collection);
-            return UserCollections(c);
-        }
 
         private Reply CreateCollectionItem(Call c)
         {

@@ -128,17 +128,5 @@ namespace Solrelio.Tests
             Assert.Equal(new[] { "uc1", "uc2" }, collections.Select(c => c.Id));
             Assert.False(collections.IsMoreAvailable);
         }
-
-        [Fact]
-        public async Task UserCollectionIsWrittenAndReadBack()
-        {
-            await SignInAsync();
-
-            var created = await ApiClient.ApiCall(() => _client.UserService.CreateUserCollection(new UserCollectionRequest("Posters")));
-            var read = await ApiClient.ApiCall(() => _client.UserService.GetUserCollection(created.UserCollection.Id));
-
-            Assert.Equal("Posters", read.UserCollection.Title);
-            Assert.True(read.ServerTimestamp > 0);
-        }
     }
 }

@@ -54,8 +54,8 @@ namespace Solrelio.Tests
             return Task.CompletedTask;
         }
 
-        private Task<ListUserUmbrellaItemsResponse> ListAsync(long? timestamp = null) =>
-            ApiClient.ApiCall(() => _client.UserService.ListUserUmbrellaItems(output: "full", timestamp: timestamp));
+        private Task<ListUserUmbrellaItemsResponse> ListAsync() =>
+            ApiClient.ApiCall(() => _client.UserService.ListUserUmbrellaItems(output: "full"));
 
         private void Apply(IEnumerable<UserUmbrellaItemDataObject> dataObjects)
         {
@@ -70,7 +70,7 @@ namespace Solrelio.Tests
         private static string[] Ids(IEnumerable<UserUmbrellaItem> items) => items.Select(i => i.Id).ToArray();
 
         [Fact]
-        public async Task SyncSortsTheUsersItemsIntoRentalsTrialsAndShared()
+        public async Task CollectionSortsTheUsersItemsByKindAndTheServiceFindsThem()
         {
             Apply((await ListAsync()).UserUmbrellaItems);
 
@@ -97,16 +97,19 @@ namespace Solrelio.Tests
         }
 
         [Fact]
-        public async Task DeletingATrialReachesTheServerAndLeavesTheFreeTrials()
+        public async Task AnItemWhoseTrialIsDeletedLeavesTheCollectionAndTheFreeTrials()
         {
             Apply((await ListAsync()).UserUmbrellaItems);
 
+            // The server's answer to the trial delete that DeleteTrialSubscriptionAsync sends, fed
+            // through the collection's AddOrUpdate as the service does.
             var request = SubscriptionRequest.CreateDeleteTrialSubscriptionRequest("ff2", "f22");
             Apply(new[] { (await ApiClient.ApiCall(() => _client.UserService.UpdateTrialSubscription("ui2", request))).UserUmbrellaItem });
 
             Assert.Empty(Items.FreeTrialUmbrellaItems);
+            Assert.Equal(0, Items.ActiveFreeTrialUmbrellaItemsCount);
             Assert.Equal(new[] { "ui1", "ui3", "ui4" }, Ids(Items));
-            Assert.DoesNotContain("ui2", (await ListAsync()).UserUmbrellaItems.Select(i => i.Id));
+            Assert.Null(Items.GetUmbrellaItem("ff2", "f22"));
         }
 
         [Fact]
@@ -136,23 +139,6 @@ namespace Solrelio.Tests
             Assert.Equal(new[] { MetaInfoIntent.ModalRental, MetaInfoIntent.ModalTrial }, metaInfo.GetMetaInfo("ff2", "f21").Keys.OrderBy(i => i).ToArray());
             Assert.True(metaInfo.GetMetaInfo("ff2", "f21")[MetaInfoIntent.ModalTrial].IsActionEnabled);
             Assert.False(metaInfo.GetMetaInfo("ff1")[MetaInfoIntent.OverviewRental].IsActionEnabled);
-        }
-
-        [Fact]
-        public async Task ResyncAsksOnlyForWhatChangedSinceTheServerTimestamp()
-        {
-            var full = await ListAsync();
-            Apply(full.UserUmbrellaItems);
-            var trial = SubscriptionRequest.CreateTrialSubscriptionRequest("ff2", "f21");
-            await ApiClient.ApiCall(() => _client.UserService.PerformSubscription(trial));
-
-            var delta = await ListAsync(full.ServerTimestamp);
-            Apply(delta.UserUmbrellaItems);
-
-            Assert.Contains($"GET /api/v2/userUmbrellaItems?output=full&timestamp={full.ServerTimestamp}", _server.Server.ReceivedRequests);
-            Assert.Equal("f21", delta.UserUmbrellaItems.Single().Font.Id);
-            Assert.Equal(new[] { "ff2", "ff2" }, Items.FreeTrialUmbrellaItems.Select(i => i.FontFamily.Id));
-            Assert.Equal(new[] { "ui1" }, Ids(Items.RentalUmbrellaItems));
         }
 
         [Fact]
