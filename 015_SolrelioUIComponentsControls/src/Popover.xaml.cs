@@ -111,9 +111,9 @@ namespace Solrelio.UI.Components.Controls
             var placements = new List<CustomPopupPlacement>();
 
             if ((PopupPlacement & PopupPlacements.Bottom) == PopupPlacements.Bottom)
-                placements.Add(new CustomPopupPlacement(new Point((targetSize.Width / 2.0f) - (this.Width / 2.0f), targetSize.Height + POPUP_OFFSET - POPUP_MARGIN), PopupPrimaryAxis.Vertical));
+                placements.Add(new CustomPopupPlacement(new Point((targetSize.Width / 2.0f) - (popupSize.Width / 2.0f), targetSize.Height + POPUP_OFFSET - POPUP_MARGIN), PopupPrimaryAxis.Vertical));
             if ((PopupPlacement & PopupPlacements.Top) == PopupPlacements.Top)
-                placements.Add(new CustomPopupPlacement(new Point((targetSize.Width / 2.0f) - (this.Width / 2.0f), -popupSize.Height - POPUP_OFFSET + POPUP_MARGIN), PopupPrimaryAxis.Vertical));
+                placements.Add(new CustomPopupPlacement(new Point((targetSize.Width / 2.0f) - (popupSize.Width / 2.0f), -popupSize.Height - POPUP_OFFSET + POPUP_MARGIN), PopupPrimaryAxis.Vertical));
             if ((PopupPlacement & PopupPlacements.Right) == PopupPlacements.Right)
                 placements.Add(new CustomPopupPlacement(new Point(targetSize.Width + POPUP_OFFSET - POPUP_MARGIN, (targetSize.Height / 2.0f) - (popupSize.Height / 2.0f)), PopupPrimaryAxis.Vertical));
             if ((PopupPlacement & PopupPlacements.Left) == PopupPlacements.Left)

@@ -172,7 +172,7 @@ namespace Solrelio.UI.Components.Controls
 
             if (targetUrl.Scheme == "solrelio")
             {
-                this.SolrelioProtocolCommand?.Execute(e.Uri);
+                this.SolrelioProtocolCommand?.Execute(targetUrl);
                 e.Cancel = true;
             }
             else if ((targetUrl.Scheme == Uri.UriSchemeHttp || targetUrl.Scheme == Uri.UriSchemeHttps) && targetUrl.Query.Contains("external-browser=1"))

@@ -20,7 +20,8 @@ namespace Belvodex.MVVM.Core
         Ok,
         Cancel,
         Yes,
-        No
+        No,
+        Error
     }
 
     /// <summary>

@@ -14,6 +14,7 @@ using Solrelio.Services.Sharing;
 using Solrelio.Support;
 using Solrelio.UI.Common.ViewModels;
 using SimpleInjector;
+using Container = SimpleInjector.Container;
 
 namespace Solrelio.UI.Components.Controls.Buttons
 {

@@ -12,6 +12,7 @@ using Solrelio.Support;
 using Solrelio.UI.Common.ViewModels;
 using JetBrains.Annotations;
 using SimpleInjector;
+using Container = SimpleInjector.Container;
 
 namespace Solrelio.UI.Components.Controls.Buttons
 {

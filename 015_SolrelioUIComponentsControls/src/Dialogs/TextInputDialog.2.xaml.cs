@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 using System.Windows.Input;
 using Belvodex.MVVM.Core;
 using Belvodex.MVVM.Wpf;
@@ -8,26 +7,11 @@ using Solrelio.UI.Common.Services;
 
 namespace Solrelio.UI.Components.Controls.Dialogs
 {
-    #region Control
-
-    /// <summary>
-    /// Interaktionslogik für TextInputDialog.xaml
-    /// </summary>
-    public partial class TextInputDialog : UserControl, IMvvmView
-    {
-        public TextInputDialog()
-        {
-            InitializeComponent();
-        }
-    }
-
-    #endregion
-
     #region ViewModel
 
     /// <summary>
     /// Runs AsyncAction if it is set, otherwise Action, with the entered text. The dialog closes as
-    /// Confirmed only when that call does not throw.
+    /// Ok only when that call does not throw.
     /// </summary>
     [WpfView(typeof(TextInputDialog))]
     public sealed class TextInputDialogViewModel : MvvmViewModelBase, IMvvmDialogViewModel
@@ -115,10 +99,10 @@ namespace Solrelio.UI.Components.Controls.Dialogs
         #region Dialog Result
 
         /// <summary>
-        /// Stays Cancelled unless the action completed without throwing, so closing the window any
-        /// other way reports Cancelled.
+        /// Stays Cancel unless the action completed without throwing, so closing the window any
+        /// other way reports Cancel.
         /// </summary>
-        public MvvmDialogResult DialogResult { get; set; } = MvvmDialogResult.Cancelled;
+        public MvvmDialogResult DialogResult { get; set; } = MvvmDialogResult.Cancel;
 
         #endregion
 
@@ -206,7 +190,7 @@ namespace Solrelio.UI.Components.Controls.Dialogs
                 try
                 {
                     // AsyncAction wins when both are set. With neither set, ActionResult becomes
-                    // null and the dialog still closes as Confirmed.
+                    // null and the dialog still closes as Ok.
                     if (AsyncAction != null)
                     {
                         // Resumes on the captured UI context, so the property updates and the
@@ -218,13 +202,13 @@ namespace Solrelio.UI.Components.Controls.Dialogs
                         ActionResult = Action?.Invoke(Value);
                     }
 
-                    DialogResult = MvvmDialogResult.Confirmed;
+                    DialogResult = MvvmDialogResult.Ok;
 
                     _windowService.CloseWindow(this);
                 }
                 catch (Exception e)
                 {
-                    // On failure the dialog stays open with a Cancelled result, so the user can
+                    // On failure the dialog stays open with a Cancel result, so the user can
                     // edit the value and retry.
                     _uiService.ShowErrorDialog(e, this);
                 }

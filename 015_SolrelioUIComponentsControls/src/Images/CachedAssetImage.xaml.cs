@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using Belvodex.Caching;
 using log4net;
 using SimpleInjector;
+using Container = SimpleInjector.Container;
 using Solrelio.Data;
 using Solrelio.Data.Services;
 using Solrelio.Support;
@@ -236,7 +237,7 @@ namespace Solrelio.UI.Components.Controls.Images
             {
                 // Nothing after this await touches the control, and the caller resumes on its own
                 // captured context.
-                return await DownloadService.DownloadImageFromUrlAsync(assetUri, cache, useAnyDate: true).ConfigureAwait(false);
+                return await DownloadService.DownloadImageFromUrlAsync(assetUri, cache).ConfigureAwait(false);
             }
 
             if (assetUri.StartsWith("pack://"))
@@ -244,7 +245,7 @@ namespace Solrelio.UI.Components.Controls.Images
                 return new BitmapImage(new Uri(assetUri));
             }
 
-            return await DownloadService.DownloadImageAssetAsync(assetUri, cache, useAnyDate: true).ConfigureAwait(false);
+            return await DownloadService.DownloadImageAssetAsync(assetUri, cache).ConfigureAwait(false);
 
         }
         

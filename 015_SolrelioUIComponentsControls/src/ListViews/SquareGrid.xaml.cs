@@ -225,9 +225,10 @@ namespace Solrelio.UI.Components.Controls.ListViews
                     // Example: 7 items in 3 columns give 3 rows, with 1 item in the last.
                     var rowCount = (int)Math.Ceiling((double)itemCount / columnCount);
                     var cellSize = grid.CellSize;
+                    var cellHeight = cellSize * grid.CellHeightRatio;
 
                     var gridWidth = columnCount * cellSize;
-                    var gridHeight = rowCount * (cellSize * grid.CellHeightRatio);
+                    var gridHeight = rowCount * cellHeight;
                     
                     // The division above is done in double, so it cannot throw before this check.
                     if (columnCount == 0)
@@ -252,7 +253,7 @@ namespace Solrelio.UI.Components.Controls.ListViews
 
                         if (additionalItemsInLastRow > 0 && i > additionalItemsInLastRow)
                         {
-                            gridHeightLocal -= cellSize;
+                            gridHeightLocal -= cellHeight;
                         }
 
                         DrawGridLine(drawingContext, lineXValue, 0, lineXValue, gridHeightLocal);
@@ -262,7 +263,7 @@ namespace Solrelio.UI.Components.Controls.ListViews
                     {
                         var gridWidthLocal = gridWidth;
 
-                        var lineYValue = Math.Round(i * cellSize);
+                        var lineYValue = Math.Round(i * cellHeight);
 
                         // The bottom line spans only the filled cells of a partial last row. With
                         // 7 items in 3 columns it is one cell wide.

@@ -57,6 +57,9 @@ namespace Solrelio.UI.Components.Controls.Panels
 
             switch ((ActionTypes)value)
             {
+                case ActionTypes.Default:
+                    // The initial type of every action, before a subscription sets one: no style.
+                    return null;
                 case ActionTypes.FreeTrial:
                     return FreeTrialStyle;
                 case ActionTypes.RentalWithWebfont:

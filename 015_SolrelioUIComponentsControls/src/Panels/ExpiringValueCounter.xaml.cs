@@ -62,7 +62,10 @@ namespace Solrelio.UI.Components.Controls.Panels
             }
         }
 
-        public ObservableCollection<char> ValueItems { get; } = new ObservableCollection<char>();
+        /// <summary>
+        /// Starts with the digits of the default 0: a bound 0 raises no change.
+        /// </summary>
+        public ObservableCollection<char> ValueItems { get; } = new ObservableCollection<char> { '0', '0' };
 
 
         public ExpiringValueCounter()
@@ -114,6 +117,10 @@ namespace Solrelio.UI.Components.Controls.Panels
                     
                     case ExpiringCounterTypes.Shared:
                         return SharedStyle;
+
+                    case ExpiringCounterTypes.NoExpiring:
+                        // A panel without a counter: no style.
+                        return null;
 
                     default:
                         // Any other enum value throws rather than falling back to a style; a
