@@ -27,7 +27,11 @@ namespace Solrelio.UI.Common
         WebView,
         AccountOverview,
         AccountReports,
-        AccountRedeem
+        AccountRedeem,
+        /// <summary>
+        /// The page with the application's name, shown at start and after sign-out.
+        /// </summary>
+        LogoPage
     }
 
     public enum WebViewTypes

@@ -1,4 +1,3 @@
-using Belvodex.Commons.Data.Collections;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

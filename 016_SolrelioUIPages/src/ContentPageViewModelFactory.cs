@@ -27,16 +27,16 @@ namespace Solrelio.UI.Pages
 		{
 			switch (contentPage)
 			{
-				case ContentPages.RentalsBrowser:
+				case ContentPages.Rentals:
 					return _container.GetInstance<RentalsBrowserViewModel>();
 
-				case ContentPages.FreeTrialsBrowser:
+				case ContentPages.FreeTrials:
 					return _container.GetInstance<FreeTrialsBrowserViewModel>();
 
-				case ContentPages.SharedFontsBrowser:
+				case ContentPages.SharedFonts:
 					return _container.GetInstance<SharedFontsBrowserViewModel>();
 
-				case ContentPages.WebFontsManager:
+				case ContentPages.Webfonts:
 					return _container.GetInstance<WebFontsManagerViewModel>();
 
 				case ContentPages.Storefront:
@@ -60,21 +60,21 @@ namespace Solrelio.UI.Pages
 				case ContentPages.CuratedCollectionDetail:
 					return _container.GetInstance<CuratedCollectionDetailViewModel>();
 
-				// CollectionDetail is served by CollectionBrowserViewModel, not by a detail type.
-				case ContentPages.CollectionDetail:
+				case ContentPages.CollectionBrowser:
 					return _container.GetInstance<CollectionBrowserViewModel>();
 
 				// All web pages share one WebViewViewModel type; which page loads has to come from
 				// the configuration passed afterwards.
-				case ContentPages.MyAccountWebPage:
-				case ContentPages.WebSupportPage:
-				case ContentPages.LearnArticleWebPage:
-				case ContentPages.DownloadDesktopAppPage:
-				case ContentPages.StoreFontDetailWebPage:
+				case ContentPages.WebView:
+				case ContentPages.FontsInUse:
+				case ContentPages.FoundryBanners:
+				case ContentPages.AccountOverview:
+				case ContentPages.AccountReports:
+				case ContentPages.AccountRedeem:
 					return _container.GetInstance<WebViewViewModel>();
 
-				case ContentPages.SignInPage:
-					return _container.GetInstance<WebViewViewModel>();
+				case ContentPages.LogoPage:
+					return _container.GetInstance<LogoPageViewModel>();
 
 				// A target added without a case here fails at navigation time.
 				default:

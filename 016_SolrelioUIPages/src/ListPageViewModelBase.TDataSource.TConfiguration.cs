@@ -132,7 +132,7 @@ namespace Solrelio.UI.Pages
 			}
 		}
 
-		protected virtual async Task RefreshItemsSourceAsync(CollectionRefreshModes refreshMode = CollectionRefreshModes.Default) 
+		protected virtual async Task RefreshItemsSourceAsync(CollectionRefreshModes refreshMode = CollectionRefreshModes.PopulateOnce) 
 		{
 			if (ItemsSource != null)
 			{

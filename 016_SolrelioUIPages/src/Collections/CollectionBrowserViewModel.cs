@@ -16,7 +16,6 @@ using Solrelio.API.Collections;
 using Solrelio.Auth;
 using Solrelio.Auth.Collections;
 using Solrelio.UI.Common;
-using Solrelio.UI.Common.DataLoading;
 using Solrelio.UI.Common.Dialogs;
 using Solrelio.UI.Common.ViewModels;
 using Solrelio.UI.Components.Controls.Dialogs;
@@ -25,6 +24,7 @@ using Solrelio.UI.Pages.Messages;
 using Solrelio.UI.Pages.Store;
 using log4net;
 using SimpleInjector;
+using Container = SimpleInjector.Container;
 using Translator = Belvodex.Gettext.Utilities.Translator;
 
 namespace Solrelio.UI.Pages.Collections
@@ -431,7 +431,8 @@ namespace Solrelio.UI.Pages.Collections
 				var parentCollectionId = collection.IsProxy ? collection.ParentCollectionId : collection.Id;
 				if (parentCollectionId != null)
 				{
-					var baseCollectionObject = await this._authSession.UserCollections.GetCollectionAsync(parentCollectionId, token: token).ConfigureAwait(false);
+					// Someone else's collection is fetched with the hash its link carried.
+					var baseCollectionObject = await this._authSession.UserCollections.GetCollectionAsync(parentCollectionId, collection.IsProxy ? null : this.CollectionHash, token: token).ConfigureAwait(false);
 					this._cachedCollectionItems = UserCollectionViewModel.CreateFromDataObject(baseCollectionObject, true).CollectionItems;
 					// Marks that the followed parent is gone, while its items are still shown.
 					this.IsFollowedCollectionDeleted = !baseCollectionObject.IsAvailable;
@@ -509,18 +510,13 @@ namespace Solrelio.UI.Pages.Collections
 		/// </summary>
 		private async void UserCollections_CollectionRecordChanged(object sender, CollectionRecordChangedEventArgs eventArgs)
 		{
-			// We don't care about own collections record pool change
-			if (eventArgs.ChangeType == CollectionRecordChangedEventArgs.ChangeTypes.SharedCollectionsPoolChanged)
-			{
-				return;
-			}
-
 			// Only update if this collection instance
 			if (eventArgs.CollectionId == this.CollectionId)
 			{
-				// Only a full update needs a refresh from the session; other changes to this
-				// collection re-render the cached items.
-				if (eventArgs.ChangeType == CollectionRecordChangedEventArgs.ChangeTypes.CollectionUpdated)
+				// A rename, follow or copy changes the record and needs a refresh from the session;
+				// a delete only re-renders the cached items.
+				if (eventArgs.ChangeType == CollectionRecordChangedEventArgs.ChangeTypes.Created ||
+					eventArgs.ChangeType == CollectionRecordChangedEventArgs.ChangeTypes.Renamed)
 				{
 					await this.RefreshCollectionDataAsync().ConfigureAwait(false);
 				}
@@ -565,7 +561,7 @@ namespace Solrelio.UI.Pages.Collections
 			{
 				// ConfigureAwait(true) resumes on the captured context before navigating away.
 				await this._authSession.UserCollections.DeleteCollectionAsync(this.CollectionId).ConfigureAwait(true);
-				this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.MyLibrary));
+				this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.Rentals));
 			}
 		}
 
@@ -646,7 +642,7 @@ namespace Solrelio.UI.Pages.Collections
 			else if (unfollowResult == MvvmDialogResult.Ok)
 			{
 				await this._authSession.UserCollections.UnfollowCollectionAsync(this.CollectionId).ConfigureAwait(true);
-				this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.MyLibrary));
+				this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.Rentals));
 			}
 		}
 
@@ -670,7 +666,7 @@ namespace Solrelio.UI.Pages.Collections
 			}
 		}
 
-		private void UserCollection_CollectionItemChanged(object sender, CollectionItemChangedEventArgs e)
+		private async void UserCollection_CollectionItemChanged(object sender, CollectionItemChangedEventArgs e)
 		{
 			// Events for other collections are ignored; the match uses the configuration's id, not
 			// CollectionId.
@@ -681,23 +677,24 @@ namespace Solrelio.UI.Pages.Collections
 
 			switch (e.ChangeType)
 			{
-				case CollectionItemChangedEventArgs.ChangeTypes.CollectionItemsAdded:
-				case CollectionItemChangedEventArgs.ChangeTypes.CollectionUpdateStarted:
+				case CollectionItemChangedEventArgs.ChangeTypes.BeingAdded:
+				case CollectionItemChangedEventArgs.ChangeTypes.BeingRemoved:
 					this.IsCollectionUpdating = true;
 					break;
 
-				case CollectionItemChangedEventArgs.ChangeTypes.CollectionItemsRemoved:
-				case CollectionItemChangedEventArgs.ChangeTypes.CollectionUpdateFinished:
+				case CollectionItemChangedEventArgs.ChangeTypes.Confirmed:
+				case CollectionItemChangedEventArgs.ChangeTypes.Error:
 				// Any unlisted change type also clears the updating flag.
 				default:
 					this.IsCollectionUpdating = false;
 					break;
 			}
 
-			// The list is rebuilt only once the update finishes, not on each added or removed
-			// batch.
-			if (e.ChangeType == CollectionItemChangedEventArgs.ChangeTypes.CollectionUpdateFinished)
+			// The list is rebuilt only once the change is confirmed. The session then holds a new
+			// record for the collection, so its items are read again first.
+			if (e.ChangeType == CollectionItemChangedEventArgs.ChangeTypes.Confirmed)
 			{
+				await this.RefreshCollectionDataAsync().ConfigureAwait(true);
 				this.UpdateCollectionItemsInViewModel();
 			}
 		}

@@ -359,7 +359,7 @@ namespace Solrelio.UI.Pages.Common
             var webFontSubscription = umbrellaItem.WebFontSubscription;
             var font = umbrellaItem.Font;
 
-            if ((webFontSubscription.Type & PurchaseOptions.WebFont) != PurchaseOptions.WebFont)
+            if ((webFontSubscription.Type & SubscriptionTypes.Webfont) != SubscriptionTypes.Webfont)
                 throw new ArgumentException("Must provide a web-font subscription", "webFontSubscription");
             
             // The initializer runs in order: IsActive comes before IsSelected would matter, and

@@ -8,7 +8,6 @@ using Solrelio.Auth;
 using Solrelio.UI.Common;
 using Solrelio.UI.Components.Controls;
 using System.Windows;
-using Belvodex.Commons.Threading;
 using log4net;
 using Solrelio.UI.Pages.Messages;
 

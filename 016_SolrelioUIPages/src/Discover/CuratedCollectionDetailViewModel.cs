@@ -24,6 +24,7 @@ using Solrelio.UI.Pages.Collections;
 using Solrelio.UI.Pages.Messages;
 using Solrelio.UI.Pages.Store;
 using SimpleInjector;
+using Container = SimpleInjector.Container;
 
 namespace Solrelio.UI.Pages.Discover
 {
@@ -252,7 +253,7 @@ namespace Solrelio.UI.Pages.Discover
 
 		#region ~ Commands ~
 
-		public ICommand ShowCuratedCollectionsBrowserCommand => this.CreateShowContentPageCommand(ContentPages.CuratedCollectionBrowser, p => new CuratedCollectionsBrowserConfiguration());
+		public ICommand ShowCuratedCollectionsBrowserCommand => this.CreateShowContentPageCommand(ContentPages.CuratedCollectionsBrowser, p => new CuratedCollectionsBrowserConfiguration());
 		public ICommand ShowFontDetailCommand                => this.CreateShowContentPageCommand(ContentPages.FontDetail, p => new FontDetailPageConfiguration(p as string));
 		/// <summary>
 		/// Each read returns a new command instance.
@@ -515,7 +516,7 @@ namespace Solrelio.UI.Pages.Discover
 			copyDialog.AsyncAction = copiedCollectionName => this.InternalCopyCollectionActionAsync(this.CollectionId, copiedCollectionName);
 
 			// ConfigureAwait(false): posting the navigation message may happen off the UI thread.
-			if(await uiService.ShowDialogAsync(copyDialog, this).ConfigureAwait(false) == MvvmDialogResult.OK){
+			if(await uiService.ShowDialogAsync(copyDialog, this).ConfigureAwait(false) == MvvmDialogResult.Ok){
 				if(copyDialog.ActionResult is string collectionCopyId){
 					this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.CollectionBrowser, new CollectionBrowserPageConfiguration(collectionCopyId, null, false)));
 					return collectionCopyId;
@@ -530,7 +531,7 @@ namespace Solrelio.UI.Pages.Discover
 			try{
 				this.FollowOperationTracker.BeginProcessing();
 
-				UserCollectionViewModel copyCollection = await this._authSession.UserCollections.CopyCollectionAsync(id, copiedCollectionName).ConfigureAwait(false);
+				var copyCollection = await this._authSession.UserCollections.CopyCollectionAsync(id, copiedCollectionName).ConfigureAwait(false);
 				// The returned id becomes the dialog's ActionResult, which CopyCollectionAsync
 				// reads as a string.
 				return copyCollection.Id;
@@ -551,12 +552,12 @@ namespace Solrelio.UI.Pages.Discover
 			unfollowSolrelioDialog.Title      = Translator.Translate("Unfollow Collection");
 			unfollowSolrelioDialog.Message    = Translator.Translate("Are you sure you want to unfollow this collection? Unfollowing a collection will remove it from your library. You can still make a copy to edit the collection as your own.");
 			unfollowSolrelioDialog.IsCancelable = true;
-			// Retry is used as the result for "Copy & Unfollow".
-			unfollowSolrelioDialog.AddButton(Translator.Translate("Copy & Unfollow"), MvvmDialogResult.Retry);
-			unfollowSolrelioDialog.AddButton(Translator.Translate("Unfollow"), MvvmDialogResult.OK);
+			// Yes is used as the result for "Copy & Unfollow".
+			unfollowSolrelioDialog.AddButton(Translator.Translate("Copy & Unfollow"), MvvmDialogResult.Yes);
+			unfollowSolrelioDialog.AddButton(Translator.Translate("Unfollow"), MvvmDialogResult.Ok);
 
 			MvvmDialogResult confirmResult = uiService.ShowDialog(unfollowSolrelioDialog, this);
-			if(confirmResult == MvvmDialogResult.Retry){
+			if(confirmResult == MvvmDialogResult.Yes){
 				string collectionCopyId = await this.CopyCollectionAsync().ConfigureAwait(true);
 
 				// Unfollows only once a copy exists, so a cancelled copy leaves the collection
@@ -573,7 +574,7 @@ namespace Solrelio.UI.Pages.Discover
 					}
 				}
 			}
-			else if(confirmResult == MvvmDialogResult.OK){
+			else if(confirmResult == MvvmDialogResult.Ok){
 				try{
 					this.FollowOperationTracker.BeginProcessing();
 					await this._authSession.UserCollections.UnfollowCollectionAsync(userCollection.Id).ConfigureAwait(true);

@@ -141,7 +141,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 
         public ICommand DeleteUmbrellaItemCommand => new DelegatingCommand<UserUmbrellaItemViewModel>(DeleteUmbrellaItemCommand_ExecuteAction);
 
-        public ICommand ShowFontDetailCommand => this.CreateShowContentPageCommand(ContentPages.StoreSearchFontDetail, p => new FontDetailPageConfiguration(p as string));
+        public ICommand ShowFontDetailCommand => this.CreateShowContentPageCommand(ContentPages.FontDetail, p => new FontDetailPageConfiguration(p as string));
 
         public ICommand RentalCommand => new DelegatingCommand<object>(RentalCommand_ExecuteAction);
 
@@ -172,12 +172,12 @@ namespace Solrelio.UI.Pages.MyLibrary
 
         protected virtual void AddMetaRequestItemForViewModel(ListMetaInfoRequest request, UserUmbrellaItemViewModel viewModel)
         {
-            request.AddRequestItem(MetaInfoIntent.Style, viewModel.FontFamilyId, viewModel.FontId);
-            request.AddRequestItem(MetaInfoIntent.Family, viewModel.FontFamilyId, viewModel.FontId);
+            request.AddRequestItem(MetaInfoIntent.OverviewRental, viewModel.FontFamilyId, viewModel.FontId);
+            request.AddRequestItem(MetaInfoIntent.OverviewTrial, viewModel.FontFamilyId, viewModel.FontId);
         }
 
         /// <summary>
-        /// The dictionary must contain both Style and Family entries, otherwise the indexer throws
+        /// The dictionary must contain both OverviewRental and OverviewTrial entries, otherwise the indexer throws
         /// KeyNotFoundException.
         /// </summary>
         protected virtual void UpdateViewModelWithMetaInfo(UserUmbrellaItemViewModel viewModel, Dictionary<MetaInfoIntent, MetaInfoItemDataObject> metaInfos)
@@ -187,11 +187,11 @@ namespace Solrelio.UI.Pages.MyLibrary
                 return;
             }
 
-            // The Style info is wired to RentalCommand and the Family info to TrialCommand.
+            // The rental info is wired to RentalCommand and the trial info to TrialCommand.
             viewModel.Subscription.OptionsCommand = RentalOptionsHandler.ShowPopoverCommand;
 
-            viewModel.Subscription.LoadMetaInformation(metaInfos[MetaInfoIntent.Style], RentalCommand, viewModel);
-            viewModel.Subscription.LoadMetaInformation(metaInfos[MetaInfoIntent.Family], TrialCommand, viewModel);
+            viewModel.Subscription.LoadMetaInformation(metaInfos[MetaInfoIntent.OverviewRental], RentalCommand, viewModel);
+            viewModel.Subscription.LoadMetaInformation(metaInfos[MetaInfoIntent.OverviewTrial], TrialCommand, viewModel);
 
             viewModel.IsMetaInfoIncomplete = false;
         }
@@ -412,9 +412,9 @@ namespace Solrelio.UI.Pages.MyLibrary
         {
             RentalActionRequest actionRequest = CreateRentalActionRequest(true, parameter as UserUmbrellaItemViewModel);
 
-            // Stylise requests do not change the subscription list, so they skip the rebuild.
+            // Download requests do not change the subscription list, so they skip the rebuild.
             if (await RentalService.HandleRentalActionRequestAsync(actionRequest).ConfigureAwait(true) &&
-                actionRequest.ActionType != RentalActionTypes.Stylise)
+                actionRequest.ActionType != RentalActionTypes.Download)
             {
                 RefreshUmbrellaItemsCollectionFromSource(true);
             }
@@ -425,27 +425,27 @@ namespace Solrelio.UI.Pages.MyLibrary
             RentalActionRequest actionRequest = CreateRentalActionRequest(false, parameter as UserUmbrellaItemViewModel);
 
             if (await RentalService.HandleRentalActionRequestAsync(actionRequest).ConfigureAwait(true) &&
-                actionRequest.ActionType != RentalActionTypes.Stylise)
+                actionRequest.ActionType != RentalActionTypes.Download)
             {
                 RefreshUmbrellaItemsCollectionFromSource(true);
             }
         }
 
         /// <summary>
-        /// A trial uses FamilyAction with no action type. A rental uses StyleAction, and becomes
-        /// Stylise only when the subscription is paid in full. umbrellaItem must not be null.
+        /// A trial uses ModalTrial in the dialog. A rental uses ModalRental, and becomes a
+        /// Download only when the subscription is paid in full. umbrellaItem must not be null.
         /// </summary>
         private static RentalActionRequest CreateRentalActionRequest(bool isTrial, UserUmbrellaItemViewModel umbrellaItem)
         {
-            RentalActionTypes action = RentalActionTypes.None;
-            MetaInfoIntent metaIntent = MetaInfoIntent.StyleAction;
+            RentalActionTypes action = RentalActionTypes.ModalDialog;
+            MetaInfoIntent metaIntent = MetaInfoIntent.ModalRental;
             if (isTrial)
             {
-                metaIntent = MetaInfoIntent.FamilyAction;
+                metaIntent = MetaInfoIntent.ModalTrial;
             }
             else if (umbrellaItem.Subscription?.IsPaidInFull == true)
             {
-                action = RentalActionTypes.Stylise;
+                action = RentalActionTypes.Download;
             }
 
             return new RentalActionRequest(action, umbrellaItem.FontFamilyId, umbrellaItem.FontId)

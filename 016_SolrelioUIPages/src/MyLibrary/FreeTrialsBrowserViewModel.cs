@@ -38,7 +38,7 @@ namespace Solrelio.UI.Pages.MyLibrary
             new KeyValuePair<string, string>("az", Translator.Translate("Sort A-Z"))
         };
 
-        public override ContentPages ContentPage { get; } = ContentPages.MyLibraryFreeTrials;
+        public override ContentPages ContentPage { get; } = ContentPages.FreeTrials;
 
         public override string CollectionPageTitle { get; } = FreeTrialsStrings.FreeTrial;
 

@@ -12,6 +12,7 @@ using Solrelio.Data.Common.Models;
 using Solrelio.Data.Common.Models.Fonts;
 using Solrelio.Data.Common.Models.User;
 using Solrelio.Rentals;
+using Solrelio.Rentals.Collections;
 using Solrelio.UI.Common;
 using Solrelio.UI.Common.Dialogs;
 using Solrelio.UI.Common.ViewModels;
@@ -64,7 +65,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 		private readonly object _availableWebFontsItemsSourceLock = new object();
 		private readonly object _webFontsItemsSourceLock = new object();
 
-		public override ContentPages ContentPage { get; } = ContentPages.WebfontsManager;
+		public override ContentPages ContentPage { get; } = ContentPages.Webfonts;
 
 		public override Tuple<ICommand, string>[] Breadcrumbs
 		{
@@ -260,7 +261,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 		{
 			// Subscribed on activation and removed on deactivation, so a hidden page does not
 			// rebuild its lists whenever the rental service changes.
-			_rentalService.UmbrellaItemsCollection.CollectionChanged += UmbrellaItemsCollection_CollectionChanged;
+			_rentalService.UmbrellaItemsCollection.UpdatingChanged += UmbrellaItemsCollection_UpdatingChanged;
 
 			LoadingTracker.BeginProcessing();
 			try
@@ -289,7 +290,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 		{
 			_uiUpdateTimer.Stop();
 
-			_rentalService.UmbrellaItemsCollection.CollectionChanged -= UmbrellaItemsCollection_CollectionChanged;
+			_rentalService.UmbrellaItemsCollection.UpdatingChanged -= UmbrellaItemsCollection_UpdatingChanged;
 		}
 
 
@@ -339,11 +340,11 @@ namespace Solrelio.UI.Pages.MyLibrary
 				model.UpdateExpirationCounters();
 		}
 
-		private async void UmbrellaItemsCollection_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs eventArgs)
+		private async void UmbrellaItemsCollection_UpdatingChanged(object sender, EventArgs eventArgs)
 		{
-			// Notifications raised during a bulk update of the umbrella collection are ignored.
-			// Otherwise every item added in that batch would trigger a full refresh.
-			if (sender is UpdatableObservableCollection<UserUmbrellaItemViewModel> collection && !collection.IsUpdating)
+			// The rental service changes the umbrella collection in update batches; the fonts are
+			// refreshed once, when a batch ends, rather than for every item added in it.
+			if (sender is UserUmbrellaItemsCollection collection && !collection.IsUpdating)
 			{
 				await RefreshWebFontsDataSourceAsync().ConfigureAwait(true);
 			}
@@ -357,7 +358,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 			var items = _rentalService.UmbrellaItemsCollection;
 
 			if (forceRefreshUmbrellaItems)
-				await _rentalService.RefreshUmbrellaItemsAsync(forceRefresh: true, token: token).ConfigureAwait(false);
+				await _rentalService.RefreshUmbrellaItemsAsync(cancellationToken: token).ConfigureAwait(false);
 
 
 			// Maps font id to font. It starts with every font the customer may use as a web font,
@@ -427,7 +428,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 				// This reads item.Font.Id directly, so items in WebFontUmbrellaItems are expected
 				// to always carry a Font.
-				metaInfoRequest.AddRequestItem(MetaInfoIntent.WebFontInformation, item.FontFamily.Id, item.Font.Id);
+				metaInfoRequest.AddRequestItem(MetaInfoIntent.OverviewWebFont, item.FontFamily.Id, item.Font.Id);
 			}
 
             foreach (Font font in availableWebFontsMap.Values)
@@ -441,7 +442,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 			UpdateUserInterface();
 
 
-			var metaInfoResponse = await ApiClient.ApiCall(() => _fontService.ListMetaInfo(metaInfoRequest, sizeHint: "small", token: token)).ConfigureAwait(true);
+			var metaInfoResponse = await ApiClient.ApiCall(() => _fontService.ListMetaInfo(metaInfoRequest, output: "small", cancellationToken: token)).ConfigureAwait(true);
 			foreach (MetaInfoItemDataObject metaInfo in metaInfoResponse.MetaInfo)
 			{
 				// Rows are matched on both family and font id. Metadata for a row that is no
@@ -607,9 +608,9 @@ namespace Solrelio.UI.Pages.MyLibrary
 			// The rental service shows its own flow for this intent. It calls
 			// WebFontUpgrade_ActionDelegateAsync only when the user confirms, passing the row view
 			// model through ActionDelegateParameter.
-			var request = new RentalActionRequest(RentalActionTypes.Web, webFont.FontFamilyId, webFont.FontId)
+			var request = new RentalActionRequest(RentalActionTypes.ModalDialog, webFont.FontFamilyId, webFont.FontId)
 			{
-				MetaIntent = MetaInfoIntent.WebFontUpdateOption,
+				MetaIntent = MetaInfoIntent.ModalWebfontUpgrade,
 				FontName = webFont.FontName,
 				StylesCount = 1,
 				ActionDelegateAsync = WebFontUpgrade_ActionDelegateAsync,
@@ -638,9 +639,9 @@ namespace Solrelio.UI.Pages.MyLibrary
 		{
 			// There is no action delegate here, so the rental service carries out the rental
 			// itself for this intent.
-			var request = new RentalActionRequest(RentalActionTypes.Web, webFont.FontFamilyId, webFont.FontId)
+			var request = new RentalActionRequest(RentalActionTypes.ModalDialog, webFont.FontFamilyId, webFont.FontId)
 			{
-				MetaIntent = MetaInfoIntent.WebFontRentalInformation,
+				MetaIntent = MetaInfoIntent.ModalWebfont,
 				FontName = webFont.FontName,
 				StylesCount = 1,
 			};
@@ -652,9 +653,9 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 		private async void WebFontOptionStartAutoUpgradeCommand_ExecuteAction(WebFontViewModel webFont)
 		{
-			var request = new RentalActionRequest(RentalActionTypes.Web, webFont.FontFamilyId, webFont.FontId)
+			var request = new RentalActionRequest(RentalActionTypes.ModalDialog, webFont.FontFamilyId, webFont.FontId)
 			{
-				MetaIntent = MetaInfoIntent.WebFontAutoUpdatesOn,
+				MetaIntent = MetaInfoIntent.ModalWebfontStartAutoUpgrade,
 				FontName = webFont.FontName,
 				StylesCount = 1,
 				ActionDelegateAsync = WebFontOptionStartAutoUpgrade_ActionDelegateAsync,
@@ -677,9 +678,9 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 		private async void WebFontOptionStopAutoUpgradeCommand_ExecuteAction(WebFontViewModel webFont)
 		{
-			var request = new RentalActionRequest(RentalActionTypes.Web, webFont.FontFamilyId, webFont.FontId)
+			var request = new RentalActionRequest(RentalActionTypes.ModalDialog, webFont.FontFamilyId, webFont.FontId)
 			{
-				MetaIntent = MetaInfoIntent.WebFontAutoUpdatesOff,
+				MetaIntent = MetaInfoIntent.ModalWebfontStopAutoUpgrade,
 				FontName = webFont.FontName,
 				StylesCount = 1,
 				ActionDelegateAsync = WebFontOptionStopAutoUpgrade_ActionDelegateAsync,

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Belvodex.Commons.ComponentModel;
 using Belvodex.MVVM.Core;
 using Belvodex.MVVM.Wpf;
 using Solrelio.API.Common.DataObjects;

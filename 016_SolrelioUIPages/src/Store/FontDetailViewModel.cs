@@ -16,6 +16,7 @@ using Solrelio.API;
 using Solrelio.API.Common.DataObjects.Common;
 using Solrelio.API.Common.DataObjects.Fonts;
 using Solrelio.API.Services;
+using FontService = Solrelio.API.Services.FontService;
 using Solrelio.Auth;
 using Solrelio.Auth.Collections;
 using Solrelio.Data.Common.Models.Common;
@@ -916,8 +917,9 @@ namespace Solrelio.UI.Pages.Store
                     item.Subscription = umbrellaItem?.BestSubscription != null ? SubscriptionViewModel.CreateFromUmbrellaItem(umbrellaItem) 
                         : SubscriptionViewModel.CreateFromDataObject(fontFamilyDataObject, font);
                     // The ?? binds tighter than ?:, so this reads (IsActiveSubscription ?? false)
-                    // ? Download : Unknown. A null Subscription gives Unknown.
-                    item.AccessoryViewStyle = item.Subscription?.IsActiveSubscription ?? false ? AccessoryViewButtonStyle.Download : AccessoryViewButtonStyle.Unknown;
+                    // ? VisibleAccessoryView : HidingAccessoryView. A null Subscription gives
+                    // HidingAccessoryView.
+                    item.AccessoryViewStyle = item.Subscription?.IsActiveSubscription ?? false ? AccessoryViewButtonStyle.VisibleAccessoryView : AccessoryViewButtonStyle.HidingAccessoryView;
 
                     // update preview if in custom state
                     if (_staticRememberedText != null)
@@ -1013,12 +1015,13 @@ namespace Solrelio.UI.Pages.Store
             cancellationToken.ThrowIfCancellationRequested();
 
             // This needs FontFamilyId and _fontFamilyDataObject, which
-            // LoadFontFamilyInformationAsync set earlier in the same refresh.
-            FontFamilySubscription = fontFamilyUserUmbrellaItem != null ? SubscriptionViewModel.CreateFromUmbrellaItem(fontFamilyUserUmbrellaItem)
+            // LoadFontFamilyInformationAsync set earlier in the same refresh. As for the styles, an
+            // umbrella item only counts when it has a BestSubscription.
+            FontFamilySubscription = fontFamilyUserUmbrellaItem?.BestSubscription != null ? SubscriptionViewModel.CreateFromUmbrellaItem(fontFamilyUserUmbrellaItem)
                 : SubscriptionViewModel.CreateFromDataObject(_fontFamilyDataObject);
 
             // merge font family meta information for rental interactions
-            FontFamilySubscription.LoadMetaInformation(metaInfoCollection.GetMetaInfo(FontFamilyId, null)[MetaInfoIntent.Rental], RentalCommand);
+            FontFamilySubscription.LoadMetaInformation(metaInfoCollection.GetMetaInfo(FontFamilyId, null)[MetaInfoIntent.OverviewRental], RentalCommand);
             // Only the family subscription gets the options popover here. Styles get theirs in the
             // loop below, and only when the family is not active.
             FontFamilySubscription.OptionsCommand = RentalOptionsHandler.ShowPopoverCommand;
@@ -1031,17 +1034,17 @@ namespace Solrelio.UI.Pages.Store
                 if (FontFamilySubscription?.IsActiveSubscription ?? false)
                 {
                     item.IsMetaInfoIncomplete = false;
-                    item.AccessoryViewStyle = AccessoryViewButtonStyle.Download;
+                    item.AccessoryViewStyle = AccessoryViewButtonStyle.VisibleAccessoryView;
                 }
                 else
                 {
                     // Rental and trial meta info both go onto the same style subscription, each
                     // bound to its own command, with the style as the parameter.
-                    item.Subscription.LoadMetaInformation(metaInfoCollection.GetMetaInfo(FontFamilyId, item.Id)[MetaInfoIntent.Rental], RentalCommand, item);
-                    item.Subscription.LoadMetaInformation(metaInfoCollection.GetMetaInfo(FontFamilyId, item.Id)[MetaInfoIntent.Trial], TrialCommand, item);
+                    item.Subscription.LoadMetaInformation(metaInfoCollection.GetMetaInfo(FontFamilyId, item.Id)[MetaInfoIntent.OverviewRental], RentalCommand, item);
+                    item.Subscription.LoadMetaInformation(metaInfoCollection.GetMetaInfo(FontFamilyId, item.Id)[MetaInfoIntent.OverviewTrial], TrialCommand, item);
                     item.Subscription.OptionsCommand = RentalOptionsHandler.ShowPopoverCommand;
                     item.IsMetaInfoIncomplete = false;
-                    item.AccessoryViewStyle = FontFamilySubscription.IsActiveSubscription ? AccessoryViewButtonStyle.Download : item.AccessoryViewStyle;
+                    item.AccessoryViewStyle = FontFamilySubscription.IsActiveSubscription ? AccessoryViewButtonStyle.VisibleAccessoryView : item.AccessoryViewStyle;
                 }
             }
         }
@@ -1056,7 +1059,7 @@ namespace Solrelio.UI.Pages.Store
             RentalActionRequest actionRequest = CreateRentalActionRequest(true, parameter);
 
             // handle rental request and refresh to reflect new subscription
-            if (await _rentalService.HandleRentalActionRequestAsync(actionRequest).ConfigureAwait(false) && actionRequest.ActionType != RentalActionTypes.DownloadFont)
+            if (await _rentalService.HandleRentalActionRequestAsync(actionRequest).ConfigureAwait(false) && actionRequest.ActionType != RentalActionTypes.Download)
             {
                 // Downloads do not reload the page. Every other successful action refreshes it so
                 // the new subscription state shows.
@@ -1074,7 +1077,7 @@ namespace Solrelio.UI.Pages.Store
             RentalActionRequest actionRequest = CreateRentalActionRequest(false, parameter);
 
             // handle rental request and refresh to reflect new subscription
-            if (await _rentalService.HandleRentalActionRequestAsync(actionRequest).ConfigureAwait(false) && actionRequest.ActionType != RentalActionTypes.DownloadFont)
+            if (await _rentalService.HandleRentalActionRequestAsync(actionRequest).ConfigureAwait(false) && actionRequest.ActionType != RentalActionTypes.Download)
             {
                 // Downloads do not reload the page. Every other successful action refreshes it so
                 // the new subscription state shows.
@@ -1084,14 +1087,14 @@ namespace Solrelio.UI.Pages.Store
 
         private RentalActionRequest CreateRentalActionRequest(bool isTrial, object model)
         {
-            // ActionType stays Unknown unless it is changed to a download below.
-            RentalActionRequest actionRequest = new RentalActionRequest(RentalActionTypes.Unknown, FontFamilyId);
+            // ActionType stays ModalDialog unless it is changed to a download below.
+            RentalActionRequest actionRequest = new RentalActionRequest(RentalActionTypes.ModalDialog, FontFamilyId);
 
             // A FontViewModel parameter targets one style. Any other parameter, including null,
             // targets the whole family and carries its style count.
             if (model is FontViewModel font)
             {
-                actionRequest.MetaIntent = MetaInfoIntent.RentalFontStyle;
+                actionRequest.MetaIntent = MetaInfoIntent.ModalRental;
                 actionRequest.FontId = font.Id;
                 actionRequest.FontName = font.Name;
                 actionRequest.FileExtension = font.FileExtension;
@@ -1099,30 +1102,30 @@ namespace Solrelio.UI.Pages.Store
                 // translate rental to download request automatically
                 if (font.Subscription?.IsPaidInFull ?? false)
                 {
-                    actionRequest.ActionType = RentalActionTypes.DownloadFont;
+                    actionRequest.ActionType = RentalActionTypes.Download;
                 }
             }
             else
             {
-                // Family requests also use RentalFontStyle as their intent. They differ from style
+                // Family requests also use ModalRental as their intent. They differ from style
                 // requests by having no FontId and by carrying StylesCount.
-                actionRequest.MetaIntent = MetaInfoIntent.RentalFontStyle;
+                actionRequest.MetaIntent = MetaInfoIntent.ModalRental;
                 actionRequest.FontName = FontFamilyName;
                 actionRequest.StylesCount = StylesCount;
 
                 // translate rental to download request automatically
                 if (FontFamilySubscription?.IsPaidInFull ?? false)
                 {
-                    actionRequest.ActionType = RentalActionTypes.DownloadFont;
+                    actionRequest.ActionType = RentalActionTypes.Download;
                 }
             }
 
             // A trial always overrides the action type chosen above. A style that is paid in full
-            // still sends a trial request with an Unknown action instead of a download.
+            // still sends a trial request with a ModalDialog action instead of a download.
             if (isTrial)
             {
-                actionRequest.ActionType = RentalActionTypes.Unknown;
-                actionRequest.MetaIntent = MetaInfoIntent.TrialFontStyle;
+                actionRequest.ActionType = RentalActionTypes.ModalDialog;
+                actionRequest.MetaIntent = MetaInfoIntent.ModalTrial;
             }
 
             return actionRequest;

@@ -68,7 +68,7 @@ namespace Solrelio.UI.Pages.Store
 			private readonly IFontService _fontService;
 
 			public TypeFoundriesDataSource(ICacheFacade cacheFacade, IFontService fontService)
-				: base(cacheFacade, resultsPerPage: 25, allowItemsSourceRefresh: true)
+				: base(cacheFacade, maxQueryItems: 25, autoRefresh: true)
 			{
 				_fontService = fontService;
 			}
@@ -78,13 +78,13 @@ namespace Solrelio.UI.Pages.Store
 				int offset, int limit, string sortingKey, string searchText)
 			{
 				// Offset and limit are not passed, so each call asks for the whole foundry list
-				// rather than one page; throwExceptions: false means a failed call returns a
-				// response instead of throwing.
+				// rather than one page; an error that OnApiCallError handles gives a null response
+				// instead of throwing.
 				var response = await ApiClient.ApiCall(
 					() => _fontService.ListTypeFoundries(null, null,
 						sortingKey, 0,
 						"small", null,
-						cancellationToken), throwExceptions: false).ConfigureAwait(false);
+						cancellationToken), false).ConfigureAwait(false);
 				return response;
 			}
 

@@ -166,7 +166,7 @@ namespace Solrelio.UI.Pages.Store
 			PopulateViewModel();
 
 			var response = await ApiClient.ApiCall(
-				() => _fontService.GetTypeFoundry(configuration.FoundryId, width: "full", cancellationToken: cancellationToken), throwExceptions: false).ConfigureAwait(false);
+				() => _fontService.GetTypeFoundry(configuration.FoundryId, output: "full", cancellationToken: cancellationToken), false).ConfigureAwait(false);
 
 			// Breadcrumbs are rebuilt after the name is known; before that the last crumb reads
 			// "Loading...".
@@ -195,7 +195,7 @@ namespace Solrelio.UI.Pages.Store
 			{
 				// Only runs when data arrived, so the clearing call does not start a font load for
 				// a null foundry.
-				ResetSorting(raiseSortingChanged: true);
+				ResetSorting(allowAutoRefresh: true);
 
 				if (dataObject.Authors != null)
 				{
@@ -216,7 +216,7 @@ namespace Solrelio.UI.Pages.Store
 			private readonly IFontService _fontService;
 
 			public FoundryFontsBrowserDataSource(ICacheFacade cacheFacade, IFontService fontService)
-				: base(cacheFacade, resultsPerPage: 25, allowItemsSourceRefresh: true)
+				: base(cacheFacade, maxQueryItems: 25, autoRefresh: true)
 			{
 				_fontService = fontService;
 			}
@@ -234,7 +234,7 @@ namespace Solrelio.UI.Pages.Store
 						0,
 						"small",
 						null,
-						cancellationToken), throwExceptions: false).ConfigureAwait(false);
+						cancellationToken), false).ConfigureAwait(false);
 				return response;
 			}
 

@@ -271,7 +271,7 @@ namespace Solrelio.UI.Pages.Store
         {
             get
             {
-                return this.CreateShowContentPageCommand(Common.ContentPages.CuratedCollections);
+                return this.CreateShowContentPageCommand(ContentPages.CuratedCollectionsBrowser);
             }
         }
 
@@ -279,7 +279,7 @@ namespace Solrelio.UI.Pages.Store
         {
             get
             {
-                return this.CreateShowContentPageCommand(Common.ContentPages.FontDetail, p => new FontDetailPageConfiguration(p as string));
+                return this.CreateShowContentPageCommand(ContentPages.FontDetail, p => new FontDetailPageConfiguration(p as string));
             }
         }
 
@@ -287,7 +287,7 @@ namespace Solrelio.UI.Pages.Store
         {
             get
             {
-                return this.CreateShowContentPageCommand(Common.ContentPages.CuratedCollectionDetail, p => new CuratedCollectionDetailConfiguration(p as string));
+                return this.CreateShowContentPageCommand(ContentPages.CuratedCollectionDetail, p => new CuratedCollectionDetailConfiguration(p as string));
             }
         }
 
@@ -336,7 +336,7 @@ namespace Solrelio.UI.Pages.Store
 
             var tasks = new[]
             {
-                RefreshItemsSourceAsync(CollectionRefreshModes.CacheOnly),
+                RefreshItemsSourceAsync(CollectionRefreshModes.PopulateOnce),
                 LoadAndPopulateCarouselAsync(cancellationToken),
                 LoadAndPopulateCuratedCollectionsAsync(cancellationToken)
             };
@@ -382,9 +382,9 @@ namespace Solrelio.UI.Pages.Store
             {
                 LimitedItemsSource.BeginUpdate();
 
-                // ForceApiRequest bypasses the cache for the new filter on an explicit user
-                // switch, unlike page activation, which uses CacheOnly.
-                await RefreshItemsSourceAsync(CollectionRefreshModes.ForceApiRequest).ConfigureAwait(true);
+                // ReplaceExisting swaps in the new filter's items on an explicit user switch,
+                // unlike page activation, which populates only once.
+                await RefreshItemsSourceAsync(CollectionRefreshModes.ReplaceExisting).ConfigureAwait(true);
             }
             finally
             {
@@ -392,7 +392,7 @@ namespace Solrelio.UI.Pages.Store
             }
         }
 
-        protected override async Task RefreshItemsSourceAsync(CollectionRefreshModes refreshMode = CollectionRefreshModes.CacheOnly)
+        protected override async Task RefreshItemsSourceAsync(CollectionRefreshModes refreshMode = CollectionRefreshModes.PopulateOnce)
         {
             // Every refresh ends by asking the view to resend its column count, which reapplies
             // the visible limit to the new items.
@@ -478,13 +478,13 @@ namespace Solrelio.UI.Pages.Store
             switch (promoBannerViewModel.LinkType)
             {
                 case PromoBannerViewModel.LinkTypes.FontFamily:
-                    PostViewModelMessage(this.CreateShowContentPageMessage(Common.ContentPages.FontDetail, new FontDetailPageConfiguration(promoBannerViewModel.LinkRef)));
+                    PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.FontDetail, new FontDetailPageConfiguration(promoBannerViewModel.LinkRef)));
                     break;
                 case PromoBannerViewModel.LinkTypes.Foundry:
-                    PostViewModelMessage(this.CreateShowContentPageMessage(Common.ContentPages.FoundryDetail, new FoundryDetailPageConfiguration(promoBannerViewModel.LinkRef)));
+                    PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.FoundryDetail, new FoundryDetailPageConfiguration(promoBannerViewModel.LinkRef)));
                     break;
                 case PromoBannerViewModel.LinkTypes.Link:
-                    PostViewModelMessage(this.CreateShowContentPageMessage(Common.ContentPages.Website, new WebViewPageConfiguration(promoBannerViewModel.LinkRef)));
+                    PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.WebView, new WebViewPageConfiguration(promoBannerViewModel.LinkRef)));
                     break;
             }
         }
@@ -508,7 +508,7 @@ namespace Solrelio.UI.Pages.Store
                 }
             }
 
-            PostViewModelMessage(this.CreateShowContentPageMessage(Common.ContentPages.FontsBrowser, navigationConfiguration));
+            PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.FontsBrowser, navigationConfiguration));
         }
 
         #endregion

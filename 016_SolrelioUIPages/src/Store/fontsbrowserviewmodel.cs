@@ -17,7 +17,6 @@ using Solrelio.Data.Services;
 using Solrelio.UI.Common;
 using Solrelio.UI.Common.Support;
 using Solrelio.UI.Common.ViewModels;
-using Solrelio.UI.Components.Extensions;
 using Solrelio.UI.Pages.Messages;
 using Solrelio.UI.Pages.Store.ViewModels;
 using System;
@@ -153,16 +152,19 @@ namespace Solrelio.UI.Pages.Store
                     {
                         string itemCountPart = Translator.TranslateNum("{0} search result", "{0} search results", ItemsSource?.TotalCount ?? 0);
                         string typePart = SuggestionTypes.GetNameForType(searchInfo.Type);
+                        // The caption is formatted once more with the count, so braces in the
+                        // search text are doubled to stay literal.
+                        string searchText = searchInfo.Text?.Replace("{", "{{").Replace("}", "}}");
 
                         // Without a suggestion type name the text reads, for example, 3 search
                         // results for "text"; with one, the lower-cased type name is inserted
                         // before the quoted text.
                         if (typePart is null)
                         {
-                            return Translator.TranslateFormat("{0} for \"{1}\"", itemCountPart, searchInfo.Text);
+                            return Translator.TranslateFormat("{0} for \"{1}\"", itemCountPart, searchText);
                         }
 
-                        return Translator.TranslateFormat("{0} for {1} \"{2}\"", itemCountPart, typePart.ToLower(), searchInfo.Text);
+                        return Translator.TranslateFormat("{0} for {1} \"{2}\"", itemCountPart, typePart.ToLower(), searchText);
                     }
                 }
 
@@ -254,7 +256,7 @@ namespace Solrelio.UI.Pages.Store
         {
             return new DelegatingCommand(async () =>
             {
-                await RefreshItemsSourceAsync(CollectionRefreshModes.HintForMore).ConfigureAwait(true);
+                await RefreshItemsSourceAsync(CollectionRefreshModes.Append).ConfigureAwait(true);
             },
             () => IsConfigured
                   && !ItemsSource.IsLoading
@@ -437,7 +439,7 @@ namespace Solrelio.UI.Pages.Store
                 // Scrolls to the top before reloading from the start, since earlier pages no
                 // longer match.
                 SendControlMessage("scroll.top");
-                await RefreshItemsSourceAsync(CollectionRefreshModes.Start).ConfigureAwait(true);
+                await RefreshItemsSourceAsync(CollectionRefreshModes.ReplaceExisting).ConfigureAwait(true);
             }
         }
 

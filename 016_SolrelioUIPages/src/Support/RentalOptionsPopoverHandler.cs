@@ -17,8 +17,6 @@ using Solrelio.Rentals;
 using Solrelio.Rentals.Dialogs;
 using Solrelio.UI.Common;
 using Solrelio.UI.Common.ViewModels;
-using Solrelio.UI.Components.Behaviours;
-using Solrelio.UI.Dialogs;
 
 namespace Solrelio.UI.Pages.Support
 {
@@ -144,7 +142,7 @@ namespace Solrelio.UI.Pages.Support
 			// The reports page URL is built from the user subscription id passed as the command
 			// parameter.
 			var reportsPageUrl = SolrelioUrlBuilder.BuildAccountReportsUrl(userSubscriptionId);
-			var message = _parentViewModel.CreateShowContentPageMessage(ContentPages.WebViewPage, new WebViewPageConfiguration(reportsPageUrl, Translator.@_("Reports")));
+			var message = _parentViewModel.CreateShowContentPageMessage(ContentPages.WebView, new WebViewPageConfiguration(reportsPageUrl, Translator.@_("Reports")));
 			_parentViewModel.PostViewModelMessage(message);
 		}
 
@@ -152,12 +150,12 @@ namespace Solrelio.UI.Pages.Support
 		{
 			// Shared emails are sent with the request so the dialog can show the current sharing
 			// list; a null Sharings list sends null.
-			var request = new RentalActionRequest(RentalActionTypes.Add, subscription.FontFamilyId, subscription.FontId)
+			var request = new RentalActionRequest(RentalActionTypes.ModalDialog, subscription.FontFamilyId, subscription.FontId)
 			{
 				FontName = subscription.FontName ?? subscription.FontFamilyName,
 				StylesCount = subscription.StylesCount,
 				ShareEmails = subscription.Sharings?.Select(i => i.Email).ToArray(),
-				MetaIntent = MetaInfoIntent.ManageAccess,
+				MetaIntent = MetaInfoIntent.ModalAddSharing,
 				ActionDelegateAsync = CreateActionDelegateForUmbrellaItem(subscription.UmbrellaItemId)
 			};
 
@@ -174,13 +172,13 @@ namespace Solrelio.UI.Pages.Support
 			var subscription = sharing.Subscription;
 			// The removed email goes in RemovedEmail; ShareEmails still lists every current
 			// sharing.
-			var request = new RentalActionRequest(RentalActionTypes.Add, subscription.FontFamilyId, subscription.FontId)
+			var request = new RentalActionRequest(RentalActionTypes.ModalDialog, subscription.FontFamilyId, subscription.FontId)
 			{
 				FontName = subscription.FontName ?? subscription.FontFamilyName,
 				StylesCount = subscription.StylesCount,
 				ShareEmails = subscription.Sharings?.Select(i => i.Email).ToArray(),
 				RemovedEmail = sharing.Email,
-				MetaIntent = MetaInfoIntent.RemoveAccess,
+				MetaIntent = MetaInfoIntent.ModalRemoveSharing,
 				ActionDelegateAsync = CreateActionDelegateForUmbrellaItem(subscription.UmbrellaItemId)
 			};
 
@@ -231,11 +229,11 @@ namespace Solrelio.UI.Pages.Support
 		private async void UpgradeRentalCommand_ExecuteAction(SubscriptionViewModel subscription)
 		{
 			// Only the family is passed, with no font id, and no action delegate is set.
-			var request = new RentalActionRequest(RentalActionTypes.Add, subscription.FontFamilyId, null)
+			var request = new RentalActionRequest(RentalActionTypes.ModalDialog, subscription.FontFamilyId, null)
 			{
 				FontName = subscription.FontFamilyName,
 				StylesCount = subscription.StylesCount,
-				MetaIntent = MetaInfoIntent.Upgrade
+				MetaIntent = MetaInfoIntent.ModalRental
 			};
 
 			await _rentalService.HandleRentalActionRequestAsync(request).ConfigureAwait(true);

@@ -62,7 +62,7 @@ namespace Solrelio.Tests
 
                 Assert.Equal(new[] { "enc1", "enc2" }, data.Encodings.Encodings.Keys.OrderBy(k => k));
                 Assert.Same(data.Encodings["enc1"], data.Encodings.Languages["enc1-lang-en"].Encoding);
-                var serif = data.FindFilterNodeBySlug(FilterNodeSlugs.ROOT_CATEGORY).FindBySlug(FilterNodeSlugs.CATEGORY_SERIF);
+                var serif = data.FindFilterNodeBySlugPath(FilterNodeSlugs.CATEGORY_SERIF);
                 Assert.Equal(("serif", FilterNodeTypes.FilteringNode, 0), (serif.ApiId, serif.Type, serif.Level));
                 Assert.Equal(3, data.Options.GetIntValue("database.version"));
                 Assert.Equal(data.Encodings.LastTimestamp, data.Options.GetLongValue("EncodingsCollection.lastTimestamp"));

@@ -189,13 +189,14 @@ namespace Solrelio.UI.Pages.Store.Components
         /// </summary>
         private static void FilterNodesProperty_OnPropertyChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs eventArgs)
         {
-            // Rebuilds both lists; the active node is not cleared, so a new set only gets a fresh
-            // main list if a different node is set.
+            // Rebuilds both lists; the active node is cleared too, so the first node of the new
+            // set becomes active and fills the main list.
             if (depObj is AdvancedFilterPopupButton popupButton)
             {
                 // Update the current 'SidebarItemsSource'.
                 popupButton.SidebarItemsSource.Clear();
                 popupButton.MainItemsSource.Clear();
+                popupButton._activeSidebarNode = null;
                 if (eventArgs.NewValue is IEnumerable<FilterNodeViewModel> filterNodes)
                 {
                     foreach (var node in filterNodes.Where(fn => fn.Level == 0))

@@ -122,10 +122,10 @@ namespace Solrelio.UI.Pages.Store.ViewModels
             SlugPath = filterNode.SlugPath;
             Name = filterNode.Name;
             TagName = !string.IsNullOrWhiteSpace(filterNode.TagName) ? filterNode.TagName : null;
-            IsFiltering = filterNode.Type == FilterNodeTypes.Filtering;
+            IsFiltering = filterNode.Type == FilterNodeTypes.FilteringNode;
             IsCommon = filterNode.IsCommon;
             // A filtering node with children acts as a heading.
-            IsHeading = filterNode.Type == FilterNodeTypes.Folder || filterNode.HasChildNodes; // If it is a filtering parent it needs to function like a heading.
+            IsHeading = filterNode.Type == FilterNodeTypes.HeadingNode || filterNode.HasChildNodes; // If it is a filtering parent it needs to function like a heading.
             IsFirstChild = filterNode.IsFirstChild;
             HasChildNodes = filterNode.ChildNodes?.Count > 0;
             Level = filterNode.Level;
@@ -138,7 +138,7 @@ namespace Solrelio.UI.Pages.Store.ViewModels
                 IsHeading = true;
             }
 
-            if (parentNode != null && parentNode.Type == FilterNodeTypes.Filtering && parentNode.HasChildNodes)
+            if (parentNode != null && parentNode.Type == FilterNodeTypes.FilteringNode && parentNode.HasChildNodes)
             {
                 // Children of a filtering parent are indented by their level; level 2 gives a left
                 // margin of 8 + 32 = 40.
