@@ -12,7 +12,6 @@ using System.Windows.Input;
 using Belvodex.Commons.Collections;
 using Belvodex.Commons.Data;
 using Belvodex.Commons.Exceptions;
-using Belvodex.Commons.Tasks;
 using Belvodex.Gettext.Utilities;
 using Belvodex.MVVM.Core;
 using Belvodex.MVVM.Messages;
@@ -130,7 +129,7 @@ namespace Solrelio
                     string dudLink = match.Groups[1].Value;
                     string authenticationToken = match.Groups[2].Value;
 
-                    _viewModel.PostViewModelMessage(_viewModel.CreateShowContentPageMessage(ContentPages.CollectionBrowser, new CollectionBrowserPageConfiguration(dudLink, authenticationToken)));
+                    _viewModel.PostViewModelMessage(_viewModel.CreateShowContentPageMessage(ContentPages.CollectionBrowser, new CollectionBrowserPageConfiguration(dudLink, authenticationToken, isExternalLink: true)));
                     return true;
                 }
                 return false;
@@ -351,9 +350,9 @@ namespace Solrelio
         public ICommand SignInCommand => new DelegatingCommand(SignInCommand_ExecuteAction);
         public ICommand SignOutCommand => new DelegatingCommand(SignOutCommand_ExecuteAction);
 
-        public ICommand AccountOverviewCommand => this.CreateShowContentPageCommand(ContentPages.AccountOverview, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.WebPortalAccountOverview));
-        public ICommand AccountReportsCommand => this.CreateShowContentPageCommand(ContentPages.AccountReports, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.WebPortalAccountReports));
-        public ICommand AccountRedeemCommand => this.CreateShowContentPageCommand(ContentPages.AccountRedeem, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.WebPortalAccountRedeem));
+        public ICommand AccountOverviewCommand => this.CreateShowContentPageCommand(ContentPages.AccountOverview, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.AccountOverview));
+        public ICommand AccountReportsCommand => this.CreateShowContentPageCommand(ContentPages.AccountReports, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.AccountReports));
+        public ICommand AccountRedeemCommand => this.CreateShowContentPageCommand(ContentPages.AccountRedeem, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.AccountRedeem));
         public ICommand AboutCommand => new DelegatingCommand(AboutCommand_ExecuteAction);
         public ICommand SearchCommand => new DelegatingCommand<object>(SearchCommand_ExecuteAction);
 
@@ -391,7 +390,7 @@ namespace Solrelio
                 return;
             }
 
-            _authSession.Logout(true, LoginStateChangeReason.UserRequested);
+            _authSession.Logout(true, LoginStateChangeReason.Logout);
         }
 
 
@@ -468,13 +467,13 @@ namespace Solrelio
         {
             IMvvmMessageBoxService mbService = _container.GetInstance<IMvvmMessageBoxService>();
             // Cancel is the default button. Only an explicit OK terminates the agent.
-            if (mbService.ShowMessageBox(this, Translator._("QuataNor is required when running application. Terminating agent will terminate application as well."), Translator._("Terminate Telneza Agent"), MvvmButtons.OkCancel, MvvmDialogTypes.Warning, MvvmDialogResult.Cancel) == MvvmDialogResult.OK)
+            if (mbService.ShowMessageBox(this, Translator._("QuataNor is required when running application. Terminating agent will terminate application as well."), Translator._("Terminate Telneza Agent"), MvvmButtons.OkCancel, MvvmDialogTypes.Warning, MvvmDialogResult.Cancel) == MvvmDialogResult.Ok)
             {
                 QuataNorConnection quataNorConnection = new QuataNorConnection();
                 // Waits for the agent to exit before shutting the app down, since the app cannot
                 // run without it.
                 quataNorConnection.TerminateRunningAgentInstance(reason: TerminationReasons.Normal, waitUntilTerminates: true);
-                App.Current.Shutdown();
+                Application.Current.Shutdown();
                 return;
             }
         }
@@ -551,8 +550,8 @@ namespace Solrelio
             IMvvmMessageBoxService mbService = _container.GetInstance<IMvvmMessageBoxService>();
             switch (error.Error)
             {
-                case ApiCallErrors.InvalidAccessToken:
-                    _authSession.Logout(true, LoginStateChangeReason.UserRequested);
+                case ApiCallErrors.BadAccessToken:
+                    _authSession.Logout(true, LoginStateChangeReason.InvalidAccessToken);
                     // Swapping in an OperationCanceledException makes the failed call end as a
                     // cancellation, so no further error handling runs on top of the logout and
                     // message box.
@@ -560,28 +559,21 @@ namespace Solrelio
                     ViewDispatcher.Invoke(() => { mbService.ShowMessageBox(this, error.Message, error.Title, dialogType: MvvmDialogTypes.Error); });
                     return;
 
-                case ApiCallErrors.PaymentProviderRenewalFailed:
-                case ApiCallErrors.UserNameAlreadyTaken:
-                case ApiCallErrors.EmailAlreadyTaken:
-                case ApiCallErrors.NotAllowed:
-                case ApiCallErrors.OperationNotAllowed:
-                case ApiCallErrors.InvalidEmailAddress:
-                case ApiCallErrors.DocumentNotFound:
-                case ApiCallErrors.PasswordsDoNotMatch:
-                case ApiCallErrors.CollectionMaximalFontCountSurpassed:
-                case ApiCallErrors.CollectionCountReachedLimit:
+                case ApiCallErrors.AuthorisationFailed:
+                case ApiCallErrors.InvalidEmail:
+                case ApiCallErrors.EntityNotExists:
                     HandleErrorWithUserPresentableException(eventArgs, error.Message, error.Title, error.Code);
                     return;
 
-                case ApiCallErrors.ResourceNotFound:
+                case ApiCallErrors.HttpNotFound:
                     this.HandleErrorWithErrorScreen(eventArgs, Solrelio.SharedResources.SolrelioMessages.ApiErrorInvalidApiCall404, code: error.Code);
                     return;
 
-                case ApiCallErrors.BadRequest:
+                case ApiCallErrors.HttpBadRequest:
                     this.HandleErrorWithErrorScreen(eventArgs, Solrelio.SharedResources.SolrelioMessages.ApiErrorInvalidApiCall404, code: error.Code);
                     return;
 
-                case ApiCallErrors.CollectionWrongHash:
+                case ApiCallErrors.UserCollectionWrongHash:
                     this.HandleErrorWithErrorScreen(
                         eventArgs: eventArgs,
                         message: Solrelio.SharedResources.SolrelioMessages.ApiErrorCollectionWrongHashMessage,
@@ -621,12 +613,12 @@ namespace Solrelio
         {
             switch (newState)
             {
-                case WindowStates.Activated:
-                    // The update service runs only while the window is active and is stopped on
-                    // deactivation.
+                case WindowStates.Opened:
+                    // The update service runs while the window is open and is stopped when it
+                    // closes.
                     _sparkleUpdateService.InitializeService();
                     break;
-                case WindowStates.Deactivated:
+                case WindowStates.Closed:
                     _sparkleUpdateService.TerminateService();
                     break;
             }
@@ -725,7 +717,7 @@ namespace Solrelio
                 LoggedUserFullName = _authSession.User?.Name;
                 switch (loginStateChangedMessage.StateChangeReason)
                 {
-                    case LoginStateChangeReason.UserRequested:
+                    case LoginStateChangeReason.Logout:
                     case LoginStateChangeReason.InvalidAccessToken:
                         // Logging out by request or with an invalid token returns to the logo page
                         // with history cleared. Other reasons leave the current page in place.
@@ -769,11 +761,11 @@ namespace Solrelio
             switch (loginDialog.LoginDialogResult)
             {
                 case LoginDialogResults.RegisterRequest:
-                    this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.Web, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.WebPortalAccountRegister)));
+                    this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.WebView, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.Registration)));
 
                     break;
                 case LoginDialogResults.LostPasswordRequest:
-                    this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.Web, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.WebPortalAccountLostPwd)));
+                    this.PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.WebView, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.LostPassword)));
                     break;
                 case LoginDialogResults.SignedIn:
                     return loginDialog.DialogResult;
@@ -797,7 +789,7 @@ namespace Solrelio
             })).ConfigureAwait(false);
 
             // True only when the dialog ended as SignedIn with an OK result.
-            return HandleLoginDialogResult(loginDialog) == MvvmDialogResult.OK;
+            return HandleLoginDialogResult(loginDialog) == MvvmDialogResult.Ok;
         }
 
         public void HandleSolrelioControlProcessRequestUri(Uri requestUri)
@@ -819,12 +811,12 @@ namespace Solrelio
 
             // Null when the dialog is not confirmed. Otherwise this is the ActionResult produced
             // by InternalCreateCollectionAsync.
-            return dialogResult == MvvmDialogResult.OK ? createDialog.ActionResult as string : null;
+            return dialogResult == MvvmDialogResult.Ok ? createDialog.ActionResult as string : null;
         }
 
         private async Task<object> InternalCreateCollectionAsync(string collectionName)
         {
-            UserCollection userCollection = await _authSession.UserCollections.CreateCollectionAsync(collectionName, default).ConfigureAwait(true);
+            var userCollection = await _authSession.UserCollections.CreateCollectionAsync(collectionName, default).ConfigureAwait(true);
             // The collection Id becomes the dialog's ActionResult.
             return userCollection.Id;
         }

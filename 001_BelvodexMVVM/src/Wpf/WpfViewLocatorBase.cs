@@ -17,6 +17,13 @@ namespace Belvodex.MVVM.Wpf
             // first lookup.
             if (viewModel.View != null)
             {
+                // A view shared by view models of one type may show a newer one meanwhile (history
+                // back), so it is bound to this view model again.
+                if (viewModel.View is ContentControl sharedView)
+                {
+                    sharedView.DataContext = viewModel;
+                }
+
                 return viewModel.View;
             }
 

@@ -6,14 +6,12 @@ using Belvodex.MVVM.Messages;
 using Belvodex.MVVM.Wpf;
 using Solrelio.Auth;
 using Solrelio.Auth.Collections;
-using Solrelio.Data.Common.Services;
 using Solrelio.i18n;
 using Solrelio.Rentals.Collections;
 using Solrelio.Rentals;
 using Solrelio.Services;
 using Solrelio.Services.Airbrake;
 using Solrelio.Services.SoftwareUpdate;
-using Solrelio.SupportingObjects.API;
 using Solrelio.UI.Common;
 using Solrelio.UI.Pages;
 using Solrelio.UI.Pages.Collections;
@@ -73,14 +71,14 @@ namespace Solrelio.Controls
         public ICommand ShowRentalsCommand => this.CreateShowContentPageCommand(ContentPages.Rentals);
         public ICommand ShowFreeTrialsCommand => this.CreateShowContentPageCommand(ContentPages.FreeTrials);
         public ICommand ShowSharedFontsCommand => this.CreateShowContentPageCommand(ContentPages.SharedFonts);
-        public ICommand ShowWebfontsCommand => this.CreateShowContentPageCommand(ContentPages.WebFonts);
+        public ICommand ShowWebfontsCommand => this.CreateShowContentPageCommand(ContentPages.Webfonts);
 
         public ICommand ShowStorefrontCommand => this.CreateShowContentPageCommand(ContentPages.Storefront);
-        public ICommand ShowFontsCommand => this.CreateShowContentPageCommand(ContentPages.Fonts);
-        public ICommand ShowFoundriesCommand => this.CreateShowContentPageCommand(ContentPages.Foundries);
-        public ICommand ShowFontsInUseCommand => this.CreateShowContentPageCommand(ContentPages.Resource, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.FontsInUse));
-        public ICommand ShowFoundryBannersCommand => this.CreateShowContentPageCommand(ContentPages.FoundryBanners, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.Banner));
-        public ICommand ShowCuratedCollectionsCommand => this.CreateShowContentPageCommand(ContentPages.CuratedCollections);
+        public ICommand ShowFontsCommand => this.CreateShowContentPageCommand(ContentPages.FontsBrowser);
+        public ICommand ShowFoundriesCommand => this.CreateShowContentPageCommand(ContentPages.FoundriesBrowser);
+        public ICommand ShowFontsInUseCommand => this.CreateShowContentPageCommand(ContentPages.WebView, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.DiscoverFontsInUse));
+        public ICommand ShowFoundryBannersCommand => this.CreateShowContentPageCommand(ContentPages.FoundryBanners, WebViewPageConfiguration.ConfigurationForViewType(WebViewTypes.DiscoverFoundryBanners));
+        public ICommand ShowCuratedCollectionsCommand => this.CreateShowContentPageCommand(ContentPages.CuratedCollectionsBrowser);
 
         /// <summary>
         /// Unlike UserCollections, this accesses the session directly and throws if the cast in the
@@ -111,7 +109,7 @@ namespace Solrelio.Controls
 
         /// <summary>
         /// Detail pages map to the menu entry of their parent list, so the parent stays
-        /// highlighted. For example, FontView highlights Fonts.
+        /// highlighted. For example, FontDetail highlights FontsBrowser.
         /// </summary>
         protected override void DidReceivedViewModelMessage(IViewModelMessage viewModelMessage)
         {
@@ -120,20 +118,20 @@ namespace Solrelio.Controls
                 CurrentMenuItemId = updateMainMenuMessage.MenuItemId;
                 switch (updateMainMenuMessage.CurrentContentPage)
                 {
-                    case ContentPages.Fonts:
-                    case ContentPages.FontView:
-                        CurrentContentPage = ContentPages.Fonts;
+                    case ContentPages.FontsBrowser:
+                    case ContentPages.FontDetail:
+                        CurrentContentPage = ContentPages.FontsBrowser;
                         break;
-                    case ContentPages.Foundries:
-                    case ContentPages.FoundryView:
-                        CurrentContentPage = ContentPages.Foundries;
+                    case ContentPages.FoundriesBrowser:
+                    case ContentPages.FoundryDetail:
+                        CurrentContentPage = ContentPages.FoundriesBrowser;
                         break;
                     case ContentPages.CollectionBrowser:
                         CurrentContentPage = ContentPages.CollectionBrowser;
                         break;
-                    case ContentPages.CuratedCollections:
+                    case ContentPages.CuratedCollectionsBrowser:
                     case ContentPages.CuratedCollectionDetail:
-                        CurrentContentPage = ContentPages.CuratedCollections;
+                        CurrentContentPage = ContentPages.CuratedCollectionsBrowser;
                         break;
                     default:
                         CurrentContentPage = updateMainMenuMessage.CurrentContentPage;

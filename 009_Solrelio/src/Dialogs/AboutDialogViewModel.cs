@@ -67,7 +67,7 @@ namespace Solrelio.Dialogs
         /// <summary>
         ///     Gets the dialog result
         /// </summary>
-        public MvvmDialogResult DialogResult { get; } = MvvmDialogResult.Closed;
+        public MvvmDialogResult DialogResult { get; } = MvvmDialogResult.None;
 
         public string BuildTimestampString
         {

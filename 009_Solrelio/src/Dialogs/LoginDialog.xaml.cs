@@ -24,6 +24,17 @@ namespace Solrelio.Dialogs
         }
 
         /// <summary>
+        /// A PasswordBox's password cannot be bound, so each change is handed to the view model.
+        /// </summary>
+        private void PART_PasswordTextBox_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is LoginDialogViewModel viewModel)
+            {
+                viewModel.Password = PART_PasswordTextBox.Password;
+            }
+        }
+
+        /// <summary>
         /// Runs on every activation, not just the first, so focus is reset each time the window
         /// regains focus.
         /// </summary>

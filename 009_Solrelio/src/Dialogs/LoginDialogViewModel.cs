@@ -128,9 +128,10 @@ namespace Solrelio.Dialogs
             }
             catch (AuthException exception)
             {
-                // On an auth failure the dialog's return value decides whether the caller treats
-                // the attempt as done; other exception types are not caught here.
-                return _uiService.ShowErrorDialog(exception, this);
+                // An auth failure is shown and the sign-in counts as failed, however the error
+                // dialog was closed; other exception types are not caught here.
+                _uiService.ShowErrorDialog(exception, this);
+                return false;
             }
         }
 
@@ -157,14 +158,14 @@ namespace Solrelio.Dialogs
 
         private void LostPasswordCommand_ExecuteAction()
         {
-            this.DialogResult = MvvmDialogResult.Closed;
+            this.DialogResult = MvvmDialogResult.None;
             this.LoginDialogResult = LoginDialogResults.LostPasswordRequest;
             _windowService.CloseWindow(this);
         }
 
         private void RegisterCommand_ExecuteAction()
         {
-            this.DialogResult = MvvmDialogResult.Closed;
+            this.DialogResult = MvvmDialogResult.None;
             this.LoginDialogResult = LoginDialogResults.RegisterRequest;
             _windowService.CloseWindow(this);
         }
@@ -180,10 +181,10 @@ namespace Solrelio.Dialogs
             // is set and the window closed.
             if (await this.PerformSignInWithCredentialsAsync(this.Email, this.Password).ConfigureAwait(true))
             {
-                // Only a successful sign-in reports OK; every other exit reports Closed, so
+                // Only a successful sign-in reports OK; every other exit reports None, so
                 // callers must read LoginDialogResult to tell register, lost password and cancel
                 // apart.
-                this.DialogResult = MvvmDialogResult.OK;
+                this.DialogResult = MvvmDialogResult.Ok;
                 this.LoginDialogResult = LoginDialogResults.SignedIn;
                 _windowService.CloseWindow(this);
             }
@@ -191,7 +192,7 @@ namespace Solrelio.Dialogs
 
         private void CancelDialogCommand_ExecuteAction()
         {
-            this.DialogResult = MvvmDialogResult.Closed;
+            this.DialogResult = MvvmDialogResult.None;
             this.LoginDialogResult = LoginDialogResults.Cancel;
             _windowService.CloseWindow(this);
         }

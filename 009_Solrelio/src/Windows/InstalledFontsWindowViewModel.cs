@@ -101,10 +101,13 @@ namespace Solrelio.Windows
                 var previewText = fontRecord.FontName;
                 var textColor = Color.Black;
                 Font previewFont;
+                // A family from the collection is valid only while the collection is, so it lives
+                // until the preview is drawn and encoded.
+                using var fontCollection = new PrivateFontCollection();
 
                 if (File.Exists(fontRecord.FontFileName))
                 {
-                    previewFont = new Font(GetFontFamilyForFontFile(fontRecord.FontFileName), 25f, GraphicsUnit.Pixel);
+                    previewFont = new Font(GetFontFamilyForFontFile(fontCollection, fontRecord.FontFileName), 25f, GraphicsUnit.Pixel);
                 }
                 else
                 {
@@ -125,6 +128,8 @@ namespace Solrelio.Windows
                 using (var memoryStream = new MemoryStream())
                 {
                     bitmap.Save(memoryStream, ImageFormat.Png);
+                    // Decoding starts at the stream's position, which Save left at the end.
+                    memoryStream.Position = 0;
                     bitmapImage.BeginInit();
                     bitmapImage.StreamSource = memoryStream;
                     // OnLoad decodes the image during EndInit, so the image stays valid after the
@@ -137,16 +142,13 @@ namespace Solrelio.Windows
             }
 
             /// <summary>
-            /// Loads the file into a private collection and returns its first family. A file with
+            /// Loads the file into the private collection and returns its first family. A file with
             /// no usable family makes the index throw.
             /// </summary>
-            private static FontFamily GetFontFamilyForFontFile(string fontFilePath)
+            private static FontFamily GetFontFamilyForFontFile(PrivateFontCollection fontCollection, string fontFilePath)
             {
-                using (var fontCollection = new PrivateFontCollection())
-                {
-                    fontCollection.AddFontFile(fontFilePath);
-                    return fontCollection.Families[0];
-                }
+                fontCollection.AddFontFile(fontFilePath);
+                return fontCollection.Families[0];
             }
         }
     }

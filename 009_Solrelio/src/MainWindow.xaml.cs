@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Solrelio
+{
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
