@@ -6,6 +6,7 @@ using Belvodex.Commons.UserInterface;
 using Belvodex.MVVM.Core;
 using Belvodex.MVVM.Wpf;
 using Solrelio.Services.Remote;
+using Solrelio.UI.Common.Services;
 using Solrelio.Support;
 using log4net;
 
@@ -13,7 +14,8 @@ namespace Solrelio
 {
     /// <summary>
     /// The store client's application: shows the main window, unless another Solrelio already runs,
-    /// and ends with an error dialog on an unhandled exception.
+    /// shows an exception meant for the user in the error dialog and keeps running, and ends with an
+    /// error dialog on any other unhandled exception.
     /// </summary>
     public sealed class SolrelioApp : MvvmApplication<MainWindowViewModel>
     {
@@ -23,10 +25,13 @@ namespace Solrelio
 
         private readonly ISolrelioControl _runningInstance;
 
-        public SolrelioApp(MainWindowViewModel mainWindowViewModel, IMvvmWindowService windowService, ISolrelioControl runningInstance)
+        private readonly IUIService _uiService;
+
+        public SolrelioApp(MainWindowViewModel mainWindowViewModel, IMvvmWindowService windowService, ISolrelioControl runningInstance, IUIService uiService)
             : base(mainWindowViewModel, windowService)
         {
             _runningInstance = runningInstance;
+            _uiService = uiService;
 
             Dispatcher.UnhandledException += Dispatcher_UnhandledException;
         }
@@ -70,6 +75,14 @@ namespace Solrelio
         private void Dispatcher_UnhandledException(object sender, DispatcherUnhandledExceptionEventArgs eventArgs)
         {
             var ex = eventArgs.Exception;
+            if (ex.UnwrapUserPresentableException() is IUserPresentableException presentable)
+            {
+                Logger.Warn("Showing the user an exception meant for the user.", ex);
+                _uiService.ShowErrorDialog(presentable.Message, presentable.Title);
+                eventArgs.Handled = true;
+                return;
+            }
+
             Logger.Fatal("Application encountered unhandled exception.", ex);
             ApplicationHelpers.DisplayUnhandledExceptionErrorDialog(ex.UnwrapUserPresentableException());
 

@@ -14,9 +14,18 @@ namespace Solrelio.Services.Remote
 
         public void ProcessRequestUri(string requestUri)
         {
-            using (SolrelioControlServiceReference.SolrelioControlClient client = this.CreateClientInstance())
+            // Closed after a call that succeeded, aborted after one that failed, so that the call's own
+            // exception reaches the caller rather than Close's on a faulted channel.
+            SolrelioControlServiceReference.SolrelioControlClient client = this.CreateClientInstance();
+            try
             {
                 client.ProcessRequestUri(requestUri);
+                client.Close();
+            }
+            catch
+            {
+                client.Abort();
+                throw;
             }
         }
     }

@@ -12,10 +12,12 @@ namespace Solrelio.Services.SoftwareUpdate
 
     using Belvodex.MVVM.Core;
 
+    using Solrelio.Support;
+
     public sealed class NetSparkleUpdateService
     {
         private const string SPARKLE_OS_TYPE_FORMAT = "winos-{0}";
-        private const string SPARKLE_APPCAST_URL_FORMAT = "https://api.typeshop.example/api/v2/app/sparkle/{0}?os={1}";
+        private const string SPARKLE_APPCAST_URL_FORMAT = "{0}/api/v2/app/sparkle/{1}?os={2}";
         private readonly Sparkle _sparkle;
         private readonly IMvvmWindowService _windowService;
         private readonly IMvvmMessageBoxService _messageBoxService;
@@ -30,7 +32,7 @@ namespace Solrelio.Services.SoftwareUpdate
             string appFileName = executingAssembly.ManifestModule.FullyQualifiedName;
             string osType = string.Format(SPARKLE_OS_TYPE_FORMAT, Environment.OSVersion.Version.ToString(2));
             System.Drawing.Icon appIcon = System.Drawing.Icon.ExtractAssociatedIcon(appFileName);
-            string appCastUrl = string.Format(SPARKLE_APPCAST_URL_FORMAT, assemblyVersionRevision, osType);
+            string appCastUrl = string.Format(SPARKLE_APPCAST_URL_FORMAT, ApplicationContext.SharedContext.ApiEndpointUrl, assemblyVersionRevision, osType);
             Logger.DebugFormat("Loading AppCast info from: {0}", appCastUrl);
             _sparkle = new Sparkle(appCastUrl, appIcon, SecurityMode.Unsafe)
             {
