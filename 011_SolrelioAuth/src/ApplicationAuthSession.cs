@@ -93,9 +93,9 @@ namespace Solrelio.Auth
         /// </summary>
         private async void ApplicationAuthSession_LoginStateChanged(object sender, LoginStateChangeEventArgs e)
         {
-            // AppStart and RefreshToken force a reload; every other reason, including Login, only
-            // invalidates the collection.
-            if (e.StateChangeReason == LoginStateChangeReason.AppStart || e.StateChangeReason == LoginStateChangeReason.RefreshToken)
+            // AppStart, RefreshToken and Login force a reload; every other reason only invalidates
+            // the collection.
+            if (e.StateChangeReason == LoginStateChangeReason.AppStart || e.StateChangeReason == LoginStateChangeReason.RefreshToken || e.StateChangeReason == LoginStateChangeReason.Login)
             {
                 await UserCollections.RefreshCollectionAsync(CollectionRefreshModes.ReplaceExisting).ConfigureAwait(false);
             }
@@ -133,8 +133,7 @@ namespace Solrelio.Auth
             {
                 LoadSessionFromWcfAuthResponse(response);
 
-                // Reported as Login, not RefreshToken, so the collection is invalidated rather
-                // than force-refreshed.
+                // Reported as Login, not RefreshToken; both reload the collection.
                 RaiseLoginStateChanged(LoginStateChangeReason.Login);
             }
 

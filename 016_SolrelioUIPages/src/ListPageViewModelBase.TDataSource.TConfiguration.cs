@@ -88,7 +88,6 @@ namespace Solrelio.UI.Pages
 				}
 			};
 
-			Activated += ListPageViewModelBase_Activated;
 			Deactivated += ListPageViewModelBase_Deactivated;
 		}
 
@@ -146,15 +145,17 @@ namespace Solrelio.UI.Pages
 
 		/// <summary>
 		/// Handlers are attached on every activation and removed on deactivation, so the source
-		/// never calls into a page that is not shown.
+		/// never calls into a page that is not shown. They are attached before the Activated
+		/// handlers start the refresh, which a cached answer finishes at once.
 		/// </summary>
-		private void ListPageViewModelBase_Activated(object sender, EventArgs e)
+		protected override void OnActivate()
 		{
 			if (ItemsSource != null)
 			{
 				ItemsSource.CollectionRefreshing += ItemsSource_CollectionRefreshing;
 				ItemsSource.CollectionRefreshed += ItemsSource_CollectionRefreshed;
 			}
+			base.OnActivate();
 		}
 
 		private void ListPageViewModelBase_Deactivated(object sender, EventArgs e)

@@ -36,6 +36,11 @@ namespace Solrelio.UI.Components.Controls.Buttons
         /// </summary>
         private static readonly object UserCollectionsItemsSourceLock = new object();
 
+        /// <summary>
+        /// One menu for every instance, since the shared menu items can have only one parent.
+        /// </summary>
+        private static ContextMenu SharedContextMenu;
+
         #endregion Private Static Fields
 
         private readonly ISharingService _sharingService = null;
@@ -153,6 +158,7 @@ namespace Solrelio.UI.Components.Controls.Buttons
         public ContextMenuButton()
         {
             InitializeComponent();
+            PART_ContextMenuButton.ContextMenu = SharedContextMenu ?? (SharedContextMenu = PART_ContextMenuButton.ContextMenu);
             Container container = ((ApplicationContextBase)ApplicationContext.SharedContext)?.Container;
             if (container != null)
             {

@@ -397,8 +397,8 @@ namespace Solrelio.UI.Pages.Common
                 return;
             }
             
-            this.MetaNextAvailableTier = metaInfo.ActionSubtitle;
             this.IsMetaInfoLoaded = true;
+            this.MetaNextAvailableTier = metaInfo.ActionSubtitle;
         }
         
         /// <summary>

@@ -386,6 +386,8 @@ namespace Solrelio.UI.Pages.Store
             // Forces each configured node on rather than toggling, so repeated configuration gives
             // the same result.
             configuration?.FilterNodes?.ForEach(fn => ToggleFilterNodeWithSlugPath(fn.SlugPath, true));
+            // The configured filter is the one the page loads, so removing it later reloads.
+            _previousFilterString = FilterString;
         }
 
         private async Task ResetFilterNodesActiveStateAsync(bool refreshUi = false)

@@ -12,6 +12,7 @@ using Solrelio.API.Common.Support;
 using Solrelio.API.Services.UserService;
 using Solrelio.Auth;
 using Solrelio.Data.Collections;
+using Solrelio.Data.Services;
 using Xunit;
 
 namespace Solrelio.Tests
@@ -136,6 +137,25 @@ namespace Solrelio.Tests
                 var unreachable = await service.LoginAsync(ApiServerFixture.Email, ApiServerFixture.Password);
                 Assert.False(unreachable.IsSuccess);
                 Assert.NotEmpty(unreachable.ExceptionData.ToException<AuthException>().Message);
+            }
+        }
+
+        [Fact]
+        public async Task AppSignInThroughTheAgentLoadsTheUsersCollections()
+        {
+            using (var data = new AgentDataService(_context))
+            using (var appData = ApplicationDataService.CreateDataService(_client, Path.Combine(_folder, "app.db")))
+            {
+                var agent = new QuataNorService(new AgentAuthSession(_client, data), new CountingFontManager(), data);
+                var appClient = new ApiClient(_server.Url);
+                var session = new ApplicationAuthSession(appClient.UserService, appClient, appData, agent, null);
+                var refreshed = new TaskCompletionSource<bool>();
+                session.UserCollections.CollectionRefreshed += (s, e) => refreshed.TrySetResult(true);
+
+                Assert.True((await session.LoginAsync(ApiServerFixture.Email, ApiServerFixture.Password)).Success);
+                await Task.WhenAny(refreshed.Task, Task.Delay(5000));
+
+                Assert.Equal(new[] { "uc1", "uc2" }, session.UserCollections.Select(c => c.Id).OrderBy(id => id));
             }
         }
 
