@@ -45,7 +45,7 @@ namespace SolrelioApiServer
         }
 
         private readonly HttpListener _listener = new HttpListener();
-        private readonly ServerState _state = new ServerState();
+        private readonly ServerState _state;
         private readonly List<Route> _routes = new List<Route>();
         private readonly List<string> _receivedRequests = new List<string>();
         private bool _isClosed;
@@ -54,6 +54,7 @@ namespace SolrelioApiServer
         {
             PrefixUrl = prefixUrl.EndsWith("/") ? prefixUrl : prefixUrl + "/";
             _listener.Prefixes.Add(PrefixUrl);
+            _state = new ServerState(HostUrl);
             MapRoutes();
         }
 
@@ -110,7 +111,7 @@ namespace SolrelioApiServer
             _routes.Add(new Route { Method = method, Segments = path.Split('/'), Auth = auth, Handler = handler });
 
         /// <summary>
-        /// The routes of 010's IAuthService, ICommonService, IFontService and IUserService. A
+        /// The routes of 010's IAuthService, ICommonService, IFontService and IUserService, and 004's update feed. A
         /// literal segment wins over an {id} (/userCollections/curated), so literals come first.
         /// </summary>
         private void MapRoutes()
@@ -152,6 +153,7 @@ namespace SolrelioApiServer
             Map("GET", "userWebfontDomains", Auth.Required, WebFontDomains);
             Map("POST", "userWebfontDomains", Auth.Required, CreateWebFontDomain);
             Map("PUT", "userWebfontDomains/{id}", Auth.Required, UpdateWebFontDomain);
+            Map("GET", "app/sparkle/{id}", Auth.None, Appcast);
         }
 
         private void Listen()
@@ -233,7 +235,8 @@ namespace SolrelioApiServer
             {
                 return new Reply { Bytes = Convert.FromBase64String(ASSET_PNG), ContentType = "image/png" };
             }
-            var segments = path.StartsWith(API_BASE, StringComparison.OrdinalIgnoreCase) ? path.Substring(API_BASE.Length).TrimEnd('/').Split('/') : new string[0];
+            if (!path.StartsWith(API_BASE, StringComparison.OrdinalIgnoreCase)) return Page(path, token);
+            var segments = path.Substring(API_BASE.Length).TrimEnd('/').Split('/');
             var candidates = _routes.Where(r => r.Matches(segments)).ToList();
             if (candidates.Count == 0) throw new ApiError(404, 404, "Not found", $"No route for {path}.");
             var route = candidates.FirstOrDefault(r => r.Method == method) ?? throw new ApiError(405, 1009, "Bad HTTP method", $"{method} is not served for {path}.");

@@ -41,22 +41,28 @@ namespace SolrelioApiServer
 
         private readonly Dictionary<string, Tuple<string, long>> _accessTokens = new Dictionary<string, Tuple<string, long>>();
         private readonly Dictionary<string, string> _refreshTokens = new Dictionary<string, string>();
-        private int _lastId;
+        private int _lastId = 100000;
 
         public readonly object Sync = new object();
+        public readonly string Host;
         public readonly JObject Settings;
-        public readonly List<JObject> Users, Authors, Tags, Encodings, FilterNodes, Foundries, Families, PromoBanners, Collections, UmbrellaItems, Domains;
+        public readonly List<JObject> AppVersions, Users, Authors, Tags, Encodings, FilterNodes, Foundries, Families, PromoBanners, Collections, UmbrellaItems, Domains;
         public bool IsAccountPaid;
         public bool EmbedFoundries = true;
 
         public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-        public ServerState()
+        /// <summary>
+        /// Links and foundry logos are absolute URLs on <paramref name="host"/>, the server's own.
+        /// </summary>
+        public ServerState(string host)
         {
             var seed = JObject.Parse(ReadSeed());
             Normalize(seed, Now);
             List<JObject> Load(string key) => seed[key].Cast<JObject>().ToList();
+            Host = host;
             Settings = (JObject)seed["settings"];
+            AppVersions = Load("appVersions");
             Users = Load("users");
             Authors = Load("authors");
             Tags = Load("tags");
@@ -69,11 +75,15 @@ namespace SolrelioApiServer
             UmbrellaItems = Load("userUmbrellaItems");
             Domains = Load("userWebfontDomains");
 
-            Foundries.ForEach(f => AddImages(f, "/foundries/" + f["id"], "logo"));
+            foreach (var foundry in Foundries)
+            {
+                AddImages(foundry, $"{host}/assets/Uploads/foundries/{foundry["id"]}", "logo");
+                foundry["link"] = $"{host}/foundries/{foundry["id"]}";
+            }
             foreach (var family in Families)
             {
                 AddImages(family, "/fontFamilies/" + family["id"], "image", "subscriptionImage");
-                family["link"] = family["link"] ?? "/fontFamilies/" + family["id"];
+                family["link"] = family["link"] ?? $"{host}/fontfamilies/{family["id"]}";
                 foreach (var font in Fonts(family))
                 {
                     AddImages(font, "/fonts/" + font["id"], "image", "subscriptionImage", "styleImage", "userWebfontImage");
@@ -144,7 +154,7 @@ namespace SolrelioApiServer
             return family == null ? throw new ApiError(404, 1005, "Not found", $"No font with id '{fontId}' exists.") : ById(Fonts(family), fontId);
         }
 
-        public string NewId(string prefix) => $"{prefix}-{++_lastId}";
+        public string NewId() => (++_lastId).ToString();
 
         public static void Touch(JObject o) => o["_modified"] = Now;
 
@@ -221,7 +231,7 @@ namespace SolrelioApiServer
         public JObject Umbrella(string userId, string familyId, string fontId)
         {
             var item = UmbrellaItems.FirstOrDefault(u => (string)u["_user"] == userId && (string)u["fontFamilyID"] == familyId && (string)u["fontID"] == fontId);
-            if (item == null) UmbrellaItems.Add(item = new JObject { ["id"] = NewId("ui"), ["fontFamilyID"] = familyId, ["fontID"] = fontId, ["_user"] = userId });
+            if (item == null) UmbrellaItems.Add(item = new JObject { ["id"] = NewId(), ["fontFamilyID"] = familyId, ["fontID"] = fontId, ["_user"] = userId });
             item["recordState"] = 0;
             Touch(item);
             return item;
@@ -229,7 +239,7 @@ namespace SolrelioApiServer
 
         public JObject NewSubscription(string title, int trial, long seconds) => new JObject
         {
-            ["id"] = NewId("us"), ["recordState"] = 0, ["title"] = title, ["state"] = 0, ["trial"] = trial, ["paidInFull"] = 0,
+            ["id"] = NewId(), ["recordState"] = 0, ["title"] = title, ["state"] = 0, ["trial"] = trial, ["paidInFull"] = 0,
             ["trialCanceled"] = 0, ["created"] = Now, ["started"] = Now, ["expires"] = Now + seconds, ["pageViews"] = 0,
             ["maxPageViews"] = 0, ["autoRenew"] = 0, ["autoUpgrade"] = 0, ["sharingEmails"] = new JArray(), ["sharings"] = new JArray()
         };
@@ -343,7 +353,7 @@ namespace SolrelioApiServer
             Put(o, level, "followCount", () => collection["_followers"].Count());
             Put(o, level, "coverFontImages", () => new JArray(families.Take(4).Select(f => f["image"])));
             Put(o, level, "coverFontImages2x", () => new JArray(families.Take(4).Select(f => f["image2x"])));
-            Put(o, level, "link", () => "/collections/" + collection["id"]);
+            Put(o, level, "link", () => (int)collection["type"] == 2 ? $"{Host}/curatedcollections/{collection["id"]}" : $"{Host}/usercollections/{collection["id"]}/{collection["_hash"]}");
             Put(o, level, "user", () => Project(ById(Users, (string)collection["_owner"]), Micro));
             Put(o, level, "favouriteByUser", () => collection["_favourite"] == null ? null : new JObject { ["id"] = collection["_owner"] });
             Put(o, level, "userCollectionItems", () => new JArray(Items(collection).Select(i => ItemOut(i, Small))));

@@ -112,7 +112,7 @@ namespace SolrelioApiServer
             // Both spellings of the times: 005's UserSubscriptionSharingDataObject maps neither.
             rental["sharings"] = new JArray(list.Select(e => new JObject
             {
-                ["id"] = _state.NewId("sh"), ["recordState"] = 0, ["user"] = new JObject { ["email"] = e }, ["state"] = 0,
+                ["id"] = _state.NewId(), ["recordState"] = 0, ["user"] = new JObject { ["email"] = e }, ["state"] = 0,
                 ["started"] = ServerState.Now, ["expires"] = rental["expires"], ["startedTimestamp"] = ServerState.Now, ["expiresTimestamp"] = rental["expires"]
             }));
         }
@@ -269,7 +269,7 @@ namespace SolrelioApiServer
         {
             var collection = new JObject
             {
-                ["id"] = _state.NewId("uc"), ["recordState"] = 0, ["type"] = 0, ["title"] = title, ["private"] = 0,
+                ["id"] = _state.NewId(), ["recordState"] = 0, ["type"] = 0, ["title"] = title, ["private"] = 0,
                 ["sortOrder"] = Mine(_state.Collections, c).Select(x => (int)x["sortOrder"] + 1).DefaultIfEmpty(0).Max(), ["description"] = null,
                 ["copyCount"] = 0, ["_owner"] = c.UserId, ["_hash"] = Guid.NewGuid().ToString("N"), ["_followers"] = new JArray(), ["_items"] = new JArray(), ["_modified"] = ServerState.Now
             };
@@ -283,7 +283,7 @@ namespace SolrelioApiServer
 
         private JObject AddItem(JObject collection, string familyId)
         {
-            var item = new JObject { ["id"] = _state.NewId("uci"), ["recordState"] = 0, ["sortOrder"] = ServerState.Items(collection).Count() + 1, ["fontFamilyID"] = familyId };
+            var item = new JObject { ["id"] = _state.NewId(), ["recordState"] = 0, ["sortOrder"] = ServerState.Items(collection).Count() + 1, ["fontFamilyID"] = familyId };
             ((JArray)collection["_items"]).Add(item);
             ServerState.Touch(collection);
             return item;
@@ -358,7 +358,7 @@ namespace SolrelioApiServer
             var name = ((string)c.Part("userWebfontDomain")["domain"])?.Trim().ToLowerInvariant();
             if (name == null || !Regex.IsMatch(name, @"^[a-z0-9-]+(\.[a-z0-9-]+)+$")) throw new ApiError(400, 1049, "Invalid domain", "This is not a domain name.");
             if (Mine(_state.Domains, c).Any(d => (int)d["recordState"] == 0 && (string)d["domain"] == name)) throw new ApiError(400, 1040, "Domain exists", "This domain is already listed.");
-            var domain = new JObject { ["id"] = _state.NewId("wd"), ["recordState"] = 0, ["created"] = ServerState.Now, ["domain"] = name, ["_user"] = c.UserId, ["_modified"] = ServerState.Now };
+            var domain = new JObject { ["id"] = _state.NewId(), ["recordState"] = 0, ["created"] = ServerState.Now, ["domain"] = name, ["_user"] = c.UserId, ["_modified"] = ServerState.Now };
             _state.Domains.Add(domain);
             return DomainReply(domain);
         }

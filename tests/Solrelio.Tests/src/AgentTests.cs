@@ -89,7 +89,7 @@ namespace Solrelio.Tests
             {
                 var session = new AgentAuthSession(_client, data);
                 Assert.True((await session.RefreshAccessTokenAsync()).Success);
-                Assert.Equal("usr1", session.User.Id);
+                Assert.Equal("101", session.User.Id);
 
                 session.Logout();
                 Assert.Null(data.Options.GetStringValue(RefreshTokenOptionKey));
@@ -123,7 +123,7 @@ namespace Solrelio.Tests
 
                 var response = await service.LoginAsync(ApiServerFixture.Email, ApiServerFixture.Password);
                 Assert.True(response.IsSuccess);
-                Assert.Equal(("usr1", "Dana", "Demo"), (response.User.Id, response.User.FirstName, response.User.LastName));
+                Assert.Equal(("101", "Dana", "Demo"), (response.User.Id, response.User.FirstName, response.User.LastName));
                 Assert.False(string.IsNullOrEmpty(response.AccessToken));
                 Assert.Equal(data.Options.GetStringValue(RefreshTokenOptionKey), response.RefreshToken);
                 Assert.Equal(1, fonts.Synchronizations);
@@ -155,7 +155,7 @@ namespace Solrelio.Tests
                 Assert.True((await session.LoginAsync(ApiServerFixture.Email, ApiServerFixture.Password)).Success);
                 await Task.WhenAny(refreshed.Task, Task.Delay(5000));
 
-                Assert.Equal(new[] { "uc1", "uc2" }, session.UserCollections.Select(c => c.Id).OrderBy(id => id));
+                Assert.Equal(new[] { "801", "802" }, session.UserCollections.Select(c => c.Id).OrderBy(id => id));
             }
         }
 
@@ -174,9 +174,9 @@ namespace Solrelio.Tests
                 Assert.Equal(expected, fonts.Installed.OrderBy(n => n));
                 Assert.Equal(expected, Directory.GetFiles(_context.FontsFolder).Select(Path.GetFileName).OrderBy(n => n));
                 Assert.True(fonts.GetInstalledFonts().Single(f => f.FontInstallName == "BriskSans-Regular").IsTrial);
-                Assert.Contains("GET /api/v2/fonts/f22/download?trial=1", _server.Server.ReceivedRequests);
+                Assert.Contains("GET /api/v2/fonts/10022/download?trial=1", _server.Server.ReceivedRequests);
 
-                await _client.UserService.UpdateTrialSubscription("ui2", SubscriptionRequest.CreateDeleteTrialSubscriptionRequest("ff2", "f22"));
+                await _client.UserService.UpdateTrialSubscription("2002", SubscriptionRequest.CreateDeleteTrialSubscriptionRequest("1002", "10022"));
                 await fonts.SynchronizeFontsAsync();
 
                 Assert.Equal(new[] { "BriskSans-Regular.ttf" }, fonts.Uninstalled);

@@ -125,7 +125,7 @@ namespace Solrelio.Tests
             Assert.True(collections.IsMoreAvailable);
 
             await collections.RefreshCollectionAsync(CollectionRefreshModes.Append);
-            Assert.Equal(new[] { "uc1", "uc2" }, collections.Select(c => c.Id));
+            Assert.Equal(new[] { "801", "802" }, collections.Select(c => c.Id));
             Assert.False(collections.IsMoreAvailable);
         }
     }

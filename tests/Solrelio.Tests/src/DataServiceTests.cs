@@ -60,8 +60,8 @@ namespace Solrelio.Tests
             {
                 await data.InitializeAsync(CancellationToken.None);
 
-                Assert.Equal(new[] { "enc1", "enc2" }, data.Encodings.Encodings.Keys.OrderBy(k => k));
-                Assert.Same(data.Encodings["enc1"], data.Encodings.Languages["enc1-lang-en"].Encoding);
+                Assert.Equal(new[] { "401", "402" }, data.Encodings.Encodings.Keys.OrderBy(k => k));
+                Assert.Same(data.Encodings["401"], data.Encodings.Languages["401-411"].Encoding);
                 var serif = data.FindFilterNodeBySlugPath(FilterNodeSlugs.CATEGORY_SERIF);
                 Assert.Equal(("serif", FilterNodeTypes.FilteringNode, 0), (serif.ApiId, serif.Type, serif.Level));
                 Assert.Equal(3, data.Options.GetIntValue("database.version"));
@@ -90,8 +90,8 @@ namespace Solrelio.Tests
 
                 // The seed changed before the first start, so the delta is empty: the data is the database's.
                 Assert.Collection(RequestsSince(before), r => Assert.Matches($@"^GET /api/v2/encodings\?.*timestamp={timestamp}", r));
-                Assert.Equal(new[] { "enc1", "enc2" }, data.Encodings.Encodings.Keys.OrderBy(k => k));
-                Assert.Equal("lang-ru", data.Encodings.Languages["enc2-lang-ru"].LanguageId);
+                Assert.Equal(new[] { "401", "402" }, data.Encodings.Encodings.Keys.OrderBy(k => k));
+                Assert.Equal("414", data.Encodings.Languages["402-414"].LanguageId);
                 Assert.Equal(firstNodes, data.FilterNodes.FilterNodes.Keys);
             }
         }
@@ -117,7 +117,7 @@ namespace Solrelio.Tests
                 Assert.Equal(3, data.Options.GetIntValue("database.version"));
                 await data.InitializeAsync(CancellationToken.None);
                 Assert.Matches(@"^GET /api/v2/encodings\?(?!.*timestamp)", RequestsSince(before).Single());
-                Assert.Equal("lang-en", data.Encodings.Languages["enc1-lang-en"].LanguageId);
+                Assert.Equal("411", data.Encodings.Languages["401-411"].LanguageId);
                 data.Options.SetIntValue("database.version", 1);
             }
 

@@ -59,7 +59,7 @@ namespace Solrelio.Tests
             var again = new StorefrontViewModel.StorefrontDataSource(_cache, _client.FontService) { ActiveFilterNode = bestsellers };
             await again.RefreshCollectionAsync();
 
-            Assert.Equal(new[] { "ff1", "ff4" }, first.Select(f => f.Id).OrderBy(id => id));
+            Assert.Equal(new[] { "1001", "1004" }, first.Select(f => f.Id).OrderBy(id => id));
             Assert.Equal(first.Select(f => f.Id), again.Select(f => f.Id));
             Assert.Single(FontFamilyRequests);
         }
@@ -67,15 +67,15 @@ namespace Solrelio.Tests
         [Fact]
         public async Task FoundryDetailPagesThroughTheFamiliesOfItsFoundry()
         {
-            var source = new FoundryDetailViewModel.FoundryFontsBrowserDataSource(_cache, _client.FontService) { FoundryId = "fd4" };
+            var source = new FoundryDetailViewModel.FoundryFontsBrowserDataSource(_cache, _client.FontService) { FoundryId = "604" };
 
             await source.RefreshCollectionAsync(CollectionRefreshModes.ReplaceExisting);
             Assert.Equal((26, 25, true), (source.TotalCount, source.Count, source.IsMoreAvailable));
 
             await source.RefreshCollectionAsync(CollectionRefreshModes.Append);
             Assert.False(source.IsMoreAvailable);
-            Assert.Equal(Enumerable.Range(6, 26).Select(n => "ff" + n), source.Select(f => f.Id));
-            Assert.All(FontFamilyRequests, r => Assert.Contains("foundryID=fd4", r));
+            Assert.Equal(Enumerable.Range(1006, 26).Select(n => n.ToString()), source.Select(f => f.Id));
+            Assert.All(FontFamilyRequests, r => Assert.Contains("foundryID=604", r));
         }
 
         [Fact]
@@ -85,7 +85,7 @@ namespace Solrelio.Tests
 
             await source.RefreshCollectionAsync();
 
-            Assert.Equal(new[] { "cc1", "cc2", "cc3" }, source.Select(c => c.Id).OrderBy(id => id));
+            Assert.Equal(new[] { "811", "812", "813" }, source.Select(c => c.Id).OrderBy(id => id));
             Assert.All(source, c => Assert.True(c.IsCurated));
         }
     }

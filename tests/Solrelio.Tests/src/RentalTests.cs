@@ -74,13 +74,13 @@ namespace Solrelio.Tests
         {
             Apply((await ListAsync()).UserUmbrellaItems);
 
-            Assert.Equal(new[] { "ui1" }, Ids(Items.RentalUmbrellaItems));
-            Assert.Equal(new[] { "ui2" }, Ids(Items.FreeTrialUmbrellaItems));
-            Assert.Equal(new[] { "ui3" }, Ids(Items.SharedUmbrellaItems));
-            Assert.Equal(new[] { "ui4" }, Ids(Items.WebFontUmbrellaItems));
+            Assert.Equal(new[] { "2001" }, Ids(Items.RentalUmbrellaItems));
+            Assert.Equal(new[] { "2002" }, Ids(Items.FreeTrialUmbrellaItems));
+            Assert.Equal(new[] { "2003" }, Ids(Items.SharedUmbrellaItems));
+            Assert.Equal(new[] { "2004" }, Ids(Items.WebFontUmbrellaItems));
             Assert.Equal(1, Items.ActiveFreeTrialUmbrellaItemsCount);
-            Assert.Equal("ui2", (await _rentalService.GetUmbrellaItemAsync("ff2", "f22")).Id);
-            Assert.Equal("ui1", (await _rentalService.GetUmbrellaItemAsync("ff1")).Id);
+            Assert.Equal("2002", (await _rentalService.GetUmbrellaItemAsync("1002", "10022")).Id);
+            Assert.Equal("2001", (await _rentalService.GetUmbrellaItemAsync("1001")).Id);
         }
 
         [Fact]
@@ -93,7 +93,7 @@ namespace Solrelio.Tests
             Assert.Empty(Items.RentalUmbrellaItems);
             Assert.Empty(Items.FreeTrialUmbrellaItems);
             Assert.Equal(0, Items.ActiveRentalUmbrellaItemsCount);
-            Assert.Null(await _rentalService.GetUmbrellaItemAsync("ff1"));
+            Assert.Null(await _rentalService.GetUmbrellaItemAsync("1001"));
         }
 
         [Fact]
@@ -103,50 +103,50 @@ namespace Solrelio.Tests
 
             // The server's answer to the trial delete that DeleteTrialSubscriptionAsync sends, fed
             // through the collection's AddOrUpdate as the service does.
-            var request = SubscriptionRequest.CreateDeleteTrialSubscriptionRequest("ff2", "f22");
-            Apply(new[] { (await ApiClient.ApiCall(() => _client.UserService.UpdateTrialSubscription("ui2", request))).UserUmbrellaItem });
+            var request = SubscriptionRequest.CreateDeleteTrialSubscriptionRequest("1002", "10022");
+            Apply(new[] { (await ApiClient.ApiCall(() => _client.UserService.UpdateTrialSubscription("2002", request))).UserUmbrellaItem });
 
             Assert.Empty(Items.FreeTrialUmbrellaItems);
             Assert.Equal(0, Items.ActiveFreeTrialUmbrellaItemsCount);
-            Assert.Equal(new[] { "ui1", "ui3", "ui4" }, Ids(Items));
-            Assert.Null(Items.GetUmbrellaItem("ff2", "f22"));
+            Assert.Equal(new[] { "2001", "2003", "2004" }, Ids(Items));
+            Assert.Null(Items.GetUmbrellaItem("1002", "10022"));
         }
 
         [Fact]
         public async Task RentingUnpaidEndsInThePaymentErrorAndSucceedsOncePaid()
         {
             // The dialog's default action for a rental; it shows an ApiException as the server's error.
-            var error = await Assert.ThrowsAsync<ApiException>(() => _rentalService.PerformRentalActionAsync("ff3", null, false, true, null));
+            var error = await Assert.ThrowsAsync<ApiException>(() => _rentalService.PerformRentalActionAsync("1003", null, false, true, null));
             Assert.Equal(ApiCallErrors.PaymentCardInfoMissing, error.GetContentAsError().Error);
 
             _server.Server.MarkAccountPaid();
-            var request = SubscriptionRequest.CreateRentalRequest("ff3", null, false, true, null);
+            var request = SubscriptionRequest.CreateRentalRequest("1003", null, false, true, null);
             Apply((await ApiClient.ApiCall(() => _client.UserService.PerformSubscription(request))).UserUmbrellaItems);
 
-            Assert.True(Items.RentalUmbrellaItems.Single(i => i.FontFamily.Id == "ff3").RentalSubscription.IsActive);
+            Assert.True(Items.RentalUmbrellaItems.Single(i => i.FontFamily.Id == "1003").RentalSubscription.IsActive);
         }
 
         [Fact]
         public async Task MetaInfoComesBackForTheIntentsAsked()
         {
             var request = new ListMetaInfoRequest();
-            request.AddRequestItem(MetaInfoIntent.ModalRental, "ff2", "f21");
-            request.AddRequestItem(MetaInfoIntent.ModalTrial, "ff2", "f21");
-            request.AddRequestItem(MetaInfoIntent.OverviewRental, "ff1");
+            request.AddRequestItem(MetaInfoIntent.ModalRental, "1002", "10021");
+            request.AddRequestItem(MetaInfoIntent.ModalTrial, "1002", "10021");
+            request.AddRequestItem(MetaInfoIntent.OverviewRental, "1001");
 
             var metaInfo = await _rentalService.ListMetaInfoForRequestAsync(request);
 
-            Assert.Equal(new[] { MetaInfoIntent.ModalRental, MetaInfoIntent.ModalTrial }, metaInfo.GetMetaInfo("ff2", "f21").Keys.OrderBy(i => i).ToArray());
-            Assert.True(metaInfo.GetMetaInfo("ff2", "f21")[MetaInfoIntent.ModalTrial].IsActionEnabled);
-            Assert.False(metaInfo.GetMetaInfo("ff1")[MetaInfoIntent.OverviewRental].IsActionEnabled);
+            Assert.Equal(new[] { MetaInfoIntent.ModalRental, MetaInfoIntent.ModalTrial }, metaInfo.GetMetaInfo("1002", "10021").Keys.OrderBy(i => i).ToArray());
+            Assert.True(metaInfo.GetMetaInfo("1002", "10021")[MetaInfoIntent.ModalTrial].IsActionEnabled);
+            Assert.False(metaInfo.GetMetaInfo("1001")[MetaInfoIntent.OverviewRental].IsActionEnabled);
         }
 
         [Fact]
         public async Task DownloadWritesTheFontZip()
         {
-            var file = Path.Combine(_folder, "f11.zip");
+            var file = Path.Combine(_folder, "10011.zip");
 
-            Assert.True(await _rentalService.PerformDownloadActionAsync("ff1", "f11", file));
+            Assert.True(await _rentalService.PerformDownloadActionAsync("1001", "10011", file));
             Assert.Equal(new byte[] { 0x50, 0x4B }, File.ReadAllBytes(file).Take(2));
         }
     }

@@ -80,8 +80,8 @@ namespace Solrelio.Tests
 
             await SignInAndLoadAsync();
 
-            Assert.Equal(new[] { "uc1", "uc2" }, _collections.Select(c => c.Id).OrderBy(id => id));
-            Assert.Equal("uc1", _collections.FavouritesCollection.Id);
+            Assert.Equal(new[] { "801", "802" }, _collections.Select(c => c.Id).OrderBy(id => id));
+            Assert.Equal("801", _collections.FavouritesCollection.Id);
             Assert.Equal(1, favouritesChanges);
         }
 
@@ -124,12 +124,12 @@ namespace Solrelio.Tests
             await SignInAndLoadAsync();
             var favouritesId = _collections.FavouritesCollection.Id;
 
-            Assert.True(await _collections.ToggleCollectionAssignmentAsync(favouritesId, "ff2"));
-            Assert.NotNull(_collections[favouritesId].GetItemByFontFamilyId("ff2"));
+            Assert.True(await _collections.ToggleCollectionAssignmentAsync(favouritesId, "1002"));
+            Assert.NotNull(_collections[favouritesId].GetItemByFontFamilyId("1002"));
 
-            Assert.True(await _collections.ToggleCollectionAssignmentAsync(favouritesId, "ff2"));
-            Assert.Null(_collections[favouritesId].GetItemByFontFamilyId("ff2"));
-            Assert.Equal(new[] { "BeingAdded uc1 ff2", "Confirmed uc1 ff2", "BeingRemoved uc1 ff2", "Confirmed uc1 ff2" }, _events);
+            Assert.True(await _collections.ToggleCollectionAssignmentAsync(favouritesId, "1002"));
+            Assert.Null(_collections[favouritesId].GetItemByFontFamilyId("1002"));
+            Assert.Equal(new[] { "BeingAdded 801 1002", "Confirmed 801 1002", "BeingRemoved 801 1002", "Confirmed 801 1002" }, _events);
             Assert.Empty(_messageBox.Texts);
         }
 
@@ -138,10 +138,10 @@ namespace Solrelio.Tests
         {
             await SignInAndLoadAsync();
 
-            Assert.False(await _collections.ToggleCollectionAssignmentAsync("uc2", "no-such-family"));
+            Assert.False(await _collections.ToggleCollectionAssignmentAsync("802", "no-such-family"));
 
             Assert.Single(_messageBox.Texts);
-            Assert.Equal(new[] { "BeingAdded uc2 no-such-family", "Error uc2 no-such-family" }, _events);
+            Assert.Equal(new[] { "BeingAdded 802 no-such-family", "Error 802 no-such-family" }, _events);
         }
 
         [Fact]
@@ -159,12 +159,12 @@ namespace Solrelio.Tests
             _collections.Delegate = new CreatingDelegate();
 
             // Execute is async void (as when a menu runs it): the item events tell when it is done.
-            _collections.CreateCollectionCommand.Execute("ff2");
+            _collections.CreateCollectionCommand.Execute("1002");
 
             Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(10000)));
             var created = _collections.Single(c => c.Title == "Posters");
-            Assert.NotNull(created.GetItemByFontFamilyId("ff2"));
-            Assert.Equal(new[] { $"Created {created.Id}", $"BeingAdded {created.Id} ff2", $"Confirmed {created.Id} ff2" }, _events);
+            Assert.NotNull(created.GetItemByFontFamilyId("1002"));
+            Assert.Equal(new[] { $"Created {created.Id}", $"BeingAdded {created.Id} 1002", $"Confirmed {created.Id} 1002" }, _events);
         }
     }
 }
