@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -57,7 +58,8 @@ namespace SolrelioApiServer
 
         /// <summary>
         /// filter is the JSON the client's FilterStringBuilder makes, {slug:[apiID,...]}: a family
-        /// must carry one apiID of every slug. search looks at names, keywords, tags and authors.
+        /// must carry one apiID of every slug. search is 003's SearchInfo request: "tagID:<id>"
+        /// matches the family's tags, "<field>:<text>" that field, and bare text every field.
         /// </summary>
         private IEnumerable<JObject> FilterFamilies(IEnumerable<JObject> families, string filter, string search)
         {
@@ -76,12 +78,24 @@ namespace SolrelioApiServer
             }
             if (search != null)
             {
-                families = families.Where(f => new[] { (string)f["name"], (string)f["keywords"], (string)ServerState.ById(_state.Foundries, (string)f["_foundry"])?["name"] }
-                    .Concat(ServerState.Ids(f["_tags"]).Select(id => (string)ServerState.ById(_state.Tags, id)?["title"]))
-                    .Concat(ServerState.Ids(f["_authors"]).Select(id => (string)ServerState.ById(_state.Authors, id)?["name"]))
-                    .Any(text => text?.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0));
+                var field = Regex.Match(search, "^(tagID|font-family|type-foundry|author|tag):").Groups[1].Value;
+                var text = field.Length == 0 ? search : search.Substring(field.Length + 1);
+                families = families.Where(f => field == "tagID" ? ServerState.Ids(f["_tags"]).Contains(text)
+                    : SearchedTexts(f, field).Any(s => s?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
             }
             return families;
+        }
+
+        /// <summary>
+        /// The texts of a family that a search in the field (a suggestion type, "" for all) looks at.
+        /// </summary>
+        private IEnumerable<string> SearchedTexts(JObject family, string field)
+        {
+            if (field == "" || field == "font-family") yield return (string)family["name"];
+            if (field == "") yield return (string)family["keywords"];
+            if (field == "" || field == "type-foundry") yield return (string)ServerState.ById(_state.Foundries, (string)family["_foundry"])?["name"];
+            if (field == "" || field == "tag") foreach (var id in ServerState.Ids(family["_tags"])) yield return (string)ServerState.ById(_state.Tags, id)?["title"];
+            if (field == "" || field == "author") foreach (var id in ServerState.Ids(family["_authors"])) yield return (string)ServerState.ById(_state.Authors, id)?["name"];
         }
 
         /// <summary>
@@ -114,7 +128,8 @@ namespace SolrelioApiServer
 
         /// <summary>
         /// One answer per asked intent (005's MetaInfoIntent: 1x rental, 2x trial, 3x web font),
-        /// worked out from the caller's subscriptions; an unknown intent offers no action.
+        /// worked out from the caller's subscriptions; an unknown intent offers no action. A rental
+        /// paid in full offers "Download" at the overview, the title 003's SubscriptionViewModel reads.
         /// </summary>
         private Reply MetaInfo(Call c)
         {
@@ -140,7 +155,8 @@ namespace SolrelioApiServer
             var webFontAvailable = (int)family["userWebfontsAvailable"] == 1 && font != null;
             var autoUpgrade = (int?)webFont?["autoUpgrade"] == 1;
             var (enabled, title, subtitle) =
-                intent == 10 || intent == 11 ? (rental == null, rental == null ? "Rent" : "Rented",
+                intent == 10 && (int?)rental?["paidInFull"] == 1 ? (true, "Download", "Paid in full")
+                : intent == 10 || intent == 11 ? (rental == null, rental == null ? "Rent" : "Rented",
                     rental == null ? $"{price} EUR for {_state.Settings["rentalDays"]} days" : "Rented until " + Until(rental))
                 : intent == 12 || intent == 13 ? (rental != null, intent == 12 ? "Remove sharing" : "Share", $"Share with up to {_state.Settings["maxSharings"]} people")
                 : intent == 20 || intent == 21 ? (font != null && rental == null && !trialUsed, "Try for free",
@@ -188,7 +204,7 @@ namespace SolrelioApiServer
             var font = _state.Font(c.Id, out var family);
             Downloadable(c, family, new[] { font });
             if (c.Text("zip") == "1") return Zip((string)font["fontInstallName"], new[] { font });
-            return new Reply { Bytes = ServerState.FontBytes(font), ContentType = "application/octet-stream", FileName = $"{font["fontInstallName"]}.{font["extension"]}" };
+            return new Reply { Bytes = ServerState.FontBytes, ContentType = "application/octet-stream", FileName = $"{font["fontInstallName"]}.{font["extension"]}" };
         }
 
         private Reply DownloadFontFamily(Call c)
@@ -205,7 +221,7 @@ namespace SolrelioApiServer
                 {
                     foreach (var font in fonts)
                     {
-                        var bytes = ServerState.FontBytes(font);
+                        var bytes = ServerState.FontBytes;
                         using (var entry = zip.CreateEntry($"{font["fontInstallName"]}.{font["extension"]}").Open())
                         {
                             entry.Write(bytes, 0, bytes.Length);

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
-using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace SolrelioApiServer
@@ -93,9 +92,11 @@ namespace SolrelioApiServer
             }
         }
 
+        private static string DataFile(string name) => Path.Combine(Path.GetDirectoryName(typeof(ServerState).Assembly.Location) ?? ".", "data", name);
+
         private static string ReadSeed()
         {
-            var file = Path.Combine(Path.GetDirectoryName(typeof(ServerState).Assembly.Location) ?? ".", "data", "seed.json");
+            var file = DataFile("seed.json");
             if (File.Exists(file)) return File.ReadAllText(file);
             using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("SolrelioApiServer.seed.json"))
             using (var reader = new StreamReader(stream ?? throw new FileNotFoundException("seed.json is neither beside the assembly nor embedded.")))
@@ -264,7 +265,7 @@ namespace SolrelioApiServer
                     yield return new JObject
                     {
                         ["fontID"] = font["id"], ["recordState"] = 0, ["trial"] = best["trial"], ["fontName"] = font["name"],
-                        ["fontExtension"] = font["extension"], ["fontInstallName"] = font["fontInstallName"], ["checksum"] = Checksum(font),
+                        ["fontExtension"] = font["extension"], ["fontInstallName"] = font["fontInstallName"], ["checksum"] = Checksum,
                         ["available"] = active.Count > 0 ? 1 : 0, ["autoRenew"] = best["autoRenew"], ["expires"] = best["expires"],
                         ["count"] = active.Count, ["_modified"] = covering.Max(Modified)
                     };
@@ -273,24 +274,21 @@ namespace SolrelioApiServer
         }
 
         /// <summary>
-        /// A small font file made from the font's record: an sfnt header with no tables ('OTTO'
-        /// for CFF fonts, 0x00010000 otherwise) followed by its names, padded to four bytes.
+        /// The file every font is sent as, under the font's install name: DejaVu Sans, a freely
+        /// licensed font (data/DejaVuSans.ttf, its licence beside it), read once.
         /// </summary>
-        public static byte[] FontBytes(JObject font)
-        {
-            var text = Encoding.UTF8.GetBytes($"{font["fontInstallName"]}\n{font["name"]}\n{font["id"]}\n");
-            var bytes = new byte[12 + (text.Length + 3) / 4 * 4];
-            var tag = (string)font["extension"] == "otf" ? Encoding.ASCII.GetBytes("OTTO") : new byte[] { 0, 1, 0, 0 };
-            Array.Copy(tag, bytes, 4);
-            Array.Copy(text, 0, bytes, 12, text.Length);
-            return bytes;
-        }
+        private static readonly Lazy<byte[]> FontFile = new Lazy<byte[]>(() => File.ReadAllBytes(DataFile("DejaVuSans.ttf")));
 
-        public static string Checksum(JObject font)
+        public static byte[] FontBytes => FontFile.Value;
+
+        public static string Checksum
         {
-            using (var md5 = MD5.Create())
+            get
             {
-                return string.Concat(md5.ComputeHash(FontBytes(font)).Select(b => b.ToString("x2")));
+                using (var md5 = MD5.Create())
+                {
+                    return string.Concat(md5.ComputeHash(FontBytes).Select(b => b.ToString("x2")));
+                }
             }
         }
 
@@ -357,7 +355,7 @@ namespace SolrelioApiServer
             Put(o, level, "user", () => Project(ById(Users, (string)collection["_owner"]), Micro));
             Put(o, level, "favouriteByUser", () => collection["_favourite"] == null ? null : new JObject { ["id"] = collection["_owner"] });
             Put(o, level, "userCollectionItems", () => new JArray(Items(collection).Select(i => ItemOut(i, Small))));
-            Put(o, level, "parentCollection", () => collection["_parent"] == null ? null : CollectionOut(ById(Collections, (string)collection["_parent"]), Micro));
+            Put(o, level, "parentCollection", () => collection["_parent"] == null ? null : CollectionOut(ById(Collections, (string)collection["_parent"]), Small));
             return o;
         }
 
@@ -368,8 +366,8 @@ namespace SolrelioApiServer
         };
 
         /// <summary>
-        /// An umbrella item with its family (micro, no foundry), font and owner; subscription
-        /// states show expiry (1) once the end has passed.
+        /// An umbrella item with its family (small, which has the web-font flag, style counts and
+        /// images), font and owner; subscription states show expiry (1) once the end has passed.
         /// </summary>
         public JObject UmbrellaOut(JObject item)
         {
@@ -380,7 +378,7 @@ namespace SolrelioApiServer
                 var state = (int)s["state"];
                 o[key]["state"] = (state == 0 || state == 5) && (long)s["expires"] <= Now ? 1 : state;
             }
-            o["fontFamily"] = FamilyOut(ById(Families, (string)item["fontFamilyID"]), Micro);
+            o["fontFamily"] = FamilyOut(ById(Families, (string)item["fontFamilyID"]), Small);
             o["font"] = (string)item["fontID"] == null ? null : Project(Font((string)item["fontID"], out _), Small);
             o["user"] = Project(ById(Users, (string)item["_user"]), Micro);
             if (item["userSubscription"] is JObject rental) o["userSubscriptionCounter"] = new JObject { ["count"] = 1 + rental["sharingEmails"].Count(), ["maxCount"] = 1 + (int)Settings["maxSharings"] };

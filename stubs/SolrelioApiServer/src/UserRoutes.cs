@@ -220,7 +220,7 @@ namespace SolrelioApiServer
         private Reply UserCollections(Call c)
         {
             var types = (c.Text("type") ?? "0,1,2").Split(',').Select(t => int.TryParse(t, out var n) ? n : throw new ApiError(400, 1019, "Bad type", "type is a comma list of 0, 1, 2.")).ToList();
-            var items = _state.Collections.Where(x => types.Contains((int)x["type"]) && ((string)x["_owner"] == c.UserId || ServerState.Ids(x["_followers"]).Contains(c.UserId)));
+            var items = Mine(_state.Collections, c).Where(x => types.Contains((int)x["type"]));
             return Reply.List("userCollections", Sort(Since(items, c), null, "title"), c, x => _state.CollectionOut(x, c.Level));
         }
 
@@ -316,13 +316,31 @@ namespace SolrelioApiServer
             return CollectionReply(copy, c);
         }
 
-        private Reply FollowCollection(Call c, bool follow) => CollectionReply(VisibleCollection(c, null), c, x =>
+        /// <summary>
+        /// Following makes (or revives) the user's proxy collection (type 1) whose parent is the
+        /// followed one and answers it; unfollowing takes the proxy's id and deletes the proxy.
+        /// </summary>
+        private Reply FollowCollection(Call c, bool follow)
         {
-            if ((string)x["_owner"] == c.UserId) throw ApiError.NotAllowed("You cannot follow your own collection.");
-            var followers = (JArray)x["_followers"];
-            followers.Where(t => (string)t == c.UserId).ToList().ForEach(t => t.Remove());
-            if (follow) followers.Add(c.UserId);
-        });
+            var proxy = follow ? null : OwnCollection(c, c.Id);
+            if (proxy != null && (int)proxy["type"] != 1) throw ApiError.NotAllowed("Only a followed collection can be unfollowed.");
+            var original = follow ? VisibleCollection(c, null) : ServerState.Get(_state.Collections, (string)proxy["_parent"]);
+            if ((string)original["_owner"] == c.UserId) throw ApiError.NotAllowed("You cannot follow your own collection.");
+            proxy = proxy ?? Mine(_state.Collections, c).FirstOrDefault(x => (int)x["type"] == 1 && (string)x["_parent"] == (string)original["id"]);
+            if (proxy == null)
+            {
+                proxy = NewCollection(c, null, new JObject[0]);
+                proxy["type"] = 1;
+                proxy["_parent"] = original["id"];
+            }
+            CollectionReply(original, c, x =>
+            {
+                var followers = (JArray)x["_followers"];
+                followers.Where(t => (string)t == c.UserId).ToList().ForEach(t => t.Remove());
+                if (follow) followers.Add(c.UserId);
+            });
+            return CollectionReply(proxy, c, x => x["recordState"] = follow ? 0 : 1);
+        }
 
         private Reply CreateCollectionItem(Call c)
         {

@@ -138,7 +138,7 @@ namespace Solrelio.Tests
 
             Assert.Equal(new[] { MetaInfoIntent.ModalRental, MetaInfoIntent.ModalTrial }, metaInfo.GetMetaInfo("1002", "10021").Keys.OrderBy(i => i).ToArray());
             Assert.True(metaInfo.GetMetaInfo("1002", "10021")[MetaInfoIntent.ModalTrial].IsActionEnabled);
-            Assert.False(metaInfo.GetMetaInfo("1001")[MetaInfoIntent.OverviewRental].IsActionEnabled);
+            Assert.Equal("Download", metaInfo.GetMetaInfo("1001")[MetaInfoIntent.OverviewRental].ActionTitle);
         }
 
         [Fact]
