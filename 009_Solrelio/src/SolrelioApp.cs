@@ -84,7 +84,7 @@ namespace Solrelio
             }
 
             Logger.Fatal("Application encountered unhandled exception.", ex);
-            ApplicationHelpers.DisplayUnhandledExceptionErrorDialog(ex.UnwrapUserPresentableException());
+            ApplicationHelpers.DisplayUnhandledExceptionErrorDialog(ex);
 
             // Marked handled so WPF does not end the process, then shut down with the error exit
             // code.

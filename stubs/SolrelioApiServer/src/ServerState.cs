@@ -275,22 +275,21 @@ namespace SolrelioApiServer
 
         /// <summary>
         /// The file every font is sent as, under the font's install name: DejaVu Sans, a freely
-        /// licensed font (data/DejaVuSans.ttf, its licence beside it), read once.
+        /// licensed font (data/DejaVuSans.ttf, its licence beside it), read and hashed once.
         /// </summary>
         private static readonly Lazy<byte[]> FontFile = new Lazy<byte[]>(() => File.ReadAllBytes(DataFile("DejaVuSans.ttf")));
 
         public static byte[] FontBytes => FontFile.Value;
 
-        public static string Checksum
+        private static readonly Lazy<string> FontChecksum = new Lazy<string>(() =>
         {
-            get
+            using (var md5 = MD5.Create())
             {
-                using (var md5 = MD5.Create())
-                {
-                    return string.Concat(md5.ComputeHash(FontBytes).Select(b => b.ToString("x2")));
-                }
+                return string.Concat(md5.ComputeHash(FontBytes).Select(b => b.ToString("x2")));
             }
-        }
+        });
+
+        public static string Checksum => FontChecksum.Value;
 
         /// <summary>
         /// A copy for the wire at an output level: server keys left out, nested ones too.

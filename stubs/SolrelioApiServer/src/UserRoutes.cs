@@ -333,12 +333,10 @@ namespace SolrelioApiServer
                 proxy["type"] = 1;
                 proxy["_parent"] = original["id"];
             }
-            CollectionReply(original, c, x =>
-            {
-                var followers = (JArray)x["_followers"];
-                followers.Where(t => (string)t == c.UserId).ToList().ForEach(t => t.Remove());
-                if (follow) followers.Add(c.UserId);
-            });
+            var followers = (JArray)original["_followers"];
+            followers.Where(t => (string)t == c.UserId).ToList().ForEach(t => t.Remove());
+            if (follow) followers.Add(c.UserId);
+            ServerState.Touch(original);
             return CollectionReply(proxy, c, x => x["recordState"] = follow ? 0 : 1);
         }
 
