@@ -129,6 +129,11 @@ namespace Solrelio.UI.Components.Controls.Buttons
         /// </summary>
         public static ObservableCollection<FrameworkElement> UserCollectionsItemsSource { get; private set; } 
 
+        /// <summary>
+        /// Raised once the shared list is created; WPF listens to it for the menu's binding to the static property.
+        /// </summary>
+        public static event EventHandler UserCollectionsItemsSourceChanged;
+
         public bool IsUserCollectionsAvailable
         {
             get
@@ -189,6 +194,7 @@ namespace Solrelio.UI.Components.Controls.Buttons
                 if (UserCollectionsItemsSource != null) return;
 
                 UserCollectionsItemsSource = new ObservableCollection<FrameworkElement>();
+                UserCollectionsItemsSourceChanged?.Invoke(null, EventArgs.Empty);
                 // Lets WPF accept changes to the list from other threads, provided they take
                 // UserCollectionsItemsSourceLock.
                 BindingOperations.EnableCollectionSynchronization(UserCollectionsItemsSource, UserCollectionsItemsSourceLock);
