@@ -310,6 +310,8 @@ namespace SolrelioApiServer
         private Reply CopyCollection(Call c)
         {
             var source = VisibleCollection(c, null);
+            // A followed collection's proxy holds no items: the client reads them from its parent.
+            if ((int)source["type"] == 1) source = ServerState.Get(_state.Collections, (string)source["_parent"]);
             var copy = NewCollection(c, Title(c), ServerState.Items(source));
             copy["_parent"] = source["id"];
             CollectionReply(source, c, x => x["copyCount"] = (int)x["copyCount"] + 1);
