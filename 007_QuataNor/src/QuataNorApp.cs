@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Belvodex.Commons.Exceptions;
@@ -87,7 +88,7 @@ namespace QuataNor
             _utilWatchdogThread.Start();
         }
 
-        private async void QuataNorApp_OnExit(object sender, ExitEventArgs e)
+        private void QuataNorApp_OnExit(object sender, ExitEventArgs e)
         {
             _isTerminating = true;
 
@@ -100,8 +101,9 @@ namespace QuataNor
             }
             _notifyIcon.Hide();
 
-            // Async void on exit: the process may end before StopAsync completes.
-            await _agentService.StopAsync().ConfigureAwait(true);
+            // Waited for here, else the process may end before StopAsync completes; it runs on the
+            // pool, as its continuations cannot come back to this thread while it waits.
+            Task.Run(() => _agentService.StopAsync()).GetAwaiter().GetResult();
         }
 
         /// <summary>

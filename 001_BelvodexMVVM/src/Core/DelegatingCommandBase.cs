@@ -42,9 +42,9 @@ namespace Belvodex.MVVM.Core
         {
             if (PropertyChanged != null)
             {
-                // Handler list is checked here but invoked later when posted, so a handler removed
-                // in between can still be called.
-                ExecuteInSynchronizationContext(() => PropertyChanged(this, new PropertyChangedEventArgs(propertyName)));
+                // Handler list is read again when the posted call runs, so a handler removed in
+                // between is not called.
+                ExecuteInSynchronizationContext(() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName)));
             }
         }
 

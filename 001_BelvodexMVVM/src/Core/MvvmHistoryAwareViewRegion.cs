@@ -60,9 +60,8 @@ namespace Belvodex.MVVM.Core
                 // adds no history entry.
                 if (_currentHistoryNode?.Value == value)
                 {
-                    // When no entry exists and null is assigned, this compares equal and
-                    // dereferencing value throws.
-                    Logger.Debug($"CurrentHistoryNode is the same as ViewModel ({value}#{value.GetHashCode()}), ignoring.");
+                    // When no entry exists and null is assigned, this compares equal too.
+                    Logger.Debug($"CurrentHistoryNode is the same as ViewModel ({value}#{value?.GetHashCode()}), ignoring.");
                     return;
                 }
 
@@ -81,7 +80,7 @@ namespace Belvodex.MVVM.Core
                 base.ViewModel = _currentHistoryNode.Value;
 
                 UpdateHistoryButtonsEnabledState();
-                Logger.Debug($"Current history node view model is ({_currentHistoryNode.Value}#{_currentHistoryNode.Value.GetHashCode()}).");
+                Logger.Debug($"Current history node view model is ({_currentHistoryNode.Value}#{_currentHistoryNode.Value?.GetHashCode()}).");
             }
         }
 
@@ -123,7 +122,7 @@ namespace Belvodex.MVVM.Core
             }
 
             CurrentHistoryNode = _viewModelHistory.AddLast(viewModel);
-            Logger.Debug($"Added new ViewModel ({viewModel}#{viewModel.GetHashCode()}) to History (history now contains {_viewModelHistory.Count} items).");
+            Logger.Debug($"Added new ViewModel ({viewModel}#{viewModel?.GetHashCode()}) to History (history now contains {_viewModelHistory.Count} items).");
         }
 
         /// <summary>
@@ -169,10 +168,12 @@ namespace Belvodex.MVVM.Core
         /// </summary>
         public void HistoryClear()
         {
-            // Bypasses the property setter, so the base region's view model and button flags keep
-            // their previous values.
+            // Bypasses the property setter (it takes no null), so the base region and the button
+            // flags are cleared here.
             _currentHistoryNode = null;
             _viewModelHistory.Clear();
+            base.ViewModel = null;
+            UpdateHistoryButtonsEnabledState();
         }
 
         /// <summary>

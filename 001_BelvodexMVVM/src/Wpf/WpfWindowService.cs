@@ -58,7 +58,8 @@ namespace Belvodex.MVVM.Wpf
 
         public void CloseWindow(IMvvmViewModel viewModel)
         {
-            var window = viewModel.View as Window;
+            // A wrapped view's window is its host, the control's parent.
+            var window = viewModel.View as Window ?? (viewModel.View as FrameworkElement)?.Parent as Window;
 
             window?.Close();
         }
@@ -77,6 +78,8 @@ namespace Belvodex.MVVM.Wpf
                     Content = contentControl,
                     SizeToContent = SizeToContent.WidthAndHeight
                 };
+                // Released when the host closes, so the control can be hosted again.
+                window.Closed += (sender, args) => ((Window)sender).Content = null;
             }
 
             if (window != null)

@@ -161,6 +161,7 @@ namespace Solrelio.UI.Common.ViewModels
             // Set before the try so the finally block always clears it, even when no subscription
             // is set.
             IsProcessing = true;
+            CancellationTokenSource tokenSource = null;
 
             try {
 
@@ -171,7 +172,7 @@ namespace Solrelio.UI.Common.ViewModels
                 ResetViewModel();
 
                 // Setup cancellation token source
-                _tokenSource = new CancellationTokenSource();
+                _tokenSource = tokenSource = new CancellationTokenSource();
 
                 // With no subscription, the view stays reset and the finally block ends
                 // processing.
@@ -246,8 +247,11 @@ namespace Solrelio.UI.Common.ViewModels
 
             } finally {
                 // Runs after cancellation, errors and the early return alike, so the busy state
-                // never sticks.
-                IsProcessing = false;
+                // never sticks; a call cancelled by a newer one leaves it to that call.
+                if (_tokenSource == null || _tokenSource == tokenSource)
+                {
+                    IsProcessing = false;
+                }
             }
         }
 

@@ -57,7 +57,7 @@ namespace Solrelio.Dialogs
                 // backwards or single-year range such as "©2015-2014".
                 if (currentYear <= 2015)
                 {
-                    return "©2017 Solrelio BV — All rights reserved";
+                    return "©2015 Solrelio BV — All rights reserved";
                 }
 
                 return $"©2015-{currentYear} Solrelio BV — All rights reserved";

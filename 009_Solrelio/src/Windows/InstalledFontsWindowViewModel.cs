@@ -116,13 +116,15 @@ namespace Solrelio.Windows
                     previewFont = new Font("Arial", 25f, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel);
                 }
 
-                var bitmap = new Bitmap(300, 30);
-                var graphics = Graphics.FromImage(bitmap);
+                using var bitmap = new Bitmap(300, 30);
+                using var graphics = Graphics.FromImage(bitmap);
+                using var textBrush = new SolidBrush(textColor);
                 graphics.Clear(Color.Transparent);
                 graphics.SmoothingMode = SmoothingMode.HighQuality;
                 graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
-                graphics.DrawString(previewText, previewFont, new SolidBrush(textColor), 0f, 0f);
+                graphics.DrawString(previewText, previewFont, textBrush, 0f, 0f);
                 graphics.Flush();
+                previewFont.Dispose();
 
                 var bitmapImage = new BitmapImage();
                 using (var memoryStream = new MemoryStream())

@@ -119,5 +119,22 @@ namespace Solrelio.Tests
             region.HistoryBack();
             Assert.Same(b, region.ViewModel);
         }
+
+        [Fact]
+        public void HistoryRegionTakesNullWithOrWithoutHistory()
+        {
+            var a = new PageViewModel("a");
+            var region = CreateRegion(10);
+
+            region.ViewModel = null;
+            Assert.Null(region.ViewModel);
+
+            region.ViewModel = a;
+            region.ViewModel = null;
+            Assert.Null(region.ViewModel);
+            Assert.False(a.IsActive);
+            region.HistoryBack();
+            Assert.Same(a, region.ViewModel);
+        }
     }
 }
