@@ -186,18 +186,22 @@ namespace Solrelio.API
                 try
                 {
                     // Perform API call itself
-                    response = await RequestRetryPolicy.ExecuteAsync(requestToken =>
+                    response = await RequestRetryPolicy.ExecuteAsync(async requestToken =>
                     {
                         // The outer token is checked before each attempt, so cancellation by the
                         // caller stops further retries.
                         requestToken.ThrowIfCancellationRequested();
                         Log.InfoFormat("[#{0}] Performing API call: {1} {2}", requestNumber, request.Method, request.RequestUri);
                         Log.DebugFormat("[#{0}] - request dump: {1}", requestNumber, GetSafeRequestDump(request));
-                        // The source is never disposed. A 50 s timeout throws
+                        // Linked to the outer token (the caller's, with the client timeout), so
+                        // either one aborts the attempt. A 50 s timeout throws
                         // OperationCanceledException, which triggers a retry.
-                        var perRequestCancellationTokenSource = new CancellationTokenSource(HTTP_REQUEST_RETRY_TIMEOUT_MILLIS);
-                        // Every retry resends the same HttpRequestMessage instance.
-                        return base.SendAsync(request, perRequestCancellationTokenSource.Token);
+                        using (var perRequestCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(requestToken))
+                        {
+                            perRequestCancellationTokenSource.CancelAfter(HTTP_REQUEST_RETRY_TIMEOUT_MILLIS);
+                            // Every retry resends the same HttpRequestMessage instance.
+                            return await base.SendAsync(request, perRequestCancellationTokenSource.Token).ConfigureAwait(false);
+                        }
                     },
                     cancellationToken).ConfigureAwait(false);
 

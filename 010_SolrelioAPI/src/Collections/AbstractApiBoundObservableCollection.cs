@@ -407,6 +407,7 @@ namespace Solrelio.API.Collections
 
                     // A new source for each refresh, so an earlier cancel or timeout doesn't carry
                     // over. With _timeoutMillis set, it cancels on its own after that delay.
+                    _cancellationTokenSource?.Dispose();
                     _cancellationTokenSource = RefreshCancellationTokenSource();
                     var cancellationToken = _cancellationTokenSource.Token;
 
@@ -461,15 +462,10 @@ namespace Solrelio.API.Collections
                         TotalCount = loadItemsResponse.TotalCount;
                     }
 
-                    _currentOffset += loadedItems.Count;
-                    // The total comes from the last response. Example: offset 25 of a total of 40
-                    // means more is available.
-                    IsMoreAvailable = _currentOffset < TotalCount;
-
                     Logger.Debug($"Returned {loadedItems.Count} data object(s) of total {TotalCount}.");
 
                     // Checked after the API call returns, so a cancel that arrives while waiting
-                    // still drops the loaded page. The offset has already advanced at this point.
+                    // still drops the loaded page. The offset advances only for items added.
                     cancellationToken.ThrowIfCancellationRequested();
 
                     foreach (var dataObject in loadedItems)
@@ -487,7 +483,13 @@ namespace Solrelio.API.Collections
                             Logger.Debug($"Adding new item.");
                             Add(ConvertDataObjectToCollectionItem(dataObject));
                         }
+
+                        _currentOffset++;
                     }
+
+                    // The total comes from the last response. Example: offset 25 of a total of 40
+                    // means more is available.
+                    IsMoreAvailable = _currentOffset < TotalCount;
 
                     // Set only on success. A cancelled or failed refresh leaves PopulateOnce able
                     // to run again.

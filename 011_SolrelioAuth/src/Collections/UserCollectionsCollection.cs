@@ -186,9 +186,9 @@ namespace Solrelio.Auth.Collections
 
             UserCollectionViewModel userCollectionViewModel = ConvertDataObjectToCollectionItem(result.UserCollection);
             AddOrUpdate(userCollectionViewModel);
-            // The event carries the source collection's id, not the id of the new copy in the
-            // response.
-            OnCollectionRecordChanged(collectionId, CollectionRecordChangedEventArgs.ChangeTypes.Created);
+            // The event carries the id of the new copy in the response, not the source collection's
+            // id.
+            OnCollectionRecordChanged(result.UserCollection.Id, CollectionRecordChangedEventArgs.ChangeTypes.Created);
 
             return result.UserCollection;
         }

@@ -22,7 +22,6 @@ namespace Solrelio.Data.Collections
         public async Task InitializeCollectionAsync(bool forceInitialize = false, CancellationToken cancellationToken = default)
         {
             if (_isInitialized && !forceInitialize) return;
-            _isInitialized = true;
             
             Logger.Debug(_collectionId + ": Initializing collection...");
 
@@ -32,6 +31,7 @@ namespace Solrelio.Data.Collections
 
             LastTimestamp = _dataService.Options.GetLongValue(GetOptionFullKey(LAST_TIMESTAMP_META_KEY));
             RefreshTime = _dataService.Options.GetDateTimeValue(GetOptionFullKey(REFRESH_TIME_META_KEY));
+            _isInitialized = true;
 
             Logger.Debug(_collectionId + ": Done initializing collection");
         }
@@ -40,6 +40,8 @@ namespace Solrelio.Data.Collections
         {
             _dataService.Options.RemoveOption(GetOptionFullKey(LAST_TIMESTAMP_META_KEY));
             _dataService.Options.RemoveOption(GetOptionFullKey(REFRESH_TIME_META_KEY));
+            LastTimestamp = null;
+            RefreshTime = null;
         }
 
         //--------------------------------------------------

@@ -134,9 +134,10 @@ namespace Solrelio.Data.Collections
                 this.FilterNodes[fn.Id] = fn;
             });
 
-            // Paths, levels and parent links are only set when the parent has already been visited
-            // in this pass, since a child reads its parent's Path and Level.
-            foreach (var node in this.FilterNodes.Values)
+            // Nodes are visited by depth, so each parent is visited before its children whatever
+            // the row order, since a child reads its parent's Path and Level.
+            int Depth(FilterNode fn) => fn.ParentId != null && this.FilterNodes.TryGetValue(fn.ParentId, out var parent) ? Depth(parent) + 1 : 0;
+            foreach (var node in this.FilterNodes.Values.OrderBy(Depth))
             {
                 if (node.ParentId == null)
                 {

@@ -80,7 +80,10 @@ namespace Solrelio.Data.Collections
             EnsureOptionsTableExists(_dataService.Connection);
             // Writes a new row or overwrites the existing row with the same key, so keys stay
             // unique.
-            _dataService.Connection.InsertOrUpdateExisting(option, o => o.Key == key);
+            if (!_dataService.Connection.InsertOrUpdateExisting(option, o => o.Key == key))
+            {
+                throw new DataServiceException($"Unable to store option '{key}'.");
+            }
         }
 
         protected void EnsureOptionsTableExists(IDbConnection db)
@@ -101,6 +104,7 @@ namespace Solrelio.Data.Collections
         {
             // Streams rows lazily, so the connection must stay open for as long as the enumerator
             // is in use.
+            EnsureOptionsTableExists(_dataService.Connection);
             return _dataService.Connection.SelectLazy<Option>().GetEnumerator();
         }
 

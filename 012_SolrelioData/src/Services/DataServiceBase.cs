@@ -38,6 +38,8 @@ namespace Solrelio.Data.Services
                 Connection.Close();
                 if (File.Exists(dbFilePath))
                 {
+                    // A copy is kept beside it, so the stored data is not lost with the file.
+                    File.Copy(dbFilePath, dbFilePath + ".bak", true);
                     File.Delete(dbFilePath);
                     throw new FatalErrorException(Translator.Translate("Database Error"), Translator.Translate("Unable to open application database. Please restart the application."));
                 }

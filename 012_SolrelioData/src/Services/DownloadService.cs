@@ -72,7 +72,7 @@ namespace Solrelio.Data.Services
 
         public async Task<byte[]> DownloadFromUriAsync(Uri uri, ICacheFacade cache = null, DateTimeOffset? absoluteExpiration = null)
         {
-            var cacheItemKey = uri.AbsolutePath;
+            var cacheItemKey = uri.AbsoluteUri;
             var data = cache?.Get<byte[]>(cacheItemKey);
             if (data != null)
             {

@@ -618,7 +618,7 @@ namespace Solrelio.Rentals.Dialogs
 
                     break;
                 case MetaInfoIntent.ModalAddSharing:
-                    foreach (var email in ShareEmails)
+                    foreach (var email in ShareEmails ?? Array.Empty<string>())
                     {
                         if (!mergedEmails.Contains(email))
                         {
@@ -686,7 +686,10 @@ namespace Solrelio.Rentals.Dialogs
 
                         ModalContentText = metaInfoForFont.ModalContentText;
 
-                        CollectionExtensions.ReplaceItems(NotesDataSource, metaInfoForFont.Notes);
+                        lock (_notesDataSourceLock)
+                        {
+                            CollectionExtensions.ReplaceItems(NotesDataSource, metaInfoForFont.Notes);
+                        }
                     }
                 }
                 catch (OperationCanceledException)

@@ -11,20 +11,20 @@ namespace Solrelio.Rentals.Dialogs
         {
             if (!(value is RentalDialogSections))
             {
-                return false;
+                return Visibility.Collapsed;
             }
 
             var sections = (RentalDialogSections)value;
 
             if (!(parameter is RentalDialogSections))
             {
-                return false;
+                return Visibility.Collapsed;
             }
 
             var parameterSections = (RentalDialogSections)parameter;
 
             // Visible only when every flag in the parameter is set in the value. A wrong value or
-            // parameter type returns false rather than a Visibility.
+            // parameter type gives Collapsed.
             return (sections & parameterSections) == parameterSections ? Visibility.Visible : Visibility.Collapsed;
         }
 

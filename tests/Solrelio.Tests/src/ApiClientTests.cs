@@ -29,12 +29,21 @@ namespace Solrelio.Tests
 
         private sealed class PagedUserCollections : AbstractApiBoundObservableCollection<UserCollectionDataObject, UserCollectionDataObject>
         {
+            public bool CancelWhenThePageArrives;
+
             public PagedUserCollections() : base(maxQueryItems: 1, autoRefresh: false)
             {
             }
 
             protected override async Task<IListResponse<UserCollectionDataObject>> LoadItemsFromApiAsync(CancellationToken cancellationToken, CollectionRefreshModes refreshMode, int offset, int limit, string sortingKey, string searchText)
-                => await ApiClient.ApiCall(() => ApiClient.Current.UserService.ListUserCollections(count: limit, offset: offset, type: "0"));
+            {
+                var page = await ApiClient.ApiCall(() => ApiClient.Current.UserService.ListUserCollections(count: limit, offset: offset, type: "0"));
+                if (CancelWhenThePageArrives)
+                {
+                    CancelRefreshCollection();
+                }
+                return page;
+            }
 
             protected override UserCollectionDataObject ConvertDataObjectToCollectionItem(UserCollectionDataObject dataObject) => dataObject;
         }
@@ -115,6 +124,28 @@ namespace Solrelio.Tests
         }
 
         [Fact]
+        public async Task CancellingACallAbortsItsAttemptInFlight()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var prefix = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+
+            // The server takes the request and never answers it.
+            using (var listener = new HttpListener())
+            using (var cancellation = new CancellationTokenSource(200))
+            {
+                listener.Prefixes.Add(prefix);
+                listener.Start();
+
+                var call = new ApiClient(prefix.TrimEnd('/')).CommonService.ListEncodings(cancellationToken: cancellation.Token);
+
+                Assert.Same(call, await Task.WhenAny(call, Task.Delay(10000)));
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => call);
+            }
+        }
+
+        [Fact]
         public async Task TotalCountHeaderDrivesPaging()
         {
             await SignInAsync();
@@ -127,6 +158,22 @@ namespace Solrelio.Tests
             await collections.RefreshCollectionAsync(CollectionRefreshModes.Append);
             Assert.Equal(new[] { "801", "802" }, collections.Select(c => c.Id));
             Assert.False(collections.IsMoreAvailable);
+        }
+
+        [Fact]
+        public async Task APageCancelledOnArrivalIsLoadedByTheNextAppend()
+        {
+            await SignInAsync();
+            var collections = new PagedUserCollections();
+            await collections.RefreshCollectionAsync(CollectionRefreshModes.PopulateOnce);
+
+            collections.CancelWhenThePageArrives = true;
+            await collections.RefreshCollectionAsync(CollectionRefreshModes.Append);
+            Assert.True(collections.IsCancelled);
+
+            collections.CancelWhenThePageArrives = false;
+            await collections.RefreshCollectionAsync(CollectionRefreshModes.Append);
+            Assert.Equal(new[] { "801", "802" }, collections.Select(c => c.Id));
         }
     }
 }

@@ -126,6 +126,79 @@ namespace Solrelio.Tests
         }
 
         [Fact]
+        public async Task ADatabaseThatCannotBeUsedIsKeptBesideIt()
+        {
+            using (var data = StartDataService())
+            {
+                await data.InitializeAsync(CancellationToken.None);
+                data.Options.SetIntValue("database.version", 1);
+            }
+            var stored = File.ReadAllBytes(DbFilePath);
+
+            Assert.Throws<FatalErrorException>(() => ApplicationDataService.CreateDataService(_apiClient, DbFilePath));
+            Assert.Equal(stored, File.ReadAllBytes(DbFilePath + ".bak"));
+        }
+
+        [Fact]
+        public async Task ACancelledFirstLoadRunsAgainOnTheNextCall()
+        {
+            using (var data = StartDataService())
+            {
+                await data.InitializeAsync(CancellationToken.None);
+            }
+
+            using (var data = StartDataService())
+            {
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => data.Encodings.InitializeCollectionAsync(cancellationToken: new CancellationToken(true)));
+                await data.Encodings.InitializeCollectionAsync();
+
+                Assert.Equal(new[] { "401", "402" }, data.Encodings.Encodings.Keys.OrderBy(k => k));
+            }
+        }
+
+        [Fact]
+        public async Task AnInvalidatedTimestampMakesTheNextRefreshAskForEverything()
+        {
+            using (var data = StartDataService())
+            {
+                await data.InitializeAsync(CancellationToken.None);
+                data.Encodings.InvalidateLocalTimestamp();
+                var before = _server.Server.ReceivedRequests.Length;
+
+                await data.Encodings.LoadCollectionAndRefreshWithRemoteApiAsync(_apiClient);
+
+                Assert.Matches(@"^GET /api/v2/encodings\?(?!.*timestamp)", RequestsSince(before).Single());
+            }
+        }
+
+        [Fact]
+        public async Task AParentStoredAfterItsChildStillGivesTheChildItsPath()
+        {
+            using (var data = StartDataService())
+            {
+                await data.InitializeAsync(CancellationToken.None);
+                using (var command = data.Connection.CreateCommand())
+                {
+                    // Moves the parent's row after its children's.
+                    command.CommandText = "UPDATE FilterNodes SET rowid = (SELECT max(rowid) + 1 FROM FilterNodes) WHERE Id = @id";
+                    var id = command.CreateParameter();
+                    id.ParameterName = "@id";
+                    id.Value = data.FindFilterNodeBySlugPath(FilterNodeSlugs.CATEGORY_SERIF).ParentId;
+                    command.Parameters.Add(id);
+                    command.ExecuteNonQuery();
+                }
+            }
+
+            using (var data = StartDataService())
+            {
+                await data.InitializeAsync(CancellationToken.None);
+                var serif = data.FindFilterNodeBySlugPath(FilterNodeSlugs.CATEGORY_SERIF);
+
+                Assert.Equal(("serif", 0), (serif?.ApiId, serif?.Level));
+            }
+        }
+
+        [Fact]
         public async Task ApiFailureDuringInitialisationSurfacesAndStoresNothing()
         {
             _server.Server.Stop();
