@@ -161,14 +161,17 @@ namespace Solrelio.UI.Components.Controls
             Console.WriteLine($"{centerOffsetY} = {targetParentPointInTarget.Y} + ({popupSize.Height} / 2.0f) - ({targetSize.Height} / 2.0f)");
 
             // Now do collision checks on both axis and reposition the popup positions and arrow.
-            if (centerOffsetX < 0 && (PopupPlacement & PopupPlacements.Left) == PopupPlacements.Left)
+            // A side is taken only when the popup overlaps the target's height, so a popup below or
+            // above that the screen edge shifted sideways keeps its arrow on top or bottom.
+            var isBeside = Math.Abs(centerOffsetY) < (popupSize.Height + targetSize.Height) / 2.0f;
+            if (isBeside && centerOffsetX < 0 && (PopupPlacement & PopupPlacements.Left) == PopupPlacements.Left)
             {
                 // Set the arrow to the left
                 PART_PopupArrow.SetValue(Canvas.TopProperty, -centerOffsetY + (popupSize.Height / 2.0f) - (POPUP_ARROW_WIDTH / 2.0f) + 3.0f);
                 PART_PopupArrow.SetValue(Canvas.LeftProperty, popupSize.Width - POPUP_ARROW_HEIGHT - 3.0f);
                 PART_PopupArrow.RenderTransform = new RotateTransform(90, 10, 7);
             }
-            else if (centerOffsetX > 0 && (PopupPlacement & PopupPlacements.Right) == PopupPlacements.Right)
+            else if (isBeside && centerOffsetX > 0 && (PopupPlacement & PopupPlacements.Right) == PopupPlacements.Right)
             {
                 // Set the arrow to the right
                 PART_PopupArrow.SetValue(Canvas.TopProperty, -centerOffsetY + (popupSize.Height / 2.0f) - (POPUP_ARROW_WIDTH / 2.0f) + 3.0f);

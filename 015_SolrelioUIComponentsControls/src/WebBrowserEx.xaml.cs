@@ -74,10 +74,15 @@ namespace Solrelio.UI.Components.Controls
             if (obj is WebBrowserEx webBrowserEx && eventArgs.NewValue is WebBrowserNavTarget navTarget)
             {
                 Stream postDataStream = null;
+                var isInitialized = false;
 
                 try
                 {
-                    await webBrowserEx._coreWebViewInitSync.WaitAsync(TimeSpan.FromSeconds(10)).ConfigureAwait(true);
+                    // Without a core web view within ten seconds the target is dropped, and the
+                    // semaphore, not acquired, is not released.
+                    isInitialized = await webBrowserEx._coreWebViewInitSync.WaitAsync(TimeSpan.FromSeconds(10)).ConfigureAwait(true);
+                    if (!isInitialized)
+                        return;
 
                     // Build the request
                     var coreWebView2 = webBrowserEx.PART_WebView.CoreWebView2;
@@ -96,7 +101,8 @@ namespace Solrelio.UI.Components.Controls
                 finally
                 {
                     postDataStream?.Dispose();
-                    webBrowserEx._coreWebViewInitSync.Release(1);
+                    if (isInitialized)
+                        webBrowserEx._coreWebViewInitSync.Release(1);
                 }
             }
         }

@@ -109,8 +109,11 @@ namespace Solrelio.UI.Components.Controls.Buttons
             double y = popupPosition.Y + ( popupSize.Height / 2 ) - ( targetSize.Height / 2 );
 
             // Horizontal sides are tested before vertical ones, and a side is only chosen if its
-            // flag is set in PopupPlacement.
-            if ( x < 0 && ( PopupPlacement & PopupPlacements.Left ) == PopupPlacements.Left )
+            // flag is set in PopupPlacement and the popup overlaps the button's height, so a popup
+            // below or above that the screen edge shifted sideways keeps its arrow on top or bottom.
+            var isBeside = Math.Abs( y ) < ( popupSize.Height + targetSize.Height ) / 2;
+
+            if ( isBeside && x < 0 && ( PopupPlacement & PopupPlacements.Left ) == PopupPlacements.Left )
             {
                 // The arrow rotates about its center, so its 20-pixel length turns vertical and
                 // reaches (20 - 14) / 2 = 3 pixels past its box; the 3.0 offsets make up for that.
@@ -122,7 +125,7 @@ namespace Solrelio.UI.Components.Controls.Buttons
                 PART_PopupArrow.RenderTransform = new RotateTransform( 90, POPUP_ARROW_WIDTH / 2, POPUP_ARROW_HEIGHT / 2 );
             }
 
-            else if ( x > 0 && ( PopupPlacement & PopupPlacements.Right ) == PopupPlacements.Right )
+            else if ( isBeside && x > 0 && ( PopupPlacement & PopupPlacements.Right ) == PopupPlacements.Right )
             {
                 PART_PopupArrow.SetValue( Canvas.TopProperty, -y + ( popupSize.Height / 2 ) - ( POPUP_ARROW_WIDTH / 2 ) + 3.0 );
                 PART_PopupArrow.SetValue( Canvas.LeftProperty, -3.0 );

@@ -393,7 +393,9 @@ namespace Solrelio.UI.Components.Controls.ComboBoxes
             if (textBlock != null)
             {
                 // The clicked text is taken first; for "Search All" it is replaced by the cached
-                // search text. The submit then requires a selected item.
+                // search text. The submit then requires a selected item. Refreshing is turned off
+                // first, as a refresh would re-filter the list and reset the cached search text.
+                _isRefreshAllowed = false;
                 SearchText = textBlock.Text;
 
                 ISuggestableItem suggestableItem = textBlock.Tag as ISuggestableItem;

@@ -113,6 +113,11 @@ namespace Solrelio.UI.Components.Controls.Images
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>
+        /// Counts the loads started, so only the latest one sets the image and clears IsLoading.
+        /// </summary>
+        private int _loadVersion;
+
         private ImageSource _imageSource;
 
         public ImageSource ImageSource
@@ -167,19 +172,31 @@ namespace Solrelio.UI.Components.Controls.Images
 
         private async Task RefreshAssetImage()
         {
-            // Set for the whole load. The finally clears it even when loading or sizing throws.
+            // Set for the whole load. The finally clears it even when loading or sizing throws,
+            // unless a later AssetUri change has started a newer load, which then owns it.
+            var loadVersion = ++_loadVersion;
             IsLoading = true;
 
             try
             {
                 // A null AssetUri clears the image. Resuming on the captured context keeps these
-                // property writes on the UI thread.
-                ImageSource = AssetUri != null ? await GetBitmapImageForAssetUri(AssetUri).ConfigureAwait(true) : null;
+                // property writes on the UI thread. A load overtaken by a newer one is dropped.
+                var imageSource = AssetUri != null ? await GetBitmapImageForAssetUri(AssetUri).ConfigureAwait(true) : null;
+
+                if (loadVersion != _loadVersion)
+                {
+                    return;
+                }
+
+                ImageSource = imageSource;
                 AdjustImageSizeIfNecessary();
             }
             finally
             {
-                IsLoading = false;
+                if (loadVersion == _loadVersion)
+                {
+                    IsLoading = false;
+                }
             }
         }
         

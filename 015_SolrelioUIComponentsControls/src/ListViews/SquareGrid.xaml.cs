@@ -118,9 +118,10 @@ namespace Solrelio.UI.Components.Controls.ListViews
             var width = sizeInfo.NewSize.Width;
             
             // Example: 650 wide with MinCellSize 200 gives 3 columns of 216.67. Below MinCellSize
-            // the count is 0, and the grid-line renderer then draws nothing.
+            // the count is 0, a cell takes the whole width, and the grid-line renderer then draws
+            // nothing.
             ColumnCount = (int) Math.Floor(ActualWidth / MinCellSize);
-            CellSize = width / ColumnCount;
+            CellSize = ColumnCount > 0 ? width / ColumnCount : width;
 
             base.OnRenderSizeChanged(sizeInfo);
         }

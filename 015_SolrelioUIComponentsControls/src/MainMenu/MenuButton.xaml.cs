@@ -17,11 +17,12 @@ namespace Solrelio.UI.Components.Controls.MainMenu
             DependencyProperty.Register(nameof(InnerPadding), typeof(Thickness), typeof(MenuButton), new PropertyMetadata(new Thickness(0.0)));
 
         /// <summary>
-        /// BadgeColor and BadgeBrush are separate properties, and only the CLR setter of BadgeColor
-        /// keeps them in step.
+        /// BadgeColor and BadgeBrush are separate properties; every change of BadgeColor, by the
+        /// CLR setter, markup, a binding or a style, rebuilds BadgeBrush from the new color.
         /// </summary>
         public static readonly DependencyProperty BadgeColorProperty =
-            DependencyProperty.Register(nameof(BadgeColor), typeof(Color), typeof(MenuButton), new PropertyMetadata(Colors.DarkGray));
+            DependencyProperty.Register(nameof(BadgeColor), typeof(Color), typeof(MenuButton), new PropertyMetadata(Colors.DarkGray,
+                (d, e) => ((MenuButton)d).BadgeBrush = new SolidColorBrush((Color)e.NewValue)));
 
         /// <summary>
         /// This default brush is one instance held in metadata and shared by every MenuButton that
@@ -75,10 +76,8 @@ namespace Solrelio.UI.Components.Controls.MainMenu
         public Color BadgeColor
         {
             get { return (Color)(GetValue(BadgeColorProperty) ?? Colors.DarkGray); }
-            // Rebuilds BadgeBrush from the new color. Bindings, styles and SetValue on
-            // BadgeColorProperty bypass this setter, so they change BadgeColor and leave
-            // BadgeBrush as it was.
-            set { SetValue(BadgeColorProperty, value); BadgeBrush = new SolidColorBrush(value);}
+            // BadgeBrush is rebuilt by BadgeColorProperty's change callback.
+            set { SetValue(BadgeColorProperty, value); }
         }
 
         public Brush BadgeBrush

@@ -39,6 +39,12 @@ namespace Solrelio.UI.Components.Controls.Panels
         private bool _isAnimateTranslations = false;
         private bool _carouselAnimationFinished = true;
 
+        /// <summary>
+        /// Counts the clicks that start a rotation, so an earlier rotation stops once a later
+        /// click starts its own.
+        /// </summary>
+        private int _clickVersion;
+
 
         public CarouselPanel()
         {
@@ -117,6 +123,8 @@ namespace Solrelio.UI.Components.Controls.Panels
         /// </summary>
         protected override async void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
+            base.OnRenderSizeChanged(sizeInfo);
+
             _isAnimateTranslations = false;
             
             _carouselWidth = sizeInfo.NewSize.Width;
@@ -143,6 +151,10 @@ namespace Solrelio.UI.Components.Controls.Panels
             // Side slides spread over the margin beside the centre. With 5 slides, 2 per side; a
             // margin of 100 gives a 50 px step.
             var expandGap = initialLeft / halfPanels;
+
+            // Removed children may leave the index past the last slide; it counts steps modulo
+            // the slide count, so it is brought back into range.
+            CurrentSlideIndex %= RealChildren.Count;
 
             var slideIndex = CurrentSlideIndex;
             var leftPosValues = new double[RealChildren.Count];
@@ -345,8 +357,9 @@ namespace Solrelio.UI.Components.Controls.Panels
             else
             {
                 _isAnimateTranslations = true;
+                var clickVersion = ++_clickVersion;
 
-                while (CurrentSlideIndex != clickedSlideIndex)
+                while (CurrentSlideIndex != clickedSlideIndex && clickVersion == _clickVersion)
                 {
                     if (!isFirstRun)
                     {

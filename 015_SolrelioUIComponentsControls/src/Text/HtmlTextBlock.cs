@@ -116,8 +116,9 @@ namespace Solrelio.UI.Components.Controls.Text
 
                                     case "br":
                                         // Real newlines were stripped before tokenizing, so br is
-                                        // the only way to get a line break.
-                                        tb.Inlines.Add("\n");
+                                        // the only way to get a line break. Inside an open anchor
+                                        // it goes into the hyperlink, like text.
+                                        (hyperlink?.Inlines ?? tb.Inlines).Add("\n");
                                         break;
 
                                     case "em":
@@ -145,8 +146,13 @@ namespace Solrelio.UI.Components.Controls.Text
                                         else
                                         {
                                             // Only the closing tag attaches the hyperlink, so an
-                                            // anchor that is never closed drops its text.
-                                            tb.Inlines.Add(hyperlink);
+                                            // anchor that is never closed drops its text; a closing
+                                            // tag with no open anchor is ignored.
+                                            if (hyperlink != null)
+                                            {
+                                                tb.Inlines.Add(hyperlink);
+                                            }
+
                                             hyperlink = null;
                                         }
 
