@@ -476,14 +476,17 @@ namespace Solrelio.UI.Pages.Collections
 		/// </summary>
 		private void UpdateCollectionItemsInViewModel()
 		{
-			// Clearing first ensures that items dropped from the collection also leave the list.
-			this.CollectionItemsSource.Clear();
-			var sortedItems = this.GetOrderedCollectionItems(this._cachedCollectionItems);
-			if (sortedItems != null)
+			lock (this._collectionItemsSourceLock)
 			{
-				foreach (var familyVm in sortedItems)
+				// Clearing first ensures that items dropped from the collection also leave the list.
+				this.CollectionItemsSource.Clear();
+				var sortedItems = this.GetOrderedCollectionItems(this._cachedCollectionItems);
+				if (sortedItems != null)
 				{
-					CollectionItemsSource.AddOrUpdate(familyVm.FontFamily);
+					foreach (var familyVm in sortedItems)
+					{
+						CollectionItemsSource.AddOrUpdate(familyVm.FontFamily);
+					}
 				}
 			}
 			this.SendControlMessage("grid.updateLayout", null);

@@ -88,13 +88,17 @@ namespace Solrelio.UI.Pages.Common
                 navTarget.AdditionalHeaders.Add("X-Token: " + this._authSession.AccessToken);
             }
 
-            // Without a title the default "Web View" breadcrumb stays.
+            // Without a title the default "Web View" breadcrumb is shown.
             if (configuration.Title != null)
             {
                 this._breadcrumbs = new[]
                 {
                     new Tuple<ICommand, string>(null, configuration.Title)
                 };
+            }
+            else
+            {
+                this._breadcrumbs = DefaultBreadcrumbs;
             }
 
             // Set last so the view navigates only after the headers and breadcrumbs are ready.

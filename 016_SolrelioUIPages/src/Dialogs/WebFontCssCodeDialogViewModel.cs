@@ -70,12 +70,16 @@ namespace Solrelio.UI.Pages.Dialogs
 
         private void ClipboardHeadCodeStringCommand_ExecuteAction()
         {
-            Clipboard.SetText(this.HeadCodeString);
+            // Null until a fetch returns code; Clipboard.SetText rejects null.
+            if (this.HeadCodeString != null)
+                Clipboard.SetText(this.HeadCodeString);
         }
 
         private void ClipboardCssCodeStringCommand_ExecuteAction()
         {
-            Clipboard.SetText(this.CssCodeString);
+            // Null until a fetch returns code; Clipboard.SetText rejects null.
+            if (this.CssCodeString != null)
+                Clipboard.SetText(this.CssCodeString);
         }
         
         /// <summary>

@@ -172,7 +172,7 @@ namespace Solrelio.UI.Pages.Discover
 				int fontsCount = 0;
 				foreach(UserCollectionItemViewModel collectionItem in this.CollectionItemsSource){
 					familiesCount += 1;
-					fontsCount += collectionItem.FontFamily.StylesCount ?? 0;
+					fontsCount += collectionItem.FontFamily?.StylesCount ?? 0;
 				}
 				return Translator.TranslateNum("{0} family", "{0} families", familiesCount)+" "+Translator.TranslateNum("{0} font", "{0} fonts", fontsCount);
 			}
@@ -371,7 +371,9 @@ namespace Solrelio.UI.Pages.Discover
 		/// </summary>
 		private void PopulateViewModel(UserCollectionViewModel viewModel)
 		{
-			this.CollectionItemsSource.Clear();
+			lock(this._collectionItemsSourceLock){
+				this.CollectionItemsSource.Clear();
+			}
 
 			if(viewModel != null && viewModel.IsCurated){
 				this.CollectionId = viewModel.Id;
@@ -421,13 +423,18 @@ namespace Solrelio.UI.Pages.Discover
 
 		private void UpdateCollectionItemsInViewModel()
 		{
-			this.CollectionItemsSource.Clear();
+			lock(this._collectionItemsSourceLock){
+				this.CollectionItemsSource.Clear();
 
-			// Would throw on a null cached collection; the only callers here run after
-			// PopulateViewModel has set it.
-			IEnumerable<UserCollectionItemViewModel> items = this.GetOrderedCollectionItems(this._cachedCollectionItems);
-			foreach(UserCollectionItemViewModel item in items){
-				this.CollectionItemsSource.AddOrUpdate(item);
+				// Null while the collection still loads (a sort change can come first);
+				// PopulateViewModel fills the list in the current order once it has arrived.
+				if(this._cachedCollectionItems == null){
+					return;
+				}
+				IEnumerable<UserCollectionItemViewModel> items = this.GetOrderedCollectionItems(this._cachedCollectionItems);
+				foreach(UserCollectionItemViewModel item in items){
+					this.CollectionItemsSource.AddOrUpdate(item);
+				}
 			}
 		}
 

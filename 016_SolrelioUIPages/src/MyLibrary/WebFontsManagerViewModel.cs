@@ -297,6 +297,8 @@ namespace Solrelio.UI.Pages.MyLibrary
 		private void ResetUserInterface()
 		{
 			UpdateUserInterface();
+
+			NewWebFontDomainName = null;
 		}
 
 		private void UpdateUserInterface()
@@ -305,8 +307,6 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 			IsAddWebFontComboBoxEnabled = AvailableWebFontsItemsSource.Count > 0;
 			AddWebFontComboBoxText = IsAddWebFontComboBoxEnabled ? Translator.Translate("Add Font...") : Translator.Translate("No more web fonts available to add");
-
-			NewWebFontDomainName = null;
 
 			IsWebFontCollectionEmpty = WebFontsItemsSource.Count == 0;
 		}
@@ -365,7 +365,10 @@ namespace Solrelio.UI.Pages.MyLibrary
 			// and the loop further down removes the ones already added. What remains fills the
 			// "Add Font..." combo box.
 			var availableWebFontsMap = new Dictionary<string, Font>();
-			AvailableWebFontsItemsSource.Clear();
+			lock (_availableWebFontsItemsSourceLock)
+			{
+				AvailableWebFontsItemsSource.Clear();
+			}
 
 			foreach (UserUmbrellaItem item in items)
 			{
@@ -405,35 +408,41 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 			var metaInfoRequest = new ListMetaInfoRequest();
 
-			WebFontsItemsSource.Clear();
-
-			foreach (UserUmbrellaItem item in items.WebFontUmbrellaItems)
+			lock (_webFontsItemsSourceLock)
 			{
-				if (!item.IsAvailable)
-					continue;
+				WebFontsItemsSource.Clear();
+
+				foreach (UserUmbrellaItem item in items.WebFontUmbrellaItems)
+				{
+					if (!item.IsAvailable)
+						continue;
 
 
-				var viewModel = WebFontViewModel.CreateFromUmbrellaItem(item);
-				WebFontsItemsSource.Add(viewModel);
+					var viewModel = WebFontViewModel.CreateFromUmbrellaItem(item);
+					WebFontsItemsSource.Add(viewModel);
 
-				// Fonts already on the page are taken out of the available list, so the combo box
-				// offers only fonts not yet added.
-				if (availableWebFontsMap.ContainsKey(viewModel.FontId))
-					availableWebFontsMap.Remove(viewModel.FontId);
+					// Fonts already on the page are taken out of the available list, so the combo box
+					// offers only fonts not yet added.
+					if (availableWebFontsMap.ContainsKey(viewModel.FontId))
+						availableWebFontsMap.Remove(viewModel.FontId);
 
 
-				viewModel.StartAutoUpgradeCommand = WebFontOptionStartAutoUpgradeCommand;
-				viewModel.StopAutoUpgradeCommand = WebFontOptionStopAutoUpgradeCommand;
-				viewModel.RemoveCommand = WebFontOptionRemoveCommand;
+					viewModel.StartAutoUpgradeCommand = WebFontOptionStartAutoUpgradeCommand;
+					viewModel.StopAutoUpgradeCommand = WebFontOptionStopAutoUpgradeCommand;
+					viewModel.RemoveCommand = WebFontOptionRemoveCommand;
 
-				// This reads item.Font.Id directly, so items in WebFontUmbrellaItems are expected
-				// to always carry a Font.
-				metaInfoRequest.AddRequestItem(MetaInfoIntent.OverviewWebFont, item.FontFamily.Id, item.Font.Id);
+					// This reads item.Font.Id directly, so items in WebFontUmbrellaItems are expected
+					// to always carry a Font.
+					metaInfoRequest.AddRequestItem(MetaInfoIntent.OverviewWebFont, item.FontFamily.Id, item.Font.Id);
+				}
 			}
 
-            foreach (Font font in availableWebFontsMap.Values)
+			lock (_availableWebFontsItemsSourceLock)
 			{
-				AvailableWebFontsItemsSource.Add(new KeyValuePair<string, string>(font.Id, font.Name));
+				foreach (Font font in availableWebFontsMap.Values)
+				{
+					AvailableWebFontsItemsSource.Add(new KeyValuePair<string, string>(font.Id, font.Name));
+				}
 			}
 			availableWebFontsMap.Clear();
 
@@ -459,15 +468,18 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 			// The list is cleared only after the server call succeeds. A failed call therefore
 			// leaves the previous domain list in place.
-			WebFontDomainItemsSource.Clear();
-			foreach (var domain in response.UserWebFontDomains)
+			lock (_webFontDomainItemsSourceLock)
 			{
-				// Domains the server reports as unavailable are hidden, not shown as disabled.
-				if (!domain.IsAvailable)
-					continue;
+				WebFontDomainItemsSource.Clear();
+				foreach (var domain in response.UserWebFontDomains)
+				{
+					// Domains the server reports as unavailable are hidden, not shown as disabled.
+					if (!domain.IsAvailable)
+						continue;
 
-				var viewModel = UserWebFontDomainViewModel.CreateFromDataObject(domain);
-				WebFontDomainItemsSource.Add(viewModel);
+					var viewModel = UserWebFontDomainViewModel.CreateFromDataObject(domain);
+					WebFontDomainItemsSource.Add(viewModel);
+				}
 			}
 		}
 

@@ -83,6 +83,8 @@ namespace Solrelio.UI.Pages.Store
             // supports.
             ResetParameters(defaultCustomText);
             OptionSections.Clear();
+            // The new sets start unchecked, so none of the previous family's stay chosen.
+            ParameterFontStylisticSets.Clear();
 
             InitializeOptionsSections(fontFamily);
         }

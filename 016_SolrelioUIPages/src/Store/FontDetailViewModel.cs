@@ -887,12 +887,25 @@ namespace Solrelio.UI.Pages.Store
                 FontFamilySubscription = null;
             }
 
-            // reset collections
-            FontStyleItemsSource.Clear();
-            RelatedFontFamiliesItemsSource.Clear();
-            AuthorsItemsSource.Clear();
+            // reset collections (under their locks, as a load still running may be adding to
+            // them from a pool thread)
+            lock (_fontStyleItemSourceLock)
+            {
+                FontStyleItemsSource.Clear();
+            }
+            lock (_relatedFontFamiliesItemSourceLock)
+            {
+                RelatedFontFamiliesItemsSource.Clear();
+            }
+            lock (_authorsItemsSourceLock)
+            {
+                AuthorsItemsSource.Clear();
+            }
             KeywordsItemsSource.Clear();
-            WebFontProviderItems.Clear();
+            lock (_webFontProviderItemsSourceLock)
+            {
+                WebFontProviderItems.Clear();
+            }
 
             // check if specified object is null
             if (fontFamilyDataObject != null)
@@ -930,33 +943,45 @@ namespace Solrelio.UI.Pages.Store
                         item.IsCustomImage = true;
                     }
 
-                    FontStyleItemsSource.Add(item);
+                    lock (_fontStyleItemSourceLock)
+                    {
+                        FontStyleItemsSource.Add(item);
+                    }
                 }
 
                 // populate author items
                 if (fontFamilyDataObject.Authors != null)
                 {
-                    foreach (FontAuthorDataObject author in fontFamilyDataObject.Authors.Where(d => !d.IsDeleted))
+                    lock (_authorsItemsSourceLock)
                     {
-                        AuthorsItemsSource.Add(FontAuthorViewModel.CreateFromDataObject(author));
+                        foreach (FontAuthorDataObject author in fontFamilyDataObject.Authors.Where(d => !d.IsDeleted))
+                        {
+                            AuthorsItemsSource.Add(FontAuthorViewModel.CreateFromDataObject(author));
+                        }
                     }
                 }
 
                 // populate related font family view models
                 if (HasRelatedFontFamilies && fontFamilyDataObject.RelatedFontFamilies != null)
                 {
-                    foreach (FontFamilyDataObject item in fontFamilyDataObject.RelatedFontFamilies.Where(d => !d.IsDeleted))
+                    lock (_relatedFontFamiliesItemSourceLock)
                     {
-                        RelatedFontFamiliesItemsSource.Add(FontFamilyViewModel.CreateFromDataObject(item));
+                        foreach (FontFamilyDataObject item in fontFamilyDataObject.RelatedFontFamilies.Where(d => !d.IsDeleted))
+                        {
+                            RelatedFontFamiliesItemsSource.Add(FontFamilyViewModel.CreateFromDataObject(item));
+                        }
                     }
                 }
 
                 // populate web font providers
                 if (fontFamilyDataObject.WebfontProviders != null)
                 {
-                    foreach (WebFontProviderDataObject webFontProvider in fontFamilyDataObject.WebfontProviders)
+                    lock (_webFontProviderItemsSourceLock)
                     {
-                        WebFontProviderItems.Add(WebFontProviderViewModel.CreateFromDataObject(webFontProvider));
+                        foreach (WebFontProviderDataObject webFontProvider in fontFamilyDataObject.WebfontProviders)
+                        {
+                            WebFontProviderItems.Add(WebFontProviderViewModel.CreateFromDataObject(webFontProvider));
+                        }
                     }
                 }
 

@@ -189,7 +189,10 @@ namespace Solrelio.UI.Pages.Store
 			// Must be set before ResetSorting below, which can trigger a reload that builds its
 			// cache key and request from FoundryId.
 			ItemsSource.FoundryId = dataObject?.Id;
-			AuthorsItemsSource.Clear();
+			lock (_authorsItemsSourceLock)
+			{
+				AuthorsItemsSource.Clear();
+			}
 
 			if (dataObject != null)
 			{
@@ -201,8 +204,11 @@ namespace Solrelio.UI.Pages.Store
 				{
 					// Deleted authors are skipped; a null Authors list leaves the collection
 					// empty.
-					foreach (var dataObjectAuthor in dataObject.Authors.Where(d => !d.IsDeleted))
-						AuthorsItemsSource.Add(FontAuthorViewModel.CreateFromDataObject(dataObjectAuthor));
+					lock (_authorsItemsSourceLock)
+					{
+						foreach (var dataObjectAuthor in dataObject.Authors.Where(d => !d.IsDeleted))
+							AuthorsItemsSource.Add(FontAuthorViewModel.CreateFromDataObject(dataObjectAuthor));
+					}
 				}
 			}
 		}

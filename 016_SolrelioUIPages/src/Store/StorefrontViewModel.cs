@@ -401,14 +401,17 @@ namespace Solrelio.UI.Pages.Store
         }
 
         /// <summary>
-        /// After ConfigureAwait(false) the banners are added off the UI thread; this relies on the
-        /// collection synchronization set up in the constructor.
+        /// After ConfigureAwait(false) the banners are added off the UI thread, under the lock
+        /// registered for the collection in the constructor.
         /// </summary>
         private async Task LoadAndPopulateCarouselAsync(System.Threading.CancellationToken cancellationToken)
         {
             CarouselItemsLoadingTracker.BeginProcessing();
 
-            CarouselItemsSource.Clear();
+            lock (_carouselItemsSourceLock)
+            {
+                CarouselItemsSource.Clear();
+            }
 
             var response = await ApiClient.ApiCall(() => _commonService.ListPromoBanners("full", cancellationToken), false).ConfigureAwait(false);
 
@@ -418,9 +421,12 @@ namespace Solrelio.UI.Pages.Store
             {
                 // Banners are shuffled on every load so the carousel order differs on each visit.
                 var banners = response.PromoBanners.Randomize();
-                foreach (PromoBannerDataObject bannerDataObject in banners)
+                lock (_carouselItemsSourceLock)
                 {
-                    CarouselItemsSource.Add(PromoBannerViewModel.CreateFromDataObject(bannerDataObject));
+                    foreach (PromoBannerDataObject bannerDataObject in banners)
+                    {
+                        CarouselItemsSource.Add(PromoBannerViewModel.CreateFromDataObject(bannerDataObject));
+                    }
                 }
             }
 

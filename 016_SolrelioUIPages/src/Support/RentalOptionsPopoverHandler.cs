@@ -188,8 +188,9 @@ namespace Solrelio.UI.Pages.Support
 		private async void AutoRenewCommand_ExecuteAction(SubscriptionViewModel subscription)
 		{
 			// Marks the toggle busy while the update is in flight; the finally block clears it
-			// even if the call throws.
-			PopoverViewModel.IsAutoRenewProcessing = true;
+			// even if the call throws. The popover is kept, as another one may be opened meanwhile.
+			var popoverViewModel = PopoverViewModel;
+			popoverViewModel.IsAutoRenewProcessing = true;
 
 			try
 			{
@@ -200,7 +201,7 @@ namespace Solrelio.UI.Pages.Support
 									  subscription.FontFamilyId,
 									  subscription.FontId,
 									  null,
-									  PopoverViewModel.IsAutoRenew,
+									  popoverViewModel.IsAutoRenew,
 									  null,
 									  default(System.Threading.CancellationToken)), false).ConfigureAwait(true);
 
@@ -208,12 +209,12 @@ namespace Solrelio.UI.Pages.Support
 				{
 					// On failure the value is reset to null, leaving the toggle in neither state
 					// rather than keeping the value that was not saved.
-					PopoverViewModel.IsAutoRenew = null;
+					popoverViewModel.IsAutoRenew = null;
 				}
 			}
 			finally
 			{
-				PopoverViewModel.IsAutoRenewProcessing = false;
+				popoverViewModel.IsAutoRenewProcessing = false;
 			}
 		}
 

@@ -233,8 +233,9 @@ namespace Solrelio.UI.Pages.Store.Components
             var window = Window.GetWindow(PART_Popup);
             if (window != null)
             {
-                // Window height under 200 gives a negative max height.
-                PART_Popup.MaxHeight = window.ActualHeight - PopupVerticalOffset;
+                // Kept at 0 or more: a window under 200 high would give a negative max height,
+                // which the framework rejects.
+                PART_Popup.MaxHeight = Math.Max(0, window.ActualHeight - PopupVerticalOffset);
             }
 
             // Widens the popup by the sidebar and shifts it left by the sidebar width so the main
