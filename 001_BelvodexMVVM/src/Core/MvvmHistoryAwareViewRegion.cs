@@ -168,8 +168,8 @@ namespace Belvodex.MVVM.Core
         /// </summary>
         public void HistoryClear()
         {
-            // Bypasses the property setter (it takes no null), so the base region and the button
-            // flags are cleared here.
+            // Bypasses the CurrentHistoryNode setter (it takes no null), so the base region and
+            // the button flags are cleared here.
             _currentHistoryNode = null;
             _viewModelHistory.Clear();
             base.ViewModel = null;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
@@ -97,10 +96,7 @@ namespace Solrelio.Tests
         [Fact]
         public async Task ErrorCodeOnASuccessReplyBecomesAnApiError()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var prefix = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            var prefix = ApiServerFixture.FreeLocalPrefix();
 
             using (var listener = new HttpListener())
             {
@@ -126,10 +122,7 @@ namespace Solrelio.Tests
         [Fact]
         public async Task CancellingACallAbortsItsAttemptInFlight()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var prefix = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            var prefix = ApiServerFixture.FreeLocalPrefix();
 
             // The server takes the request and never answers it.
             using (var listener = new HttpListener())

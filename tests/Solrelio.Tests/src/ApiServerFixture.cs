@@ -20,13 +20,20 @@ namespace Solrelio.Tests
 
         public ApiServerFixture()
         {
+            Server = new ApiServer(FreeLocalPrefix()) { EmbedFoundries = false };
+            Server.Start();
+        }
+
+        /// <summary>
+        /// An http prefix on a 127.0.0.1 port that is free now.
+        /// </summary>
+        public static string FreeLocalPrefix()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-
-            Server = new ApiServer($"http://127.0.0.1:{port}/") { EmbedFoundries = false };
-            Server.Start();
+            return $"http://127.0.0.1:{port}/";
         }
 
         public void Dispose() => Server.Dispose();
