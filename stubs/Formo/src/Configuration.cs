@@ -1,5 +1,5 @@
 // A stand-in for the Formo package (not served), written from its one caller, ApiClientHelper
-// (010_SolrelioAPI/src/Support/ApiClientHelper.cs): `dynamic new Formo.Configuration()` and a
+// (Solrelio.API/src/Support/ApiClientHelper.cs): `dynamic new Formo.Configuration()` and a
 // member read such as `.ApplicationIdentifier`.
 using System.Configuration;
 using System.Dynamic;

@@ -1,5 +1,5 @@
 // Stand-in for the store's REST API server (/api/v2), written from the calls of the client in
-// 010_SolrelioAPI: HTTP plumbing, routing, X-Token auth, the error envelope and the list headers.
+// Solrelio.API: HTTP plumbing, routing, X-Token auth, the error envelope and the list headers.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for the store's REST API server (/api/v2), written from the calls of the client in
-// 010_SolrelioAPI: the catalog routes (ICommonService, IFontService).
+// Solrelio.API: the catalog routes (ICommonService, IFontService).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

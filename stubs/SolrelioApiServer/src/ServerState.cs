@@ -1,5 +1,5 @@
 // Stand-in for the store's REST API server (/api/v2), written from the calls of the client in
-// 010_SolrelioAPI: the in-memory state the routes answer from, seeded from data/seed.json.
+// Solrelio.API: the in-memory state the routes answer from, seeded from data/seed.json.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for the store's REST API server (/api/v2), written from the calls of the client in
-// 010_SolrelioAPI: sign-in and the signed-in user's routes (IAuthService, IUserService).
+// Solrelio.API: sign-in and the signed-in user's routes (IAuthService, IUserService).
 using System;
 using System.Collections.Generic;
 using System.Linq;

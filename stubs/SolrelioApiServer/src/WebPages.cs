@@ -1,5 +1,5 @@
 // Stand-in for the store's REST API server (/api/v2), written from the calls of the client in
-// 010_SolrelioAPI: the web pages the client opens on the API host, and the update feed.
+// Solrelio.API: the web pages the client opens on the API host, and the update feed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
