@@ -8,13 +8,11 @@ namespace Belvodex.MVVM.Core
 {
     /// <summary>
     /// Describes a view region which manages its history.
+    /// The back/forward history is linear and capped at a fixed number of entries; pushing
+    /// after going back drops the forward entries.
     /// </summary>
     public class MvvmHistoryAwareViewRegion : MvvmViewRegion
     {
-        /// <summary>
-        /// Region with linear back/forward history capped at a fixed number of entries; pushing
-        /// after going back drops the forward entries.
-        /// </summary>
         private static readonly ILog Logger = LogManager.GetLogger(typeof(MvvmHistoryAwareViewRegion));
 
         private readonly LinkedList<IMvvmViewModel> _viewModelHistory;

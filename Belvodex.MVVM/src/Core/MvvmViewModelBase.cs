@@ -107,8 +107,7 @@ namespace Belvodex.MVVM.Core
         /// </summary>
         public bool SendControlMessage(string message, object parameter = null, bool invoke = true)
         {
-            object currentView = View;
-            IMvvmControlMessageAware messageAware = currentView as IMvvmControlMessageAware;
+            IMvvmControlMessageAware messageAware = View as IMvvmControlMessageAware;
             if (messageAware != null)
             {
                 if (!invoke)

@@ -17,7 +17,7 @@ namespace Belvodex.MVVM.Wpf
         {
             // Reads only the attribute on the runtime type; returns null when the view model has
             // none, which callers treat as "no view".
-            var attributeInfo = viewModel.GetType().GetCustomAttribute<WpfViewAttribute>() as WpfViewAttribute;
+            var attributeInfo = viewModel.GetType().GetCustomAttribute<WpfViewAttribute>();
 
             if (attributeInfo != null)
             {
