@@ -118,9 +118,9 @@ namespace Solrelio.UI.Common.Dialogs
         public void ConfigureWithException(Exception exception, string defaultTitle = null)
         {
             defaultTitle = defaultTitle ?? Translator.Translate("Error has occured");
-            if (exception is SolrelioApiException fex)
+            if (exception is SolrelioApiException solrelioApiException)
             {
-                ConfigureWithSolrelioApiException(fex, defaultTitle);
+                ConfigureWithSolrelioApiException(solrelioApiException, defaultTitle);
             }
             else if (exception is ApiException aex)
             {

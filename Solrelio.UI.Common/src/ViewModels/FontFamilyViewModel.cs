@@ -93,11 +93,11 @@ namespace Solrelio.UI.Common.ViewModels
             if (dataObject.WebfontProviders != null)
             {
                 viewModel.WebFontProviders = new List<WebFontProviderViewModel>();
-                foreach (var single in dataObject.WebfontProviders)
+                foreach (var webFontProvider in dataObject.WebfontProviders)
                 {
                     // Items are added as returned, so a provider that maps to null ends up as a
                     // null entry.
-                    viewModel.WebFontProviders.Add(WebFontProviderViewModel.CreateFromDataObject(single));
+                    viewModel.WebFontProviders.Add(WebFontProviderViewModel.CreateFromDataObject(webFontProvider));
                 }
             }
 
