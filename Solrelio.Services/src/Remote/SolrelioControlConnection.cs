@@ -7,7 +7,7 @@ namespace Solrelio.Services.Remote
 
     public sealed class SolrelioControlConnection : AbstractWcfServiceConnection<SolrelioControlServiceReference.SolrelioControlClient>, ISolrelioControl
     {
-        public SolrelioControlConnection() : base("net.pipe://localhost/SolrelioControlService", (binding, address) => new SolrelioControlServiceReference.SolrelioControlClient(binding, address))
+        public SolrelioControlConnection() : base(SolrelioControlService.CONTROL_ENDPOINT_ADDRESS_URI, (binding, address) => new SolrelioControlServiceReference.SolrelioControlClient(binding, address))
         {
 
         }

@@ -27,9 +27,9 @@ namespace Solrelio.Services.SoftwareUpdate
         {
             _windowService = windowService;
             _messageBoxService = messageBoxService;
-            Assembly executingAssembly = Assembly.GetEntryAssembly();
-            int assemblyVersionRevision = executingAssembly.GetName().Version.Revision;
-            string appFileName = executingAssembly.ManifestModule.FullyQualifiedName;
+            Assembly entryAssembly = Assembly.GetEntryAssembly();
+            int assemblyVersionRevision = entryAssembly.GetName().Version.Revision;
+            string appFileName = entryAssembly.ManifestModule.FullyQualifiedName;
             string osType = string.Format(SPARKLE_OS_TYPE_FORMAT, Environment.OSVersion.Version.ToString(2));
             System.Drawing.Icon appIcon = System.Drawing.Icon.ExtractAssociatedIcon(appFileName);
             string appCastUrl = string.Format(SPARKLE_APPCAST_URL_FORMAT, ApplicationContext.SharedContext.ApiEndpointUrl, assemblyVersionRevision, osType);

@@ -185,19 +185,19 @@ namespace Solrelio.Services.SoftwareUpdate.NetSparkle
         {
             if (numBytes > KILOBYTE)
             {
-                float downloadProgressTotalBytes = numBytes;
-                downloadProgressTotalBytes /= KILOBYTE;
-                if (downloadProgressTotalBytes > KILOBYTE)
+                float size = numBytes;
+                size /= KILOBYTE;
+                if (size > KILOBYTE)
                 {
-                    downloadProgressTotalBytes /= KILOBYTE;
-                    if (downloadProgressTotalBytes > KILOBYTE)
+                    size /= KILOBYTE;
+                    if (size > KILOBYTE)
                     {
-                        downloadProgressTotalBytes /= KILOBYTE;
-                        return $"{downloadProgressTotalBytes:F2} GB";
+                        size /= KILOBYTE;
+                        return $"{size:F2} GB";
                     }
-                    return $"{downloadProgressTotalBytes:F2} MB";
+                    return $"{size:F2} MB";
                 }
-                return $"{downloadProgressTotalBytes:F2} KB";
+                return $"{size:F2} KB";
             }
             return $"{numBytes:F2} B";
         }
