@@ -80,6 +80,6 @@ namespace Solrelio.API.Common.DataObjects.Users
 		/// inactive.
 		/// </summary>
 		[JsonIgnore]
-		public bool IsActiveSubscription => FlagState == 0 || FlagState == 4 || FlagState == 5;
+		public bool IsActiveSubscription => FlagState == (int) UserSubscriptionState.Active || FlagState == (int) UserSubscriptionState.PaidInFull || FlagState == (int) UserSubscriptionState.Pending;
 	}
 }

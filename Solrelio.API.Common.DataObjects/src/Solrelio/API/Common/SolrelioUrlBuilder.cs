@@ -17,7 +17,7 @@ namespace Solrelio.API.Common
 		/// </summary>
 		public static string BuildSolrelioApiUrl(string path)
 		{
-			return $"{((ApplicationContextBase) ApplicationContext.SharedContext).ApiEndpointUrl}/{path}";
+			return $"{ApplicationContext.SharedContext.ApiEndpointUrl}/{path}";
 		}
 
 		public static string BuildAccountUrl()
@@ -79,25 +79,25 @@ namespace Solrelio.API.Common
 		{
 			// A plain prefix match against the endpoint; a null url gives false instead of
 			// throwing.
-			return url?.StartsWith(((ApplicationContextBase) ApplicationContext.SharedContext).ApiEndpointUrl) ?? false;
+			return url?.StartsWith(ApplicationContext.SharedContext.ApiEndpointUrl) ?? false;
 		}
 
 		private static string BuildUrlInternal(string method, string queryString = null, bool removeTargetFlag = false, bool includeHash = true)
 		{
-			var webstaticUrl = ((ApplicationContextBase) ApplicationContext.SharedContext).ApiEndpointUrl;
+			var endpointUrl = ApplicationContext.SharedContext.ApiEndpointUrl;
 			// The hash is always the first query parameter so that extra parameters can be
 			// appended with "&".
 			var url = queryString != null
-				? $"{webstaticUrl}/{method}?AppStaticHash={APP_STATIC_HASH}&{queryString}"
-				: $"{webstaticUrl}/{method}?AppStaticHash={APP_STATIC_HASH}";
+				? $"{endpointUrl}/{method}?AppStaticHash={APP_STATIC_HASH}&{queryString}"
+				: $"{endpointUrl}/{method}?AppStaticHash={APP_STATIC_HASH}";
 
 			// Rebuilds the url from scratch without the hash rather than stripping it from the
 			// string built above.
 			if (!includeHash)
 			{
 				url = queryString != null
-					? $"{webstaticUrl}/{method}?{queryString}"
-					: $"{webstaticUrl}/{method}";
+					? $"{endpointUrl}/{method}?{queryString}"
+					: $"{endpointUrl}/{method}";
 			}
 
 			// Appends with "&", which assumes a "?" is already present; with includeHash false and
