@@ -206,7 +206,7 @@ namespace QuataNor
         {
             // The signal and state are ignored; any signal shuts the app down. Invoke marshals the
             // call because the signal may arrive from another thread.
-            Current.Dispatcher.Invoke((Action) (() => { Shutdown(0); }));
+            Current.Dispatcher.Invoke(() => { Shutdown(0); });
         }
 
         private static readonly ILog Logger = LogManager.GetLogger(typeof(QuataNorApp));
