@@ -121,15 +121,15 @@ namespace Solrelio
 
             private bool HandleUserCollectionsUri(Uri uri)
             {
-                // The path is "/<digits>/<hex>". For example, "/42/ab0F" gives "42" and token
+                // The path is "/<digits>/<hex>". For example, "/42/ab0F" gives id "42" and hash
                 // "ab0F". Either part may be empty.
                 Match match = Regex.Match(uri.AbsolutePath, "^\\/(\\d*)\\/([a-f0-9A-F]*)$");
                 if (match.Success)
                 {
-                    string dudLink = match.Groups[1].Value;
-                    string authenticationToken = match.Groups[2].Value;
+                    string collectionId = match.Groups[1].Value;
+                    string collectionHash = match.Groups[2].Value;
 
-                    _viewModel.PostViewModelMessage(_viewModel.CreateShowContentPageMessage(ContentPages.CollectionBrowser, new CollectionBrowserPageConfiguration(dudLink, authenticationToken, isExternalLink: true)));
+                    _viewModel.PostViewModelMessage(_viewModel.CreateShowContentPageMessage(ContentPages.CollectionBrowser, new CollectionBrowserPageConfiguration(collectionId, collectionHash, isExternalLink: true)));
                     return true;
                 }
                 return false;
@@ -329,11 +329,11 @@ namespace Solrelio
             {
                 // A code defined in ApiCallErrors shows as "<number> - <enum name>". An undefined
                 // code such as 99999 shows as just "99999".
-                string displayString = Enum.IsDefined(typeof(ApiCallErrors), ErrorCode) ? $"{ErrorCode} - {(ApiCallErrors)ErrorCode}" : (string)$"{ErrorCode}";
+                string displayString = Enum.IsDefined(typeof(ApiCallErrors), ErrorCode) ? $"{ErrorCode} - {(ApiCallErrors)ErrorCode}" : $"{ErrorCode}";
 
                 // Code 1013 shows no "(error code: …)" text at all, because null is returned
                 // instead of the formatted string.
-                if (ErrorCode == 1013)
+                if (ErrorCode == (int)ApiCallErrors.UnspecifiedApiError)
                 {
                     return null;
                 }
@@ -430,7 +430,7 @@ namespace Solrelio
 
                     default:
                         PostViewModelMessage(this.CreateShowContentPageMessage(ContentPages.FontsBrowser, new FontsBrowserPageConfiguration(new SearchInfo(suggestion))));
-                        return; ;
+                        return;
                 }
             }
         }

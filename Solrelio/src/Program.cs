@@ -99,7 +99,7 @@ namespace Solrelio
                 );
                 // A non-zero exit code signals abnormal termination to whatever launched the
                 // process.
-                Environment.Exit(1000);
+                Environment.Exit(SolrelioApp.UNHANDLED_ERROR_EXIT_CODE);
             }
         }
         /// <summary>
