@@ -19,11 +19,11 @@ namespace Solrelio.API.Support
             var hasUnhandledExceptions = false;
             // Only direct inner exceptions are checked; nested aggregates count as unhandled
             // unless T matches them.
-            foreach (var ie in aggregateException.InnerExceptions)
+            foreach (var innerException in aggregateException.InnerExceptions)
             {
-                if (ie is T)
+                if (innerException is T)
                 {
-                    handlerAction(ie as T);
+                    handlerAction(innerException as T);
                 }
                 else
                 {

@@ -77,9 +77,9 @@ namespace Solrelio.API.Services.UserService
     {
       var request = CreateCommonRequest(fontFamilyId ?? throw new ArgumentNullException(nameof(fontFamilyId)),
         fontId ?? throw new ArgumentNullException(nameof(fontId)));
-      // Record state 1 marks the web font for removal, the same value the domain delete request
-      // uses.
-      request.RequestData["userWebfont"] = new Dictionary<string, object> {{"recordState", 1}};
+      // The Deleted record state marks the web font for removal, the same value the domain delete
+      // request uses.
+      request.RequestData["userWebfont"] = new Dictionary<string, object> {{"recordState", (int) DataObjectBase.RecordStates.Deleted}};
 
       return request;
     }
@@ -125,9 +125,9 @@ namespace Solrelio.API.Services.UserService
     /// Null counts as false, so BoolToInt(null) is 0. Callers skip null values before calling when
     /// they mean to leave the key out.
     /// </summary>
-    private static int BoolToInt(bool? b)
+    private static int BoolToInt(bool? value)
     {
-      return (b ?? false) ? 1 : 0;
+      return (value ?? false) ? 1 : 0;
     }
   }
 }

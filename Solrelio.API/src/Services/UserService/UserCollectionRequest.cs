@@ -9,7 +9,7 @@ namespace Solrelio.API.Services.UserService
 	public sealed class UserCollectionRequest : ApiRequest
 	{
     [JsonProperty(PropertyName = "userCollection")]
-    public InnerUserCollection UserCollectionItem { get; }
+    public InnerUserCollection UserCollection { get; }
 
     /// <summary>
     /// When userId is null, the userID key is still written, with a null value, under default
@@ -17,7 +17,7 @@ namespace Solrelio.API.Services.UserService
     /// </summary>
     public UserCollectionRequest(string collectionName, string userId = null)
     {
-      UserCollectionItem = new InnerUserCollection(collectionName, userId);
+      UserCollection = new InnerUserCollection(collectionName, userId);
     }
 
     /// <summary>

@@ -20,10 +20,10 @@ namespace Solrelio.API.Services.UserService
 
     public static UserWebFontDomainRequest CreateDeleteWebFontDomainRequest()
     {
-      // Delete sends no domain name, only record state 1.
+      // Delete sends no domain name, only the Deleted record state.
       return new UserWebFontDomainRequest
       {
-        UserWebFontDomain = new UserWebFontDomainDataObject {RecordState = 1}
+        UserWebFontDomain = new UserWebFontDomainDataObject {RecordState = (int) DataObjectBase.RecordStates.Deleted}
       };
     }
 	}
