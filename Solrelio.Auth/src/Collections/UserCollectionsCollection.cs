@@ -271,15 +271,12 @@ namespace Solrelio.Auth.Collections
             // send no record state filter.
             if ((refreshMode == CollectionRefreshModes.Append) || (refreshMode == CollectionRefreshModes.ReplaceExisting))
             {
-                filterRecordState = 0;
+                filterRecordState = (int) DataObjectBase.RecordStates.Available;
             }
 
-            ListUserCollectionsResponse result =
-                await ApiClient.ApiCall(() => _userService.ListUserCollections(limit, offset,
-                                                                               "0,1,2",
-                                                                               filterRecordState, "full", null, cancellationToken));
-
-            return result;
+            return await ApiClient.ApiCall(() => _userService.ListUserCollections(limit, offset,
+                                                                                  "0,1,2",
+                                                                                  filterRecordState, "full", null, cancellationToken));
         }
 
         protected override UserCollectionViewModel ConvertDataObjectToCollectionItem(UserCollectionDataObject dataObject)
