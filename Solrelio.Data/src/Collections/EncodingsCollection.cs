@@ -64,13 +64,13 @@ namespace Solrelio.Data.Collections
             encodingsDbData.ForEach(e => Encodings[e.Id] = e);
 
             var languagesDbData = await db.SelectAsync<Language>(m => m.RecordState == (int)ModelBase.RecordStates.Available, cancellationToken).ConfigureAwait(false);
-            foreach (var l in languagesDbData)
+            foreach (var language in languagesDbData)
             {
-                if (Encodings.ContainsKey(l.EncodingId))
+                if (Encodings.ContainsKey(language.EncodingId))
                 {
-                    l.Encoding = Encodings[l.EncodingId];
-                    l.Encoding.Languages.Add(l);
-                    Languages[l.Id] = l;
+                    language.Encoding = Encodings[language.EncodingId];
+                    language.Encoding.Languages.Add(language);
+                    Languages[language.Id] = language;
                 }
             }
         }

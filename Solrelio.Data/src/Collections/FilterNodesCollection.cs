@@ -8,6 +8,7 @@ using Solrelio.API;
 using Solrelio.API.Common.DataObjects.Common;
 using Solrelio.API.Services.CommonService;
 using Solrelio.Data.Common.Collections;
+using Solrelio.Data.Common.Models;
 using Solrelio.Data.Common.Models.Common;
 using Solrelio.Data.Extensions;
 using Solrelio.Data.Services;
@@ -55,9 +56,7 @@ namespace Solrelio.Data.Collections
 
             // Linear scan over every node, not just the top level, so a dotted slug path like
             // "parent.child" matches at any depth; the first match wins if paths repeat.
-            var n = this.FilterNodes.Values.FirstOrDefault(node => node.SlugPath == slugPath) ?? defaultNode;
-
-            return n;
+            return this.FilterNodes.Values.FirstOrDefault(node => node.SlugPath == slugPath) ?? defaultNode;
         }
 
         #region AbstractRemoteCollection Abstracts
@@ -68,9 +67,9 @@ namespace Solrelio.Data.Collections
             {
                 // Requests the whole tree in one call and passes no timestamp, so every sync
                 // refetches everything; returning null therefore stores no server timestamp.
-                var r = await ApiClient.ApiCall(() => apiClient.CommonService.ListFilterNodes(null, 0, "full", cancellationToken)).ConfigureAwait(false);
+                var response = await ApiClient.ApiCall(() => apiClient.CommonService.ListFilterNodes(null, 0, "full", cancellationToken)).ConfigureAwait(false);
 
-                foreach (var dataObject in r.FilterNodes)
+                foreach (var dataObject in response.FilterNodes)
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     AddPendingDataObject(dataObject);
@@ -127,7 +126,7 @@ namespace Solrelio.Data.Collections
             // again.
             InvalidateInternalCollections();
 
-            var nodes = await db.SelectAsync<FilterNode>(m => m.RecordState == 0, cancellationToken).ConfigureAwait(false);
+            var nodes = await db.SelectAsync<FilterNode>(m => m.RecordState == (int)ModelBase.RecordStates.Available, cancellationToken).ConfigureAwait(false);
 
             nodes.ForEach(fn =>
             {
@@ -198,9 +197,7 @@ namespace Solrelio.Data.Collections
 
             // Searches only the direct children of the branch; a null ChildNodes list gives the
             // default.
-            var n = branch.ChildNodes?.FirstOrDefault(node => node.Slug == slug) ?? defaultNode;
-
-            return n;
+            return branch.ChildNodes?.FirstOrDefault(node => node.Slug == slug) ?? defaultNode;
         }
 
         #endregion

@@ -38,27 +38,25 @@ namespace Solrelio.Data.Collections
 
         public T GetValue<T>(string key, T defaultValue = default(T)) where T : class
         {
-            var o = this.GetOption(key);
+            var option = this.GetOption(key);
             // A stored value of another type than T is treated like a missing key and gives the
             // default.
-            var v = o?.Value as T ?? defaultValue;
-
-            return v;
+            return option?.Value as T ?? defaultValue;
         }
 
         public void SetValue(string key, object value)
         {
             // The value is set through the property rather than the constructor so the Option's
             // own setter handles it.
-            var o = new Option(key, (object)null) { Value = value };
-            this.SetOption(key, o);
+            var option = new Option(key, null) { Value = value };
+            this.SetOption(key, option);
         }
 
         public bool HasValue(string key)
         {
-            var o = this.GetOption(key);
+            var option = this.GetOption(key);
 
-            return o != null;
+            return option != null;
         }
 
         public void RemoveOption(string key)
@@ -70,9 +68,7 @@ namespace Solrelio.Data.Collections
         protected Option GetOption(string key)
         {
             EnsureOptionsTableExists(_dataService.Connection);
-            var option = _dataService.Connection.Single<Option>(o => o.Key == key);
-
-            return option;
+            return _dataService.Connection.Single<Option>(o => o.Key == key);
         }
 
         protected void SetOption(string key, Option option)
@@ -115,9 +111,7 @@ namespace Solrelio.Data.Collections
     {
         public static string GetStringValue(this OptionsCollection options, string key, string defaultValue = default(string))
         {
-            var v = options[key] as string ?? defaultValue;
-
-            return v;
+            return options[key] as string ?? defaultValue;
         }
 
         public static void SetStringValue(this OptionsCollection options, string key, string value)
@@ -129,7 +123,7 @@ namespace Solrelio.Data.Collections
         {
             // Only a value stored as a string is parsed; anything else, missing or unparsable
             // gives the default.
-            return (Int32.TryParse(options[key] as string, out int v) == false) ? defaultValue : v;
+            return (Int32.TryParse(options[key] as string, out int value) == false) ? defaultValue : value;
         }
 
         public static void SetIntValue(this OptionsCollection options, string key, int? value)
@@ -141,7 +135,7 @@ namespace Solrelio.Data.Collections
 
         public static long? GetLongValue(this OptionsCollection options, string key, long? defaultValue = default(long?))
         {
-            return (Int64.TryParse(options[key] as string, out long v) == false) ? defaultValue : v;
+            return (Int64.TryParse(options[key] as string, out long value) == false) ? defaultValue : value;
         }
 
         public static void SetLongValue(this OptionsCollection options, string key, long? value)
@@ -153,7 +147,7 @@ namespace Solrelio.Data.Collections
         {
             // Parsing follows the current culture, so a string written under another culture may
             // fall back to the default.
-            return (DateTime.TryParse(options[key] as string, out DateTime v) == false) ? defaultValue : v;
+            return (DateTime.TryParse(options[key] as string, out DateTime value) == false) ? defaultValue : value;
         }
 
         public static void SetDateTimeValue(this OptionsCollection options, string key, DateTime? value)

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Solrelio.API;
 using Solrelio.API.Common.DataObjects;
 using Solrelio.API.Services.CommonService;
+using Solrelio.Data.Common.Models;
 using Solrelio.Data.Common.Models.Common;
 using System.Data;
 using System.Collections;
@@ -52,11 +53,11 @@ namespace Solrelio.Data.Collections
             {
                 // Sends the last stored timestamp so the server returns only what changed; the
                 // returned ServerTimestamp becomes the next one.
-                var r = await ApiClient.ApiCall(() => apiClient.CommonService.ListSuggestions(0, "micro", this.LastTimestamp, cancellationToken)).ConfigureAwait(false);
+                var response = await ApiClient.ApiCall(() => apiClient.CommonService.ListSuggestions(0, "micro", this.LastTimestamp, cancellationToken)).ConfigureAwait(false);
 
-                this.AddPendingDataObject(r.Suggestions);
+                this.AddPendingDataObject(response.Suggestions);
 
-                return r.ServerTimestamp;
+                return response.ServerTimestamp;
             }
             catch (OperationCanceledException)
             {
@@ -82,13 +83,13 @@ namespace Solrelio.Data.Collections
         {
             InvalidateInternalCollections();
 
-            var suggestions = await db.SelectAsync<Suggestion>(m => m.RecordState == 0, cancellationToken)
+            var suggestions = await db.SelectAsync<Suggestion>(m => m.RecordState == (int)ModelBase.RecordStates.Available, cancellationToken)
                 .ConfigureAwait(false);
 
             // Sorted by text here because the query does not order the rows.
-            foreach (var s in suggestions.OrderBy(i => i.Text))
+            foreach (var suggestion in suggestions.OrderBy(i => i.Text))
             {
-                this.Suggestions.Add(s);
+                this.Suggestions.Add(suggestion);
             }
         }
 
@@ -98,9 +99,9 @@ namespace Solrelio.Data.Collections
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 // Items that do not implement ISuggestableDataObject are skipped quietly.
-                if (dataObject is ISuggestableDataObject d)
+                if (dataObject is ISuggestableDataObject suggestableDataObject)
                 {
-                    await this.UpdateLocalDatabaseWithDataObjectAsync(db, suggestionType, d, cancellationToken).ConfigureAwait(false);
+                    await this.UpdateLocalDatabaseWithDataObjectAsync(db, suggestionType, suggestableDataObject, cancellationToken).ConfigureAwait(false);
                 }
             }
         }

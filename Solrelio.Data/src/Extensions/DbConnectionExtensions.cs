@@ -19,8 +19,7 @@ namespace Solrelio.Data.Extensions
             var numRowsAffected = await db.UpdateAsync(obj, @where, token: cancellationToken).ConfigureAwait(false);
             if (numRowsAffected == 0)
             {
-                var insertId = await db.InsertAsync(obj, token: cancellationToken).ConfigureAwait(false);
-                return insertId;
+                return await db.InsertAsync(obj, token: cancellationToken).ConfigureAwait(false);
             }
             return null;
         }
