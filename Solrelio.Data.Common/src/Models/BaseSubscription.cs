@@ -42,22 +42,22 @@ namespace Solrelio.Data.Common.Models
             if (dataObject == null)
                 return null;
 
-            var obj = new T();
-            obj.Id = dataObject.Id;
-            obj.RecordState = dataObject.RecordState;
+            var subscription = new T();
+            subscription.Id = dataObject.Id;
+            subscription.RecordState = dataObject.RecordState;
 
             // The type is taken from the caller, not the data object, so one data shape can back
             // rental, trial, shared or web-font subscriptions.
-            obj.Type = type;
-            obj.Title = dataObject.Title;
-            obj.IsTrial = dataObject.IsFreeTrial;
+            subscription.Type = type;
+            subscription.Title = dataObject.Title;
+            subscription.IsTrial = dataObject.IsFreeTrial;
             // Both times come from Unix timestamps; StartedTime and ExpiresTime are compared
             // against each other and against DateTime.UtcNow by the derived classes.
-            obj.StartedTime = DateTimeHelpers.CreateFromUnixTimestamp(dataObject.StartedTimestamp);
-            obj.ExpiresTime = DateTimeHelpers.CreateFromUnixTimestamp(dataObject.ExpiresTimestamp);
-            obj.IsTrialCancelled = dataObject.IsTrialCancelled;
+            subscription.StartedTime = DateTimeHelpers.CreateFromUnixTimestamp(dataObject.StartedTimestamp);
+            subscription.ExpiresTime = DateTimeHelpers.CreateFromUnixTimestamp(dataObject.ExpiresTimestamp);
+            subscription.IsTrialCancelled = dataObject.IsTrialCancelled;
 
-            return obj;
+            return subscription;
         }
 
         public override string ToString()

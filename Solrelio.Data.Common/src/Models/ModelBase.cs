@@ -10,12 +10,12 @@ namespace Solrelio.Data.Common.Models
     {
         //-------------------------------------------------------------------------
 
+        /// <summary>
+        /// The numeric values match the integers stored in RecordState; a value outside these
+        /// three makes all of IsAvailable, IsDeleted and IsHidden false.
+        /// </summary>
         public enum RecordStates
         {
-            /// <summary>
-            /// The numeric values match the integers stored in RecordState; a value outside these
-            /// three makes all of IsAvailable, IsDeleted and IsHidden false.
-            /// </summary>
             Available   = 0,
             Deleted     = 1,
             Hidden      = 2,
@@ -32,13 +32,13 @@ namespace Solrelio.Data.Common.Models
 
         //---------------------------------------------------------------------
 
-        [Ignore]
-        public bool IsAvailable => RecordState == (int) RecordStates.Available;
-
         /// <summary>
         /// The Ignore attribute keeps these derived flags out of ServiceStack persistence; only
         /// RecordState is stored.
         /// </summary>
+        [Ignore]
+        public bool IsAvailable => RecordState == (int) RecordStates.Available;
+
         [Ignore]
         public bool IsDeleted => RecordState == (int) RecordStates.Deleted;
 

@@ -22,26 +22,26 @@ namespace Solrelio.Data.Common.Models
 
         public static WebFontSubscription CreateFromDataObject(User.SubscriptionTypes type, UserSubscriptionDataObject dataObject)
         {
-            var obj = CreateFromDataObject<WebFontSubscription>(type, dataObject);
+            var subscription = CreateFromDataObject<WebFontSubscription>(type, dataObject);
 
-            if (obj == null)
+            if (subscription == null)
                 return null;
 
             // The base factory has already returned on a null data object, so dataObject is
             // non-null here.
-            obj.CreatedTime = DateTimeHelpers.CreateFromUnixTimestamp(dataObject.CreatedTimestamp);
-            obj.IsAutoUpgrade = dataObject.IsAutoUpgrade;
-            obj.PageViews = dataObject.PageViews;
-            obj.MaxPageViews = dataObject.MaxPageViews;
+            subscription.CreatedTime = DateTimeHelpers.CreateFromUnixTimestamp(dataObject.CreatedTimestamp);
+            subscription.IsAutoUpgrade = dataObject.IsAutoUpgrade;
+            subscription.PageViews = dataObject.PageViews;
+            subscription.MaxPageViews = dataObject.MaxPageViews;
             // Active needs both limits met: page views at or under the maximum, and not yet
             // expired. With 1000 views of a 1000 maximum it is still active; at 1001 it is not.
-            obj.IsActive = obj.PageViews <= obj.MaxPageViews && DateTime.UtcNow < obj.ExpiresTime;
+            subscription.IsActive = subscription.PageViews <= subscription.MaxPageViews && DateTime.UtcNow < subscription.ExpiresTime;
             // Expiry depends only on time, so a subscription over its view limit but before
             // ExpiresTime is neither active nor expired.
-            obj.IsExpired = DateTime.UtcNow >= obj.ExpiresTime;
-            obj.IsPaidInFull = dataObject.IsPaidInFull;
+            subscription.IsExpired = DateTime.UtcNow >= subscription.ExpiresTime;
+            subscription.IsPaidInFull = dataObject.IsPaidInFull;
 
-            return obj;
+            return subscription;
         }
     }
 }

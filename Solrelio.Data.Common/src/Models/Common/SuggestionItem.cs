@@ -1,6 +1,3 @@
-using Solrelio.Data.Common;
-using Solrelio.Data.Common.Models.Common;
-
 using Belvodex.Gettext.Utilities;
 
 namespace Solrelio.Data.Common.Models.Common

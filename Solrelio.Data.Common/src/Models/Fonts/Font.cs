@@ -10,9 +10,6 @@ namespace Solrelio.Data.Common.Models.Fonts
 
         public string Name { get; set; }
 
-        /// <summary>
-        /// Both image pairs keep a standard and a retina variant side by side.
-        /// </summary>
         public string Extension { get; set; }
 
         public int FontFamiliesCount { get; set; }
@@ -21,6 +18,9 @@ namespace Solrelio.Data.Common.Models.Fonts
 
         public string FontInstallName { get; set; }
 
+        /// <summary>
+        /// Both image pairs keep a standard and a retina variant side by side.
+        /// </summary>
         public string SubscriptionImage { get; set; }
 
         public string SubscriptionImageRetina { get; set; }

@@ -34,7 +34,7 @@ namespace Solrelio.Data.Common.Models.Fonts
             if (dataObject == null)
                 return null;
 
-            var result = new TypeFoundry
+            return new TypeFoundry
             {
                 Id = dataObject.Id,
                 RecordState = dataObject.RecordState,
@@ -49,8 +49,6 @@ namespace Solrelio.Data.Common.Models.Fonts
                 FontFamiliesCount = dataObject.FontFamiliesCount,
                 FontsCount = dataObject.FontsCount
             };
-
-            return result;
         }
 
         public override string ToString()

@@ -23,29 +23,29 @@ namespace Solrelio.Data.Common.Models.User
 
         public static UserSubscription CreateFromDataObject(SubscriptionTypes type, UserSubscriptionDataObject dataObject)
         {
-            var obj = CreateFromDataObject<UserSubscription>(type, dataObject);
+            var subscription = CreateFromDataObject<UserSubscription>(type, dataObject);
 
-            if (obj == null)
+            if (subscription == null)
                 return null;
 
             // FlagState is cast straight to the enum, so an unknown integer becomes an unnamed
             // enum value and matches none of the checks below.
-            obj.State = (UserSubscriptionState)dataObject.FlagState;
-            obj.IsAutoRenew = dataObject.IsAutoRenew;
+            subscription.State = (UserSubscriptionState)dataObject.FlagState;
+            subscription.IsAutoRenew = dataObject.IsAutoRenew;
             // Paid-in-full is derived from the state here, unlike web-font subscriptions, which
             // copy the flag from the data object.
-            obj.IsPaidInFull = obj.State == UserSubscriptionState.PaidInFull;
+            subscription.IsPaidInFull = subscription.State == UserSubscriptionState.PaidInFull;
             // Cancelled still counts as active. A paid-in-full subscription is active only while
             // StartedTime precedes ExpiresTime; this compares the two stored times, not the
             // current clock.
-            obj.IsActive = obj.State == UserSubscriptionState.Active || 
-                obj.State == UserSubscriptionState.Cancelled ||
-                (obj.IsPaidInFull && obj.StartedTime < obj.ExpiresTime);
+            subscription.IsActive = subscription.State == UserSubscriptionState.Active || 
+                subscription.State == UserSubscriptionState.Cancelled ||
+                (subscription.IsPaidInFull && subscription.StartedTime < subscription.ExpiresTime);
             // Expired comes only from the state flag, so IsActive and IsExpired are not forced to
             // be opposites.
-            obj.IsExpired = obj.State == UserSubscriptionState.Expired;
+            subscription.IsExpired = subscription.State == UserSubscriptionState.Expired;
             // SharingUser is null when the data object carries no user.
-            obj.SharingUser = User.CreateFromDataObject(dataObject.User);
+            subscription.SharingUser = User.CreateFromDataObject(dataObject.User);
 
             // Sharings stays null, not empty, when the service sends no list; readers have to
             // handle both.
@@ -53,11 +53,11 @@ namespace Solrelio.Data.Common.Models.User
             {
                 // Sized up front to the incoming count, since exactly one entry is added per
                 // source item.
-                obj.Sharings = new List<UserSubscriptionSharing>(dataObject.Sharings.Count);
+                subscription.Sharings = new List<UserSubscriptionSharing>(dataObject.Sharings.Count);
 
                 foreach (var sharingData in dataObject.Sharings)
                 {
-                    obj.Sharings.Add(new UserSubscriptionSharing
+                    subscription.Sharings.Add(new UserSubscriptionSharing
                     {
                         User = User.CreateFromDataObject(sharingData.User),
 
@@ -68,7 +68,7 @@ namespace Solrelio.Data.Common.Models.User
                 }
             }
 
-            return obj;
+            return subscription;
         }
     }
 }

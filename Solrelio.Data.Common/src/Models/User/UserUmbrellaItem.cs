@@ -9,11 +9,11 @@ namespace Solrelio.Data.Common.Models.User
     {
         //---------------------------------------------------------------------
 
-        private UserSubscription _rentalSubscription;
         /// <summary>
         /// The four subscriptions sit behind setters so that Type is recomputed every time one
         /// changes.
         /// </summary>
+        private UserSubscription _rentalSubscription;
         private UserSubscription _trialSubscription;
         private UserSubscription _sharedSubscription;
         private WebFontSubscription _webFontSubscription;
@@ -76,11 +76,11 @@ namespace Solrelio.Data.Common.Models.User
 
         //---------------------------------------------------------------------
 
-        public bool IsRentalItem     => (Type & SubscriptionTypes.Rental) == SubscriptionTypes.Rental;
         /// <summary>
         /// Each flag tests a single bit of Type, so several can be true at once when more than one
         /// subscription is available.
         /// </summary>
+        public bool IsRentalItem     => (Type & SubscriptionTypes.Rental) == SubscriptionTypes.Rental;
         public bool IsFreeTrialItem  => (Type & SubscriptionTypes.FreeTrial) == SubscriptionTypes.FreeTrial;
         public bool IsSharedItem     => (Type & SubscriptionTypes.Shared) == SubscriptionTypes.Shared;
         public bool IsWebFontItem    => (Type & SubscriptionTypes.Webfont) == SubscriptionTypes.Webfont;
