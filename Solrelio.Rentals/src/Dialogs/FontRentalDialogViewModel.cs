@@ -501,34 +501,34 @@ namespace Solrelio.Rentals.Dialogs
                     throw new ArgumentNullException(nameof(ActionDelegateAsync));
                 }
 
-                Task<bool> foundTask;
+                Task<bool> actionTask;
 
                 switch (Intent)
                 {
                     case MetaInfoIntent.ModalRental:
-                        foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, false, IsAutoRenew, null,
+                        actionTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, false, IsAutoRenew, null,
                             GetMergedApiShareEmailsForIntent(), ActionDelegateParameter);
                         break;
                     case MetaInfoIntent.ModalAddSharing:
-                        foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null,
+                        actionTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null,
                             GetMergedApiShareEmailsForIntent(), ActionDelegateParameter);
                         break;
                     case MetaInfoIntent.ModalRemoveSharing:
-                        foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null,
+                        actionTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null,
                             GetMergedApiShareEmailsForIntent(), ActionDelegateParameter);
                         break;
                     case MetaInfoIntent.ModalTrial:
-                        foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, true, null, null, null,
+                        actionTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, true, null, null, null,
                             ActionDelegateParameter);
                         break;
                     case MetaInfoIntent.ModalWebfontStartAutoUpgrade:
                     case MetaInfoIntent.ModalWebfontStopAutoUpgrade:
-                        foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, IsAutoUpgrade, null,
+                        actionTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, IsAutoUpgrade, null,
                             ActionDelegateParameter);
                         break;
                     case MetaInfoIntent.ModalWebfont:
                     case MetaInfoIntent.ModalWebfontUpgrade:
-                        foundTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null, null,
+                        actionTask = ActionDelegateAsync(Intent, FontFamilyId, FontId, null, null, null, null,
                             ActionDelegateParameter);
                         break;
                     default:
@@ -537,7 +537,7 @@ namespace Solrelio.Rentals.Dialogs
 
                 // The window closes only when the action reports success. A false result leaves
                 // the dialog open for another attempt.
-                if (await foundTask.ConfigureAwait(true))
+                if (await actionTask.ConfigureAwait(true))
                 {
                     DialogResult = MvvmDialogResult.Ok;
 
@@ -722,7 +722,7 @@ namespace Solrelio.Rentals.Dialogs
         /// </summary>
         private string[] GetValidEmailAddresses(string emailsText)
         {
-            var validEmails = emailsText.Split(',', '\n').Select(tmp => tmp.Trim())
+            var validEmails = emailsText.Split(',', '\n').Select(shareEmail => shareEmail.Trim())
                 .Where(shareEmail => _emailAddressValidator.IsValid(shareEmail)).ToArray();
 
             return validEmails.Length != 0 ? validEmails : null;
