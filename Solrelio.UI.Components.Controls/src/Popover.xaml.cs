@@ -138,18 +138,16 @@ namespace Solrelio.UI.Components.Controls
         /// <exception cref="InvalidOperationException"> Thrown when the requested operation is invalid. </exception>
         private void UpdatePopupLayout()
         {
-            var popoverDependencyObject = this;
-
             // Check that the PlacementTarget was specified.
-            if (!(popoverDependencyObject.PlacementTarget is FrameworkElement popupTarget))
+            if (!(PlacementTarget is FrameworkElement popupTarget))
                 throw new ArgumentException("Placement target must be specified.");
 
             // Compute the middle point of the PlacementTarget
-            var targetParentPointInTarget = popoverDependencyObject.Child.TranslatePoint(new Point(0.0f, 0.0f), popupTarget);
+            var targetParentPointInTarget = Child.TranslatePoint(new Point(0.0f, 0.0f), popupTarget);
             var targetSize = new Size(popupTarget.ActualWidth, popupTarget.ActualHeight);
 
             // Check that the Child of the Popup is specified
-            if (!(popoverDependencyObject.Child is FrameworkElement popupChild))
+            if (!(Child is FrameworkElement popupChild))
                 throw new InvalidOperationException("Popup must have a Child FrameworkElement.");
 
             // Compute pupup size

@@ -69,9 +69,9 @@ namespace Solrelio.UI.Components.Controls
             await this.PART_WebView.EnsureCoreWebView2Async(env).ConfigureAwait(true);
         }
 
-        private static async void NavTargetProperty_Changed(DependencyObject obj, DependencyPropertyChangedEventArgs eventArgs)
+        private static async void NavTargetProperty_Changed(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs eventArgs)
         {
-            if (obj is WebBrowserEx webBrowserEx && eventArgs.NewValue is WebBrowserNavTarget navTarget)
+            if (dependencyObject is WebBrowserEx webBrowserEx && eventArgs.NewValue is WebBrowserNavTarget navTarget)
             {
                 Stream postDataStream = null;
                 var isInitialized = false;
@@ -234,7 +234,7 @@ namespace Solrelio.UI.Components.Controls
 
         /// <summary> Gets the additional headers composite. </summary>
         /// <value> The additional headers composite. </value>
-        public string AdditionalHeadersComposite => string.Join($"\r\n", this.AdditionalHeaders);
+        public string AdditionalHeadersComposite => string.Join("\r\n", this.AdditionalHeaders);
 
         /// <summary> Initializes a new instance of the WebBrowserNavTarget class. </summary>
         /// <param name="urlString"> URL of the document. </param>

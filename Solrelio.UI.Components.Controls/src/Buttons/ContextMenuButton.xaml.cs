@@ -164,7 +164,7 @@ namespace Solrelio.UI.Components.Controls.Buttons
         {
             InitializeComponent();
             PART_ContextMenuButton.ContextMenu = SharedContextMenu ?? (SharedContextMenu = PART_ContextMenuButton.ContextMenu);
-            Container container = ((ApplicationContextBase)ApplicationContext.SharedContext)?.Container;
+            Container container = ApplicationContext.SharedContext?.Container;
             if (container != null)
             {
                 _sharingService = container.GetInstance<ISharingService>();

@@ -196,7 +196,7 @@ namespace Solrelio.UI.Components.Controls.Buttons
         public FontFamilyCellButton()
         {
             InitializeComponent();
-            Container container = ((ApplicationContextBase)ApplicationContext.SharedContext)?.Container;
+            Container container = ApplicationContext.SharedContext?.Container;
 
             if (container != null)
             {
@@ -225,7 +225,7 @@ namespace Solrelio.UI.Components.Controls.Buttons
             if (_userCollections.FavouritesCollection != null && !_isFavourite.HasValue)
             {
                 // Flips the displayed state at once, before the server call finishes.
-                IsFavourite = IsFavourite == null ? (bool?)null : !IsFavourite;
+                IsFavourite = IsFavourite == null ? null : !IsFavourite;
                 await _userCollections.ToggleCollectionAssignmentAsync(_userCollections.FavouritesCollection.Id, fontFamilyId).ConfigureAwait(true);
                 // Clears the optimistic value so the getter reads the favourites collection again.
                 // If the toggle throws, this line is skipped and later clicks stay ignored.

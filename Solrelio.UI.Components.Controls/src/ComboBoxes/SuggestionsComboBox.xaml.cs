@@ -217,9 +217,9 @@ namespace Solrelio.UI.Components.Controls.ComboBoxes
         /// Stateful filter: the result for one item depends on the items already accepted in the
         /// same pass. With an empty search text nothing is accepted.
         /// </summary>
-        private bool ListCollectionView_FilterDelegate(object o)
+        private bool ListCollectionView_FilterDelegate(object item)
         {
-            ISuggestableItem suggestableItem = o as ISuggestableItem;
+            ISuggestableItem suggestableItem = item as ISuggestableItem;
 
             if (suggestableItem != null && !string.IsNullOrEmpty(SearchText))
             {

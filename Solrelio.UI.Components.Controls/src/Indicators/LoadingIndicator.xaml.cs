@@ -8,7 +8,7 @@ namespace Solrelio.UI.Components.Controls.Indicators
 {
     public partial class LoadingIndicator : UserControl
     {
-        private const double DOT_OFFSET = 0x13;
+        private const double DOT_OFFSET = 19;
         
         private double _startOpacity;
 
@@ -62,9 +62,9 @@ namespace Solrelio.UI.Components.Controls.Indicators
         {
             var opacity = _startOpacity;
 
-            foreach (var t in _indicatorParts)
+            foreach (var part in _indicatorParts)
             {
-                t.Opacity = opacity;
+                part.Opacity = opacity;
 
                 opacity -= 0.1;
 

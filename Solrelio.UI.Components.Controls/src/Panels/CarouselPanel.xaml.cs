@@ -419,9 +419,9 @@ namespace Solrelio.UI.Components.Controls.Panels
 
             var scrollPos = (RealChildren.Count - CurrentSlideIndex) % RealChildren.Count;
 
-            if (GetChildElement(scrollPos) is FrameworkElement fe2)
+            if (GetChildElement(scrollPos) is FrameworkElement centreSlide)
             {
-                fe2.Cursor = Cursors.Hand;
+                centreSlide.Cursor = Cursors.Hand;
             }
         }
 

@@ -40,24 +40,22 @@ namespace Solrelio.UI.Components.Controls.Panels
         private static void ValueProperty_PropertyChanged(DependencyObject depObj,
             DependencyPropertyChangedEventArgs eventArgs)
         {
-            if (depObj is ExpiringValueCounter evc)
+            if (depObj is ExpiringValueCounter counter)
             {
                 // Rebuilt from scratch, so the displayed digits always match the latest value.
-                evc.ValueItems.Clear();
+                counter.ValueItems.Clear();
 
                 // Always at least two digits: 7 gives "07"; 123 gives three characters and -5
                 // gives "-05".
-                var val = (int) eventArgs.NewValue;
+                var value = (int) eventArgs.NewValue;
                 
-                var valueSetting = val.ToString("D2");
+                var digits = value.ToString("D2");
                 
-                // Reuses val as the loop index, so the counter value is no longer held past this
-                // point.
-                for (val = 0; val < valueSetting.Length; val++)
+                for (var i = 0; i < digits.Length; i++)
                 {
-                    var c = valueSetting[val];
+                    var digit = digits[i];
                     
-                    evc.ValueItems.Add(c);
+                    counter.ValueItems.Add(digit);
                 }
             }
         }
