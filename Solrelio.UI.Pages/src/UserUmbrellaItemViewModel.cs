@@ -151,7 +151,7 @@ namespace Solrelio.UI.Pages
 		{
 			// Name falls back from font to family to "Undefined". A single font counts as 1 style;
 			// a family with no data counts as 0.
-			var vm = new UserUmbrellaItemViewModel
+			return new UserUmbrellaItemViewModel
 			{
 				Id = model.Id,
 				FontFamilyId = model.FontFamily?.Id,
@@ -165,8 +165,6 @@ namespace Solrelio.UI.Pages
 				Subscription = SubscriptionViewModel.CreateFromUmbrellaItem(model, subscription),
 				IsDeletable = subscription.IsTrial,
 			};
-
-			return vm;
 		}
 
 		/// <summary>
