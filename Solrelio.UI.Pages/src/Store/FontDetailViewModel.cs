@@ -370,9 +370,8 @@ namespace Solrelio.UI.Pages.Store
         {
             get
             {
-                // The doubled braces keep a literal {0} placeholder for TranslateNum. For example,
-                // 1 gives "1 Style" and 5 gives "5 Styles".
-                return Translator.TranslateNum($"{{0}} Style", $"{{0}} Styles", StylesCount);
+                // For example, 1 gives "1 Style" and 5 gives "5 Styles".
+                return Translator.TranslateNum("{0} Style", "{0} Styles", StylesCount);
             }
         }
 
@@ -1170,7 +1169,7 @@ namespace Solrelio.UI.Pages.Store
 
             // translate objects as needed (each language points to multiple encodings)
             ILookup<string, Language> languageLookup = _dataService.Encodings.Languages.ToLookup(k => k.Value.LanguageId, v => v.Value);
-            Dictionary<string, EncodingViewModel> dictionary = new Dictionary<string, EncodingViewModel>();
+            Dictionary<string, EncodingViewModel> encodingsById = new Dictionary<string, EncodingViewModel>();
             
             foreach (LanguageDataObject language in fontFamily.Languages)
             {
@@ -1184,11 +1183,11 @@ namespace Solrelio.UI.Pages.Store
                         Encoding encoding = languageModel.Encoding;
 
                         // enclose encoding
-                        if (!dictionary.ContainsKey(encoding.Id))
+                        if (!encodingsById.ContainsKey(encoding.Id))
                         {
                             // Each encoding view model is created only once. Later languages for
                             // the same encoding are added to its LanguageNames.
-                            dictionary[encoding.Id] = new EncodingViewModel()
+                            encodingsById[encoding.Id] = new EncodingViewModel()
                             {
                                 EncodingId = encoding.Id,
                                 EncodingName = encoding.Name
@@ -1196,20 +1195,20 @@ namespace Solrelio.UI.Pages.Store
                         }
 
                         // store language name
-                        dictionary[encoding.Id].LanguageNames.Add(language.Name);
+                        encodingsById[encoding.Id].LanguageNames.Add(language.Name);
                     }
                 }
             }
 
             // update language names
-            foreach (EncodingViewModel item in dictionary.Values)
+            foreach (EncodingViewModel item in encodingsById.Values)
             {
                 item.AssignLanguageNamesToColumns(10, 3);
                 EncodingsItemSource.Add(item);
             }
 
             // cleanup
-            dictionary.Clear();
+            encodingsById.Clear();
         }
 
         /// <summary>

@@ -80,12 +80,11 @@ namespace Solrelio.UI.Pages.Store
 				// Offset and limit are not passed, so each call asks for the whole foundry list
 				// rather than one page; an error that OnApiCallError handles gives a null response
 				// instead of throwing.
-				var response = await ApiClient.ApiCall(
+				return await ApiClient.ApiCall(
 					() => _fontService.ListTypeFoundries(null, null,
 						sortingKey, 0,
 						"small", null,
 						cancellationToken), false).ConfigureAwait(false);
-				return response;
 			}
 
 			protected override string GetCacheKey(int offset, int limit, string sortingKey, string searchText)

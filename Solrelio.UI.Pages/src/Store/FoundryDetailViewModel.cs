@@ -25,15 +25,15 @@ using Solrelio.UI.Pages.Messages;
 
 namespace Solrelio.UI.Pages.Store
 {
+	/// <summary>
+	/// Shows one foundry's details, its non-deleted authors and its font families, defaulting
+	/// to A-Z sorting.
+	/// </summary>
 	[WpfView(typeof(FoundryDetailPage))]
 	public sealed class FoundryDetailViewModel : ListPageViewModelBase<FoundryDetailViewModel.FoundryFontsBrowserDataSource, FoundryDetailPageConfiguration>,
 		IConfigurableContentPage
 	{
-		/// <summary>
-		/// Shows one foundry's details, its non-deleted authors and its font families, defaulting
-		/// to A-Z sorting.
-		/// </summary>
-		private const int FONTS_BROWSER_INTIAL_ITEMS = 25;
+		private const int FONTS_BROWSER_INITIAL_ITEMS = 25;
 
 		#region DependencyProperties
 
@@ -222,14 +222,14 @@ namespace Solrelio.UI.Pages.Store
 			private readonly IFontService _fontService;
 
 			public FoundryFontsBrowserDataSource(ICacheFacade cacheFacade, IFontService fontService)
-				: base(cacheFacade, maxQueryItems: 25, autoRefresh: true)
+				: base(cacheFacade, maxQueryItems: FONTS_BROWSER_INITIAL_ITEMS, autoRefresh: true)
 			{
 				_fontService = fontService;
 			}
 
 			protected override async Task<IListResponse<FontFamilyDataObject>> LoadItemsFromApiOnCacheMissAsync(CancellationToken cancellationToken, CollectionRefreshModes refreshMode, int offset, int limit, string sortingKey, string searchText)
 			{
-				var response = await ApiClient.ApiCall(
+				return await ApiClient.ApiCall(
 					() => _fontService.ListFontFamilies(
 						limit,
 						offset,
@@ -241,7 +241,6 @@ namespace Solrelio.UI.Pages.Store
 						"small",
 						null,
 						cancellationToken), false).ConfigureAwait(false);
-				return response;
 			}
 
 			protected override string GetCacheKey(int offset, int limit, string sortingKey, string searchText)

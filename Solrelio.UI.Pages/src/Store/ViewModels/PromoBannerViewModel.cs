@@ -56,14 +56,12 @@ namespace Solrelio.UI.Pages.Store.ViewModels
         {
             var link = CreateLinkFromDataObject(dataObject);
 
-            var viewModel = new PromoBannerViewModel
+            return new PromoBannerViewModel
             {
                 ImageUri = DpiUtilities.GetOptimalImageUri(dataObject?.Image, dataObject?.ImageRetina),
                 LinkType = link.Item1,
                 LinkRef = link.Item2,
             };
-
-            return viewModel;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Solrelio.UI.Pages.Store
         private readonly object _itemsSourceLock = new object();
         private bool _isFilteringAvailable = true;
         private readonly object _internalCollectionsLock = new object();
-        private const int FONTS_BROWSER_INTIAL_ITEMS = 25;
+        private const int FONTS_BROWSER_INITIAL_ITEMS = 25;
         private readonly ApplicationDataService _dataService;
         private readonly ApplicationAuthSession _authSession;
         private bool _isInternalCollectionsReady;
@@ -59,7 +59,7 @@ namespace Solrelio.UI.Pages.Store
             protected override string CacheEntityName { get; } = "FontsBrowserItems";
 
             public FontsBrowserDataSource(FontsBrowserViewModel ownerViewModel, ICacheFacade cacheFacade, IFontService fontService)
-                : base(cacheFacade, FONTS_BROWSER_INTIAL_ITEMS)
+                : base(cacheFacade, FONTS_BROWSER_INITIAL_ITEMS)
             {
                 _ownerViewModel = ownerViewModel;
                 _fontService = fontService;
@@ -215,8 +215,7 @@ namespace Solrelio.UI.Pages.Store
 
                 if (Configuration?.SearchInfo is SearchInfo searchInfo)
                 {
-                    var searchText = Configuration.SearchInfo.Value.SearchRequest;
-                    ItemsSource.SearchText = searchText;
+                    ItemsSource.SearchText = searchInfo.SearchRequest;
                 }
 
                 // Search pages hide filtering, and the configured filter nodes are then left
