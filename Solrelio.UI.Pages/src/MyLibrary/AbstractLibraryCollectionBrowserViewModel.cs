@@ -57,8 +57,8 @@ namespace Solrelio.UI.Pages.MyLibrary
             };
             _uiUpdateTimer.Tick += UserInterfaceUpdateTimer_Tick;
 
-            Activated += RentalsBrowserViewModel_Activated;
-            Deactivated += RentalsBrowserViewModel_Deactivated;
+            Activated += AbstractLibraryCollectionBrowserViewModel_Activated;
+            Deactivated += AbstractLibraryCollectionBrowserViewModel_Deactivated;
         }
 
         private LibraryCollectionMode _activeCollectionMode;
@@ -295,7 +295,7 @@ namespace Solrelio.UI.Pages.MyLibrary
         /// The service collection is subscribed to only while the page is active, so inactive pages
         /// neither rebuild nor tick. Deactivated removes both in reverse order.
         /// </summary>
-        private void RentalsBrowserViewModel_Activated(object sender, EventArgs e)
+        private void AbstractLibraryCollectionBrowserViewModel_Activated(object sender, EventArgs e)
         {
             RentalService.UmbrellaItemsCollection.UpdatingChanged += UmbrellaItemsCollection_UpdatingChanged;
 
@@ -304,7 +304,7 @@ namespace Solrelio.UI.Pages.MyLibrary
             _uiUpdateTimer.Start();
         }
 
-        private void RentalsBrowserViewModel_Deactivated(object sender, EventArgs e)
+        private void AbstractLibraryCollectionBrowserViewModel_Deactivated(object sender, EventArgs e)
         {
             _uiUpdateTimer.Stop();
 

@@ -51,7 +51,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 		private bool _isSelectAllChecked;
 		private bool _isAddWebFontDomainButtonAvailable;
 		private string _newWebFontDomainName;
-		private bool _isAddNewFontComboBoxEnabled;
+		private bool _isAddWebFontComboBoxEnabled;
 		private string _addWebFontComboBoxText;
 		private bool _isAddWebFontButtonAvailable;
 		private string _selectedWebFontId;
@@ -163,10 +163,10 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 		public bool IsAddWebFontComboBoxEnabled
 		{
-			get { return _isAddNewFontComboBoxEnabled; }
+			get { return _isAddWebFontComboBoxEnabled; }
 			set
 			{
-				_isAddNewFontComboBoxEnabled = value;
+				_isAddWebFontComboBoxEnabled = value;
 				RaiseNotifyPropertyChanged(nameof(IsAddWebFontComboBoxEnabled));
 			}
 		}
@@ -253,11 +253,11 @@ namespace Solrelio.UI.Pages.MyLibrary
 			_uiUpdateTimer = new DispatcherTimer(DispatcherPriority.Render) { Interval = new TimeSpan(0, 0, 1) };
 			_uiUpdateTimer.Tick += UserInterfaceUpdateTimer_Tick;
 
-			Activated += WebfontsViewModel_Activated;
-			Deactivated += WebfontsViewModel_Deactivated;
+			Activated += WebFontsManagerViewModel_Activated;
+			Deactivated += WebFontsManagerViewModel_Deactivated;
 		}
 
-		private async void WebfontsViewModel_Activated(object sender, EventArgs e)
+		private async void WebFontsManagerViewModel_Activated(object sender, EventArgs e)
 		{
 			// Subscribed on activation and removed on deactivation, so a hidden page does not
 			// rebuild its lists whenever the rental service changes.
@@ -286,7 +286,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 			_uiUpdateTimer.Start();
 		}
 
-		private void WebfontsViewModel_Deactivated(object sender, EventArgs e)
+		private void WebFontsManagerViewModel_Deactivated(object sender, EventArgs e)
 		{
 			_uiUpdateTimer.Stop();
 
@@ -601,17 +601,16 @@ namespace Solrelio.UI.Pages.MyLibrary
 
 		private void GetCssCodeCommand_ExecuteAction()
 		{
-			var familyIds = new List<string>();
+			var fontIds = new List<string>();
 
 			foreach (WebFontViewModel webFontViewModel in WebFontsItemsSource)
 			{
-				// This collects FontId values, even though the list is named for family ids.
 				if (webFontViewModel.IsActive && webFontViewModel.IsSelected)
-					familyIds.Add(webFontViewModel.FontId);
+					fontIds.Add(webFontViewModel.FontId);
 			}
 
 			var dialogViewModel = _container.GetInstance<WebFontCssCodeDialogViewModel>();
-			dialogViewModel.ConfigureDialog(familyIds);
+			dialogViewModel.ConfigureDialog(fontIds);
 			_windowService.ShowDialog(dialogViewModel, this);
 		}
 
@@ -643,8 +642,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 				return false;
 
 			// A null auto-upgrade choice means "off".
-			bool result = await _rentalService.UpgradeWebFontSubscriptionAsync(webFont.UmbrellaItemId, webFont.FontFamilyId, webFont.FontId, isAutoUpgrade ?? false, token).ConfigureAwait(true);
-			return result;
+			return await _rentalService.UpgradeWebFontSubscriptionAsync(webFont.UmbrellaItemId, webFont.FontFamilyId, webFont.FontId, isAutoUpgrade ?? false, token).ConfigureAwait(true);
 		}
 
 		private async void WebFontRentCommand_ExecuteAction(WebFontViewModel webFont)
@@ -684,8 +682,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 			if (!(parameter is WebFontViewModel webFont))
 				return false;
 
-			bool result = await _rentalService.SetWebFontAutoUpgradeAsync(webFont.UmbrellaItemId, webFont.FontFamilyId, webFont.FontId, true, token).ConfigureAwait(true);
-			return result;
+			return await _rentalService.SetWebFontAutoUpgradeAsync(webFont.UmbrellaItemId, webFont.FontFamilyId, webFont.FontId, true, token).ConfigureAwait(true);
 		}
 
 		private async void WebFontOptionStopAutoUpgradeCommand_ExecuteAction(WebFontViewModel webFont)
@@ -709,8 +706,7 @@ namespace Solrelio.UI.Pages.MyLibrary
 			if (!(parameter is WebFontViewModel webFont))
 				return false;
 
-			bool result = await _rentalService.SetWebFontAutoUpgradeAsync(webFont.UmbrellaItemId, webFont.FontFamilyId, webFont.FontId, false, token).ConfigureAwait(true);
-			return result;
+			return await _rentalService.SetWebFontAutoUpgradeAsync(webFont.UmbrellaItemId, webFont.FontFamilyId, webFont.FontId, false, token).ConfigureAwait(true);
 		}
 
 		private async void WebFontOptionRemoveCommand_ExecuteAction(WebFontViewModel webFont)
