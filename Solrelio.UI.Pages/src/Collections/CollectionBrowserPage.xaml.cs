@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using Belvodex.MVVM.Core;
@@ -20,12 +19,12 @@ namespace Solrelio.UI.Pages.Collections
                 case "grid.updateLayout":
                     // Invoke runs synchronously, so the grid layout is up to date when this
                     // returns true.
-                    this.Dispatcher.Invoke((Action) (() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         this.FontFamiliesGrid.InvalidateMeasure();
                         this.FontFamiliesGrid.InvalidateVisual();
                         this.FontFamiliesGrid.UpdateLayout();
-                    }));
+                    });
                     return true;
             }
 

@@ -483,9 +483,9 @@ namespace Solrelio.UI.Pages.Collections
 				var sortedItems = this.GetOrderedCollectionItems(this._cachedCollectionItems);
 				if (sortedItems != null)
 				{
-					foreach (var familyVm in sortedItems)
+					foreach (var collectionItem in sortedItems)
 					{
-						CollectionItemsSource.AddOrUpdate(familyVm.FontFamily);
+						CollectionItemsSource.AddOrUpdate(collectionItem.FontFamily);
 					}
 				}
 			}

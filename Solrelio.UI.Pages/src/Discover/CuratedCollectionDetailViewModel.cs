@@ -305,7 +305,7 @@ namespace Solrelio.UI.Pages.Discover
 			// RefreshContentPageAsync resumes off the UI thread, so the items collection is filled
 			// from a worker thread; this lets the bound view accept those changes.
 			BindingOperations.EnableCollectionSynchronization(this.CollectionItemsSource, this._collectionItemsSourceLock);
-			this.PropertyChanged += this.CuratedCollectionBrowserViewModel_PropertyChanged;
+			this.PropertyChanged += this.CuratedCollectionDetailViewModel_PropertyChanged;
 		}
 
 		#endregion
@@ -405,7 +405,7 @@ namespace Solrelio.UI.Pages.Discover
 		/// Also fires for this class's own other properties; only a SortingKey change rebuilds the
 		/// list.
 		/// </summary>
-		private void CuratedCollectionBrowserViewModel_PropertyChanged(object sender, PropertyChangedEventArgs eventArgs)
+		private void CuratedCollectionDetailViewModel_PropertyChanged(object sender, PropertyChangedEventArgs eventArgs)
 		{
 			if(sender is CuratedCollectionDetailViewModel && eventArgs.PropertyName == nameof(this.SortingKey)){
 				this.UpdateCollectionItemsInViewModel();

@@ -116,8 +116,7 @@ namespace Solrelio.UI.Pages.Discover
             {
                 // Offset, limit and search text are not forwarded, so each miss asks the API for
                 // the sorted list with only "small" images.
-                var apiResponse = await ApiClient.ApiCall(() => this._userService.ListCuratedCollections(null, null, sortingKey, "small", null, cancellationToken)).ConfigureAwait(false);
-                return apiResponse;
+                return await ApiClient.ApiCall(() => this._userService.ListCuratedCollections(null, null, sortingKey, "small", null, cancellationToken)).ConfigureAwait(false);
             }
 
             protected override UserCollectionViewModel ConvertDataObjectToCollectionItem(UserCollectionDataObject dataObject)
