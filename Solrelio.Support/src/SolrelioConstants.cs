@@ -1,7 +1,7 @@
 namespace Solrelio.Support
 {
     /// <summary>
-    /// Names and keys shared by the Solrelio programs. The Airbrake values are not in the sources: placeholders.
+    /// Names and keys shared by the Solrelio programs. The Airbrake values are placeholders.
     /// </summary>
     public static class SolrelioConstants
     {
